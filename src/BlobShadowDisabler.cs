@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[RequireComponent (typeof(MeshRenderer))]
+public class BlobShadowDisabler : MonoBehaviour
+{
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ButtonArmory : MonoBehaviour {
+	public MenuController menuController;
+
+	private void OnPress(bool isPressed) {
+		if (!isPressed) {
+			menuController.Armory();
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ButtonDebug : MonoBehaviour {
+	public MenuController menuController;
+	
+	private void OnPress(bool isPressed) {
+		if(!isPressed) {
+			menuController.Developer();
+		}
+	}
+}

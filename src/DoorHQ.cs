@@ -1,0 +1,22 @@
+using UnityEngine;
+
+[RequireComponent(typeof(DoorController))]
+public class DoorHQ : MonoBehaviour
+{
+	void Awake()
+	{
+        bool initiallyOpen;
+        var dm = DataManager.instance;
+        if (dm != null)
+        {
+            initiallyOpen = dm.GetInt("door-headquarters", 0) > 0 ? true : false;
+        }
+        else
+        {
+            initiallyOpen = PlayerPrefs.GetInt("door-headquarters", 0) > 0 ? true : false;
+        }
+
+		var door = GetComponent<DoorController>();
+		door.neverAllowUnlock = !initiallyOpen;
+	}
+}

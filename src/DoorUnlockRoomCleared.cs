@@ -1,0 +1,11 @@
+using UnityEngine;
+
+[RequireComponent (typeof(DoorController))]
+public class DoorUnlockRoomCleared : MonoBehaviour
+{
+	void OnRoomCleared()
+	{
+		var door = GetComponent<DoorController>();
+		door.IsLocked = false;
+	}
+}

@@ -1,0 +1,7 @@
+public class LocalizationPlugin
+{
+    public static string PreferredLanguage()
+    {
+        return "en";
+    }
+}

@@ -1,0 +1,6 @@
+using System.Xml.Serialization;
+using UnityEngine;
+
+[AddComponentMenu("Scribe/Notebook")]
+public class Notebook : MonoBehaviour {
+}
