@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test runs on a fresh world with its own data folder; errors and exceptions that the game logs are kept.
+public abstract class GameTest : IDisposable
+{
+	protected readonly string dataPath;
+	protected readonly List<string> errors = new List<string>();
+
+	protected GameTest()
+	{
+		dataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		Host.Reset(dataPath);
+		Listen();
+	}
+
+	// the engine forgets its log listener with each new world
+	protected void Listen()
+	{
+		Application.RegisterLogCallback((text, trace, type) =>
+		{
+			if (type == LogType.Error || type == LogType.Exception) errors.Add(text);
+		});
+	}
+
+	// a scene object with the given components
+	protected static GameObject Make(string name, params Type[] components)
+	{
+		var go = new GameObject(name);
+		foreach (Type t in components) go.AddComponent(t);
+		return go;
+	}
+
+	public virtual void Dispose()
+	{
+		Host.Reset(Path.Combine(Path.GetTempPath(), "game-tests", "idle"));
+		try { Directory.Delete(dataPath, true); } catch (IOException) { }
+	}
+}
