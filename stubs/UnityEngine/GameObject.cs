@@ -90,7 +90,7 @@ namespace UnityEngine
 			return null;
 		}
 		public T[] GetComponents<T>() { return GetComponentsList(typeof(T)).ConvertAll(c => (T)(object)c).ToArray(); }
-		public Component[] GetComponents(Type type) { return GetComponentsList(type).ToArray(); }
+		public Component[] GetComponents(Type type) { return Typed(GetComponentsList(type), type); }
 		internal List<Component> GetComponentsList(Type type)
 		{
 			var list = new List<Component>();
@@ -115,7 +115,13 @@ namespace UnityEngine
 			return GetComponentsInChildrenList(typeof(T), includeInactive).ConvertAll(c => (T)(object)c).ToArray();
 		}
 		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return GetComponentsInChildrenList(type, includeInactive).ToArray(); }
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return Typed(GetComponentsInChildrenList(type, includeInactive), type); }
+		static Component[] Typed(List<Component> list, Type type)
+		{
+			var array = (Component[])Array.CreateInstance(typeof(Component).IsAssignableFrom(type) ? type : typeof(Component), list.Count);
+			list.CopyTo(array);
+			return array;
+		}
 		internal List<Component> GetComponentsInChildrenList(Type type, bool includeInactive)
 		{
 			var list = new List<Component>();

@@ -24,6 +24,7 @@ namespace UnityEngine
 			Display.s_displays.RemoveRange(1, Display.s_displays.Count - 1);
 			TouchScreenKeyboard.s_open = null;
 			GUI.s_pressed.Clear();
+			Input.s_touches.Clear();
 			Application.s_dataPath = dataPath;
 			Application.s_logCallback = null;
 			Application.SetLoadedLevel("boot");
@@ -67,6 +68,10 @@ namespace UnityEngine
 
 		// what the engine does when the device pauses or resumes the application
 		public static void Pause(bool paused) { World.SendToAll("OnApplicationPause", paused); }
+
+		// a finger touches the screen at the position (pixels from the lower left) or moves there; it stays down until Lift
+		public static void Touch(int fingerId, Vector2 position) { Input.Set(fingerId, position, true); }
+		public static void Lift(int fingerId) { Input.Set(fingerId, Vector2.zero, false); }
 
 		// a GUI button (GUI.Button, GUI.RepeatButton, GUILayout.Button) with this text reports a press during the next frame
 		public static void PressButton(string text) { GUI.s_pressed.Add(text); }

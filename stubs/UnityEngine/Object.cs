@@ -69,7 +69,14 @@ namespace UnityEngine
 			return null;
 		}
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static Object[] FindObjectsOfType(Type type) { return World.FindObjects(type).ToArray(); }
+		// as in Unity, the array is of the type asked for
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			List<Object> found = World.FindObjects(type);
+			var array = (Object[])Array.CreateInstance(type, found.Count);
+			found.CopyTo(array);
+			return array;
+		}
 		public static T[] FindObjectsOfType<T>() where T : Object { return World.FindObjects(typeof(T)).ConvertAll(o => (T)o).ToArray(); }
 	}
 

@@ -733,6 +733,7 @@ namespace UnityEngine
 			CallAll("LateUpdate");
 			CallAll("OnGUI");
 			GUI.EndFrame();
+			Input.EndFrame();
 			ResumeCoroutines(2);
 			RunDestroys();
 			LoadPendingLevel();
