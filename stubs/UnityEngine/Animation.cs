@@ -32,6 +32,8 @@ namespace UnityEngine
 		public AnimationBlendMode blendMode;
 
 		public float length { get { return clip != null ? clip.length : 1f; } }
+		public void AddMixingTransform(Transform mix) { }
+		public void AddMixingTransform(Transform mix, bool recursive) { }
 		public float normalizedTime { get { return time / length; } set { time = value * length; } }
 
 		internal void Tick(float dt)

@@ -128,6 +128,7 @@ namespace UnityEngine
 	{
 		public bool emit = true;
 		public int particleCount { get; private set; }
+		public void Emit() { particleCount++; }
 		public void Emit(int count) { particleCount += count; }
 		public void ClearParticles() { particleCount = 0; }
 	}
@@ -207,10 +208,26 @@ namespace UnityEngine
 	}
 
 	[Serializable]
+	public sealed class RectOffset
+	{
+		public int left, right, top, bottom;
+	}
+
+	[Serializable]
+	public sealed class GUIStyleState
+	{
+		public Texture2D background;
+		public Color textColor;
+	}
+
+	[Serializable]
 	public sealed class GUIStyle
 	{
 		public TextAnchor alignment;
 		public int fontSize;
+		public float fixedWidth;
+		public RectOffset border = new RectOffset();
+		public GUIStyleState normal = new GUIStyleState();
 	}
 
 	public sealed class GUILayoutOption
