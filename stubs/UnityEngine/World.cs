@@ -303,7 +303,7 @@ namespace UnityEngine
 					if (ft == typeof(string)) f.SetValue(o, "");
 					else if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
 					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(ft));
-					else if (UserSerializable(ft) && !ft.IsAbstract && ft != o.GetType())
+					else if ((UserSerializable(ft) || EngineSerializable(ft)) && !ft.IsAbstract && ft != o.GetType())
 					{
 						object v = Activator.CreateInstance(ft, true);
 						InitSerialized(v, depth + 1);
@@ -316,6 +316,11 @@ namespace UnityEngine
 		{
 			return t.IsClass && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false)
 				&& t.Assembly != typeof(object).Assembly && !t.Assembly.GetName().Name.StartsWith("System") && t.Assembly != typeof(World).Assembly;
+		}
+
+		static bool EngineSerializable(Type t)
+		{
+			return t.IsClass && t.Assembly == typeof(World).Assembly && !typeof(Object).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false);
 		}
 
 		static int NewId() { return new Object().m_id; }
