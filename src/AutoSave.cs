@@ -25,7 +25,7 @@ public class AutoSave : MonoBehaviour
 				var player = p.GetComponentInChildren<Player>();
 				if (player)
 				{
-					var ls = GetComponent<LoadScene>();
+					var ls = GetComponent<TriggerToLoadScene>();
 					if (ls)
 					{
 						player.Progress = ls.sceneToLoad;
@@ -47,6 +47,12 @@ public class AutoSave : MonoBehaviour
 			GameSaveManager.OnGameSaveManagerProgress += HandleGameSaveManagerOnGameSaveManagerProgress;
 			sm.Save(true);
 		}
+	}
+
+	// TriggerToLoadScene sends this before it loads the next scene, which AutoSaveNow records as the progress
+	void UpdatePlayerProgress (string sceneToLoad)
+	{
+		AutoSaveNow();
 	}
 
 	void HandleGameSaveManagerOnGameSaveManagerProgress (float progress)

@@ -13,7 +13,7 @@ public class PersonalForceFieldController : MonoBehaviour {
 		sourceScale = me.localScale;
 	}
 	
-	void ActivateInvincibility () {
+	void OnStimKitPickedUp () {
 		StartCoroutine (Activate());
 	}
 	
@@ -29,7 +29,7 @@ public class PersonalForceFieldController : MonoBehaviour {
 		}
 	}
 	
-	void DeactivateInvincibility () {
+	void OnStimKitExpired () {
 		StartCoroutine (Deactivate());
 	}
 	

@@ -1,0 +1,4 @@
+/*
+ * What a Circuit raises when it is switched.
+ */
+public delegate void SwitchHandler();
