@@ -5,15 +5,6 @@ using Xunit;
 
 public class BootTests : GameTest
 {
-	// the boot scene as the start program holds it, run until Bootstrap has loaded the menu, whose scene holds a main camera
-	protected static bool Boot()
-	{
-		BootScene.Load();
-		if (!Host.RunUntil(() => Application.loadedLevelName == "menu", 30f)) return false;
-		Make("Main Camera", typeof(Camera)).tag = "MainCamera";
-		return true;
-	}
-
 	// J01: the game starts, loads the catalogue and keeps the player's progress in its data folder
 	[Fact]
 	public void LaunchLoadsTheMenuWithTheCatalogueAndSavesProgress()

@@ -28,6 +28,15 @@ public abstract class GameTest : IDisposable
 		});
 	}
 
+	// the boot scene as the start program holds it, run until Bootstrap has loaded the menu, whose scene holds a main camera
+	protected static bool Boot()
+	{
+		BootScene.Load();
+		if (!Host.RunUntil(() => Application.loadedLevelName == "menu", 30f)) return false;
+		Make("Main Camera", typeof(Camera)).tag = "MainCamera";
+		return true;
+	}
+
 	// a scene object with the given components
 	protected static GameObject Make(string name, params Type[] components)
 	{
