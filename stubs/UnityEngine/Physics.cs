@@ -367,8 +367,6 @@ namespace UnityEngine
 			return false;
 		}
 
-		static bool Moving(Collider c) { return c is CharacterController || c.attachedRigidbody != null; }
-
 		static long Key(Collider x, Collider y) { return ((long)x.GetInstanceID() << 32) | (uint)y.GetInstanceID(); }
 
 		static void Send(Collider to, string message, object arg)
@@ -393,12 +391,22 @@ namespace UnityEngine
 			var enters = new List<KeyValuePair<Collider, Collider>>();
 			var stays = new List<KeyValuePair<Collider, Collider>>();
 			var collisions = new List<KeyValuePair<Collider, Collider>>();
-			for (int i = 0; i < all.Count; i++)
-				for (int j = 0; j < all.Count; j++)
+			int n = all.Count;
+			var bodies = new Rigidbody[n];
+			var moving = new bool[n];
+			var boxes = new Bounds[n];
+			for (int i = 0; i < n; i++)
+			{
+				bodies[i] = all[i].attachedRigidbody;
+				moving[i] = bodies[i] != null || all[i] is CharacterController;
+				boxes[i] = all[i].bounds;
+			}
+			for (int i = 0; i < n; i++)
+				for (int j = 0; j < n; j++)
 				{
 					Collider x = all[i], y = all[j];
-					if (x.gameObject == y.gameObject || (x.attachedRigidbody != null && x.attachedRigidbody == y.attachedRigidbody)) continue;
-					if (!Moving(x) && !Moving(y)) continue;
+					if ((!moving[i] && !moving[j]) || x.gameObject == y.gameObject || (bodies[i] != null && bodies[i] == bodies[j])) continue;
+					if (!boxes[i].Intersects(boxes[j])) continue;
 					if (x.isTrigger)
 					{
 						if (!Overlap(x, y)) continue;
@@ -406,7 +414,7 @@ namespace UnityEngine
 						triggers[k] = new KeyValuePair<Collider, Collider>(x, y);
 						(s_triggers.ContainsKey(k) ? stays : enters).Add(triggers[k]);
 					}
-					else if (!y.isTrigger && i < j && (x.attachedRigidbody != null || y.attachedRigidbody != null) && Overlap(x, y))
+					else if (!y.isTrigger && i < j && (bodies[i] != null || bodies[j] != null) && Overlap(x, y))
 					{
 						long k = Key(x, y);
 						contacts.Add(k);
