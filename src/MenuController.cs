@@ -113,8 +113,8 @@ public class MenuController : MonoBehaviour
         PlayHavenManager phm = PlayHavenManager.instance;
         if(phm)
         {
-            string  token  = PlayerPrefs.GetString("ph-token",  phm.token);
-            string  secret = PlayerPrefs.GetString("ph-secret", phm.secret);
+            string  token  = PlayerPrefs.GetString("ph-token",  phm.tokenAndroid);
+            string  secret = PlayerPrefs.GetString("ph-secret", phm.secretAndroid);
 
             phTokenTextfield.OnTextfieldChanged  += HandlePhTokenTextfieldOnTextfieldChanged;
             phSecretTextfield.OnTextfieldChanged += HandlePhSecretTextfieldOnTextfieldChanged;
@@ -612,7 +612,7 @@ public class MenuController : MonoBehaviour
 
     IEnumerator _Developer()
     {
-        EnableColliders(developerRoot, false);
+        EnableColliders(helpRoot, false);
 
         foreach(Behaviour element in helpMenuHideBehaviours)
         {
@@ -628,11 +628,14 @@ public class MenuController : MonoBehaviour
 
         yield return new WaitForSeconds(0.75f);
 
+        EnableColliders(developerRoot, true);
         uiCamera.enabled = true;
    }
 
     IEnumerator _BackFromDeveloper()
     {
+        EnableColliders(developerRoot, false);
+
         foreach(Behaviour element in developerHideBehaviours)
         {
             element.enabled = true;
@@ -664,6 +667,8 @@ public class MenuController : MonoBehaviour
 
     IEnumerator _PlayHavenMenu()
     {
+        EnableColliders(developerRoot, false);
+
         foreach(Behaviour element in developerHideBehaviours)
         {
             element.enabled = true;

@@ -122,6 +122,9 @@ public class QualityManager : MonoBehaviour
 		case GraphicSetting.Good:
 			Shader.globalMaximumLOD = 200;
 			break;
+		default:
+			Shader.globalMaximumLOD = int.MaxValue;
+			break;
 		}
 	}
 	#endregion
