@@ -198,6 +198,7 @@ public class DataManager : MonoBehaviour
 	
 	public void ResetProgress() {
 		((PlayerPersist)player).Reset(KeyState);
+		state = null;
 		SavePlayer();
 	}
 		

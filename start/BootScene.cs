@@ -11,12 +11,13 @@ public static class BootScene
 		Hold<NetworkManager>("NetworkManager").pingEndpoint = "127.0.0.1";
 		Hold<DataManager>("DataManager");
 		Hold<LocalizationManager>("LocalizationManager");
-		Hold<AdNetworkManager>("AdNetworkManager").configurationEndpoint = "";
+		// the ad switches serve the later scenes: AdNetworkManager sits on the object that Bootstrap keeps through level loads
+		Hold<AdNetworkManager>("Bootstrap").configurationEndpoint = "";
 		Hold<GloryManager>("GloryManager");
 		Hold<VirtualGoodsManager>("VirtualGoodsManager").remoteXMLDataURL = "";
 		Hold<PlayHavenManager>("PlayHavenManager");
-		Hold<Bootstrap>("Bootstrap");
-		foreach (string name in new[] { "Main Camera", "NetworkManager", "DataManager", "LocalizationManager", "AdNetworkManager", "GloryManager", "VirtualGoodsManager", "PlayHavenManager", "Bootstrap" })
+		held["Bootstrap"].AddComponent<Bootstrap>();
+		foreach (string name in new[] { "Main Camera", "NetworkManager", "DataManager", "LocalizationManager", "GloryManager", "VirtualGoodsManager", "PlayHavenManager", "Bootstrap" })
 		{
 			held[name].SetActive(true);
 		}
