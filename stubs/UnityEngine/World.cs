@@ -15,7 +15,7 @@ namespace UnityEngine
 		static List<InvokeEntry> s_invokes = new List<InvokeEntry>();
 		static List<KeyValuePair<Object, float>> s_destroys = new List<KeyValuePair<Object, float>>();
 		internal static string s_pendingLevel;
-		static Dictionary<string, MethodInfo[]> s_methods = new Dictionary<string, MethodInfo[]>();
+		static Dictionary<KeyValuePair<Type, string>, MethodInfo[]> s_methods = new Dictionary<KeyValuePair<Type, string>, MethodInfo[]>();
 
 		class InvokeEntry
 		{
@@ -393,7 +393,7 @@ namespace UnityEngine
 
 		static MethodInfo[] Methods(Type type, string name)
 		{
-			string key = type.AssemblyQualifiedName + "::" + name;
+			var key = new KeyValuePair<Type, string>(type, name);
 			MethodInfo[] ms;
 			if (s_methods.TryGetValue(key, out ms)) return ms;
 			var list = new List<MethodInfo>();
