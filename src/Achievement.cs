@@ -66,6 +66,7 @@ public class Achievement : Glory
 		}
 		else
 		{
+			gloryData = new GloryTracker.GloryData();
 			throw new System.Exception("corrupted achievement data: " + id );
 		}
 	}

@@ -17,4 +17,11 @@ public class AchievementCounter : Achievement
 			SaveToLocal ();
 		}
 	}
+
+	// the count goes on from the saved total
+	public override void Unpack (string data)
+	{
+		base.Unpack (data);
+		valueCount = gloryData.data;
+	}
 }

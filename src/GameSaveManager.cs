@@ -63,7 +63,7 @@ public class GameSaveManager : MonoBehaviour {
 		int total = managedObjects.Count;
 		int currentIndex = 1;
 		foreach (IGetSaved obj in managedObjects) {
-			obj.Save();
+			obj.Load();
 			
 			if(OnGameSaveManagerProgress != null) {
 				OnGameSaveManagerProgress((float)currentIndex / (float)total);

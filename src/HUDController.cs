@@ -207,6 +207,7 @@ public class HUDController : MonoBehaviour {
 		playerStats.OnHealthChanged += HandlePlayerStatsOnHealthChanged;
 		playerStats.OnArmorChanged += HandlePlayerStatsOnArmorChanged;
 		playerStats.OnDied += HandlePlayerStatsOnDied;
+		player.OnLevelChanged += HandlePlayerOnLevelChanged;
 
 		healthValueLabel.text = string.Format("{0}/{1}", (int)playerStats.health, (int)playerStats.maxHealth);
 		healthValueSlider.sliderValue = playerStats.health / playerStats.maxHealth;
@@ -258,9 +259,9 @@ public class HUDController : MonoBehaviour {
 	
 	private void EvaluateVitalityButtons() {
 		if (vgm != null) {
-			healthKitButton.isEnabled = (healthKits.quantity > 0);
-			armorKitButton.isEnabled = (armorKits.quantity > 0);
-			stimKitButton.isEnabled = (stimKits.quantity > 0);
+			healthKitButton.isEnabled = (player.HealthKitQuantity > 0);
+			armorKitButton.isEnabled = (player.ArmorKitQuantity > 0);
+			stimKitButton.isEnabled = (player.StimKitQuantity > 0);
 		} else {
 			healthKitButton.isEnabled = false;
 			armorKitButton.isEnabled = false;
@@ -826,13 +827,12 @@ public class HUDController : MonoBehaviour {
 #region Splat Logic
 	public void Splat(string text, float duration, bool okIfPlayerDead = false) {
 		if (okIfPlayerDead || !player.Stats.isDead) {
-			StartCoroutine(_Splat(text, duration));
+			splatHUD.splatLabel.text = text;
+			StartCoroutine("_Splat", duration);
 		}
 	}
 	
-	IEnumerator _Splat(string text, float duration) {
-		splatHUD.splatLabel.text = text;
-
+	IEnumerator _Splat(float duration) {
 		splatHUD.Show(true);
 		
 		foreach (Behaviour b in splatHUD.showBehaviours) {

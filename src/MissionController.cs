@@ -6,6 +6,8 @@ public class MissionController : MonoBehaviour
 	private const float difficultyBonusMultiplier = .1f;
 	
 	public string currentMisson;
+	public string nextMission;
+	public bool loadNextMissionFromAssetBundle;
 	
 	private static MissionController instance;
 	
@@ -69,6 +71,12 @@ public class MissionController : MonoBehaviour
 	public void FailMission()
 	{
 		hudController.ShowMissionFail();
+	}
+	
+	// the message a level's MessageTrigger or signal sends when the mission is done
+	public void CompletedMission()
+	{
+		CompletedMission( nextMission, loadNextMissionFromAssetBundle );
 	}
 	
 	public void CompletedMission( string nextMission, bool loadMissionFromAssetBundle )

@@ -90,6 +90,7 @@ public class AchievementMultiFlagged : Glory
 		}
 		else
 		{
+			gloryData = new GloryTracker.MultiFlaggedGloryData();
 			throw new System.Exception("corrupted achievement data: " + id );
 		}
 	}

@@ -199,7 +199,7 @@ public class AchievementTiered : Glory
 					if ( achievements[j] == selectedAchievement )
 					{
 						awardIndex = j;
-						gloryData.Award( j );
+						gloryData.Award( i );
 						found = true;
 						break;
 					}
@@ -270,6 +270,7 @@ public class AchievementTiered : Glory
 		else
 		{
 			Debug.LogError( "corrupted achievement data: " + id );
+			gloryData = new GloryTracker.TieredGloryData();
 			throw new System.Exception("corrupted achievement data: " + id );
 		}
 	}

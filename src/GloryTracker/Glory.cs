@@ -329,7 +329,7 @@ public abstract class Glory : MonoBehaviour, Persistable
 		// play audio clip on awarding
 		if ( audioClip != null )
 		{
-			AudioSource.PlayClipAtPoint( audioClip, Camera.current.transform.position );
+			AudioSource.PlayClipAtPoint( audioClip, Camera.main.transform.position );
 		}
 
 		AwardHandler();
