@@ -15,7 +15,7 @@ namespace UnityEngine
 		static List<InvokeEntry> s_invokes = new List<InvokeEntry>();
 		static List<KeyValuePair<Object, float>> s_destroys = new List<KeyValuePair<Object, float>>();
 		internal static string s_pendingLevel;
-		static Dictionary<KeyValuePair<Type, string>, MethodInfo[]> s_methods = new Dictionary<KeyValuePair<Type, string>, MethodInfo[]>();
+		static Dictionary<(Type, string), MethodInfo[]> s_methods = new Dictionary<(Type, string), MethodInfo[]>();
 
 		class InvokeEntry
 		{
@@ -393,7 +393,7 @@ namespace UnityEngine
 
 		static MethodInfo[] Methods(Type type, string name)
 		{
-			var key = new KeyValuePair<Type, string>(type, name);
+			var key = (type, name);
 			MethodInfo[] ms;
 			if (s_methods.TryGetValue(key, out ms)) return ms;
 			var list = new List<MethodInfo>();
