@@ -128,14 +128,17 @@ public class Player : MonoBehaviour, IGetSaved {
 		
 		if (healthKits != null) {
 			healthKits.Give(healthKitQuantityInstance);
+			healthKitQuantityInstance = 0;
 		}
 
 		if (armorKits != null) {
 			armorKits.Give(armorKitQuantityInstance);
+			armorKitQuantityInstance = 0;
 		}
 		
 		if (stimKits != null) {
 			stimKits.Give(stimKitQuantityInstance);
+			stimKitQuantityInstance = 0;
 		}
 	}
 	

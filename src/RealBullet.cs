@@ -37,6 +37,7 @@ public class RealBullet : MonoBehaviour
     protected bool connected;
     public int playerPhotonViewID { get; set; }
     
+    protected Collider hitCollider;
     protected Vector3 correctBulletPosition;
     protected Quaternion correctBulletRotation;
 
@@ -103,6 +104,7 @@ public class RealBullet : MonoBehaviour
             }
         }
 		
+		hitCollider = collider;
 		PlayAudio(collider.transform.position);
 		// Passing true makes the owner wait two seconds after hiding the renderers before
 		// destroying the networked object.
@@ -111,7 +113,7 @@ public class RealBullet : MonoBehaviour
 	
 	protected virtual void PlayAudio(Vector3 whereAt)
 	{
-		AudioClip	hitSound = MaterialImpactManager.GetBulletHitSound(collider.sharedMaterial);
+		AudioClip	hitSound = MaterialImpactManager.GetBulletHitSound(hitCollider.sharedMaterial);
 		if(hitSound != null)
 		    AudioSource.PlayClipAtPoint(hitSound, whereAt, hitSoundVolume);
 	}

@@ -272,8 +272,9 @@ public class Stats: MonoBehaviour, IGetSaved
 			}
 		}
 		
-		if (healthRegenerateSpeed > 0) {
+		if (healthRegenerateSpeed > 0 && !isDead) {
 			// start regenerating health but only after fully damaged
+			fullyRegenerated = false;
 			enabled = regenerateHealth;
 		}
 		

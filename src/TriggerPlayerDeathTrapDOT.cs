@@ -41,7 +41,7 @@ public class TriggerPlayerDeathTrapDOT : MonoBehaviour
     {
         doApplyDamage = true;
         bool connected = PhotonNetwork.connected; // moved this out of the while loop to see if PhotonNetwork.connected gets called twice in one frame (a bug in the SDK)
-        playerID = PhotonView.Get( stats ).viewID.ID;
+        if ( connected ) playerID = PhotonView.Get( stats ).viewID.ID;
         // Computed once on entry. With 250 health and 5 ticks each tick is 50. With 60 health,
         // 60/5 = 12 is below the 20 minimum, so 20 is used.
         float amtToApplyPerTick = Mathf.Max( this.minDamagePerTick, stats.health / numTicks );
