@@ -420,6 +420,26 @@ public class PlayerTests : GameTest
 		Assert.Empty(errors);
 	}
 
+	// a head nobody picks up goes back to the pool after its lifetime, and the zombie's next head is that same one
+	[Fact]
+	public void AnUntouchedHeadIsRecycledAfterItsLifetime()
+	{
+		Assert.True(Boot());
+		MakePlayer();
+		Enemy zombie = MakeEnemyWithHead(new Vector3(10f, 0f, 0f), 10);
+
+		zombie.SendMessage("SpawnHead");
+		Head head = Object.FindObjectOfType<Head>();
+		Host.RunFor(4.9f);
+		Assert.True(head.gameObject.activeSelf);
+		Host.RunFor(0.2f);
+		Assert.False(head.gameObject.activeSelf);
+		zombie.SendMessage("SpawnHead");
+		Assert.True(head.gameObject.activeSelf);
+		Assert.Equal(10, head.XP);
+		Assert.Empty(errors);
+	}
+
 	// a trigger volume of the level
 	protected static GameObject MakeZone(string name, Vector3 position, params System.Type[] components)
 	{
