@@ -61,7 +61,7 @@ public class AssetBundleManager : MonoBehaviour {
 		public bool IsInCache {
 			get {
 				if (cache) {
-					string url = AssetBundleManager.instance.GetAssetWebURL(this);
+					string url = AssetBundleManager.Instance.GetAssetWebURL(this);
 					return url.Length > 0 && Caching.IsVersionCached(url, version);
 				}
 				
@@ -331,6 +331,10 @@ public class AssetBundleManager : MonoBehaviour {
 				
 				if (www.error != null) {
 					Debug.LogError(www.error);
+
+					if (OnAssetLoadError != null) {
+						OnAssetLoadError(asset, www.error);
+					}
 				} else {
 					asset.bundle = www.assetBundle;
 					++Asset.NumLoadedAssets;

@@ -72,7 +72,7 @@ public class ContentManager : MonoBehaviour
 			abm.OnAssetLoadError += HandleAssetBundleManagerOnAssetLoadError;
 			yield return StartCoroutine(abm.LoadAsset(asset));
 						
-			if (OnAssetLoadCompleted != null)
+			if (asset.IsLoaded && OnAssetLoadCompleted != null)
 			{
 				OnAssetLoadCompleted(asset);
 			}
