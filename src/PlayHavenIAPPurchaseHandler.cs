@@ -20,6 +20,15 @@ public class PlayHavenIAPPurchaseHandler : MonoBehaviour {
 		VirtualGoodsManager.OnPurchaseFailed += HandleVirtualGoodsManagerOnPurchaseFailed;
 		VirtualGoodsManager.OnPurchaseCancelled += HandleVirtualGoodsManagerOnPurchaseCancelled;
 	}
+
+	private void OnDestroy()
+	{
+		playHaven.OnPurchasePresented -= HandlePlayHavenOnPurchasePresented;
+
+		VirtualGoodsManager.OnPurchaseSuccessful -= HandleVirtualGoodsManagerOnPurchaseSuccessful;
+		VirtualGoodsManager.OnPurchaseFailed -= HandleVirtualGoodsManagerOnPurchaseFailed;
+		VirtualGoodsManager.OnPurchaseCancelled -= HandleVirtualGoodsManagerOnPurchaseCancelled;
+	}
 		
 	private void ResolvePurchase(string productId, string receipt, int quantity, PurchaseResolution resolution) 
 	{

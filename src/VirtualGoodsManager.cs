@@ -171,6 +171,14 @@ public class VirtualGoodsManager : MonoBehaviour {
 	
 	//================================
 	// 
+    private void OnDestroy() {
+        IABAndroidManager.purchaseSucceededEvent -= HandleIABAndroidManagerpurchaseSucceededEvent;
+        IABAndroidManager.purchaseFailedEvent -= HandleIABAndroidManagerpurchaseFailedEvent;
+        IABAndroidManager.purchaseCancelledEvent -= HandleIABAndroidManagerpurchaseCancelledEvent;
+    }
+	
+	//================================
+	// 
     private void Start() {
         // when would you like the system to initialize itself
         if( initializeWhen == InitializeWhen.Start && initialized == false ) {
@@ -285,6 +293,7 @@ public class VirtualGoodsManager : MonoBehaviour {
 					if( vc == null ) {
 						vc = new VirtualCurrency();
 						vc.name = currencyName;
+						vc.Manager = this;
 					}
 
 					// sample through our child nodes for all relevent virtual currency details
