@@ -1,6 +1,8 @@
 // Stand-in for Photon PUN (classic), the multiplayer game server and its client library: PhotonNetwork, offline in one process.
 // One local player, who is the master client of every room it is in. Connecting succeeds at once; rooms are made and joined
-// here and stay listed until the client disconnects. Callbacks go out as messages to every script, at once, within the call.
+// here and stay listed while someone is in them, until the client disconnects. Callbacks go out as messages to every script,
+// at once, within the call. Other clients exist only as the host side plays them: Join puts one in the local player's room,
+// InstantiateFor brings in what it made, and what the local client sends them is kept in sent.
 // The state lives as long as the engine world: the "PhotonMono" object holds it, and when a new world clears the old one the
 // object's OnDestroy puts everything back to disconnected.
 using System;
@@ -19,6 +21,10 @@ public static class PhotonNetwork
 	static List<Room> s_rooms = new List<Room>();
 	static List<GameObject> s_instantiated = new List<GameObject>();
 	static PhotonPlayer s_player = new PhotonPlayer(1, true);
+	static int s_lastPlayerId = 1;
+
+	// the RPCs sent to the other players of the room, oldest first
+	internal static List<SentRpc> sent = new List<SentRpc>();
 
 	// set while PhotonNetwork.Instantiate copies a prefab, read by the PhotonViews of the copy
 	internal static bool s_spawning;
@@ -30,7 +36,18 @@ public static class PhotonNetwork
 	public static Room room { get { return s_room; } }
 	public static PhotonPlayer player { get { return s_player; } }
 	public static bool isMasterClient { get { return s_room != null; } }
-	public static PhotonPlayer[] playerList { get { return s_room != null ? new[] { s_player } : new PhotonPlayer[0]; } }
+	public static PhotonPlayer[] playerList
+	{
+		get
+		{
+			var list = new List<PhotonPlayer>();
+			if (s_room == null) return list.ToArray();
+			list.Add(s_player);
+			list.AddRange(s_room.m_others);
+			return list.ToArray();
+		}
+	}
+	internal static int othersCount { get { return s_room != null ? s_room.m_others.Count : 0; } }
 
 	public static string playerName
 	{
@@ -154,6 +171,22 @@ public static class PhotonNetwork
 		return Spawn(prefabName, position, rotation, s_player, data);
 	}
 
+	// host side: another client comes into the local player's room
+	internal static PhotonPlayer Join(string name)
+	{
+		var other = new PhotonPlayer(++s_lastPlayerId, false);
+		other.name = name;
+		s_room.m_others.Add(other);
+		SendMonoMessage("OnPhotonPlayerConnected", other);
+		return other;
+	}
+
+	// host side: what that client instantiated arrives here
+	internal static GameObject InstantiateFor(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation)
+	{
+		return Spawn(prefabName, position, rotation, owner, null);
+	}
+
 	// a scene object belongs to no player; the master client controls it
 	public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, int group, object[] data)
 	{
@@ -234,7 +267,9 @@ public static class PhotonNetwork
 	static void LeaveRoomCleanup()
 	{
 		DestroyInstantiated();
+		if (s_room.m_others.Count == 0) s_rooms.Remove(s_room);
 		s_room = null;
+		sent.Clear();
 	}
 
 	static void DestroyInstantiated()
@@ -245,11 +280,15 @@ public static class PhotonNetwork
 	}
 
 	// as PUN does: the message goes once to every object that holds a script
-	static void SendMonoMessage(string methodName)
+	static void SendMonoMessage(string methodName, object value = null)
 	{
 		var done = new HashSet<GameObject>();
 		foreach (MonoBehaviour mb in Object.FindObjectsOfType(typeof(MonoBehaviour)))
-			if (done.Add(mb.gameObject)) mb.gameObject.SendMessage(methodName, SendMessageOptions.DontRequireReceiver);
+		{
+			if (!done.Add(mb.gameObject)) continue;
+			if (value == null) mb.gameObject.SendMessage(methodName, SendMessageOptions.DontRequireReceiver);
+			else mb.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+		}
 	}
 
 	static void Handler()
@@ -271,6 +310,7 @@ public static class PhotonNetwork
 		s_room = null;
 		s_rooms.Clear();
 		s_instantiated.Clear();
+		sent.Clear();
 		s_player = new PhotonPlayer(1, true);
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for Photon PUN (classic), the multiplayer game server and its client library: PhotonPlayer, RoomInfo and Room,
-// offline in one process. The only player is the local one; a room keeps its custom properties (a Hashtable whose values stay
-// the very objects that were put in, such as an enum array) for as long as the client stays connected.
+// offline in one process. Besides the local player there are only those the host side plays; a room keeps its custom
+// properties (a Hashtable whose values stay the very objects that were put in, such as an enum array) for as long as the
+// client stays connected.
 using System.Collections;
+using System.Collections.Generic;
 
 public class PhotonPlayer
 {
@@ -45,6 +47,7 @@ public class RoomInfo
 public class Room : RoomInfo
 {
 	internal string[] m_propsListedInLobby;
+	internal List<PhotonPlayer> m_others = new List<PhotonPlayer>();
 
 	internal Room(string name, int maxPlayers, bool open, bool visible, Hashtable customProperties, string[] propsListedInLobby)
 		: base(name, 0, maxPlayers, open, visible, customProperties)
@@ -52,8 +55,8 @@ public class Room : RoomInfo
 		m_propsListedInLobby = propsListedInLobby;
 	}
 
-	// the local player is the only one who can be in it
-	public override int playerCount { get { return PhotonNetwork.room == this ? 1 : 0; } }
+	// the local player while he is in it, and the other clients the host side put in
+	public override int playerCount { get { return (PhotonNetwork.room == this ? 1 : 0) + m_others.Count; } }
 
 	// merges the given properties into the room's; a key set to null is removed
 	public void SetCustomProperties(Hashtable propertiesToSet)

@@ -1,7 +1,8 @@
 // Stand-in for Photon PUN (classic), the multiplayer game server and its client library: PhotonView and the types around it
 // (PhotonViewID, PhotonTargets, PhotonMessageInfo, PhotonStream, Photon.MonoBehaviour), offline in one process.
 // Every view gets a fresh id when it wakes (or when PhotonNetwork.Instantiate makes it). An RPC that reaches the local player
-// runs the [RPC] methods of that name on the view's object at once; one meant for the other players reaches nobody.
+// runs the [RPC] methods of that name on the view's object at once; one meant for the other players is kept in
+// PhotonNetwork.sent, for the host side that plays them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -92,6 +93,8 @@ public class PhotonView : MonoBehaviour
 		if (!CanSend(methodName)) return;
 		if (target == PhotonTargets.All || target == PhotonTargets.AllBuffered || (target == PhotonTargets.MasterClient && PhotonNetwork.isMasterClient))
 			Execute(methodName, parameters ?? new object[0]);
+		if (target != PhotonTargets.MasterClient && PhotonNetwork.othersCount > 0)
+			PhotonNetwork.sent.Add(new SentRpc(this, methodName, null, parameters));
 	}
 
 	public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters)
@@ -103,6 +106,7 @@ public class PhotonView : MonoBehaviour
 			return;
 		}
 		if (targetPlayer == PhotonNetwork.player) Execute(methodName, parameters ?? new object[0]);
+		else PhotonNetwork.sent.Add(new SentRpc(this, methodName, targetPlayer, parameters));
 	}
 
 	bool CanSend(string methodName)
@@ -162,6 +166,23 @@ public class PhotonView : MonoBehaviour
 		}
 		return true;
 	}
+}
+
+// an RPC that went to the other players (target null) or to one of them
+internal class SentRpc
+{
+	internal SentRpc(PhotonView view, string methodName, PhotonPlayer target, object[] parameters)
+	{
+		this.view = view;
+		this.methodName = methodName;
+		this.target = target;
+		this.parameters = parameters;
+	}
+
+	internal readonly PhotonView view;
+	internal readonly string methodName;
+	internal readonly PhotonPlayer target;
+	internal readonly object[] parameters;
 }
 
 public class PhotonViewID
