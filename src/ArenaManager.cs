@@ -128,6 +128,10 @@ public class ArenaManager : Photon.MonoBehaviour
 		}
 	}
 
+	void OnDestroy() {
+		PlayerMP.OnPlayerSpawned -= HandlePlayerMPOnPlayerSpawned;
+	}
+
 	/// <summary>
 	/// Only the master writes timeRemaining, and only the other clients overwrite theirs with the
 	/// received value.

@@ -33,6 +33,7 @@ public class InventoryItemMP : MonoBehaviour {
 			}
 			else if (itemId.Contains("stim")) {
 				stats.PickupStim(10.0f);
+				other.BroadcastMessage("ColorOnPickedUpStimKit", SendMessageOptions.DontRequireReceiver);
 			}
 			else {
 				return;

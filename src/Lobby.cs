@@ -89,6 +89,8 @@ public class Lobby : MonoBehaviour
 		
 		ArenaManager.GameRoomName = string.Format( "{0}'s game", PhotonNetwork.playerName );
 		ArenaManager.LevelRotation = levelRotation;
+		// The static outlives the last room; a new one has no round running until its players are in.
+		ArenaManager.gameRunning = false;
 		
 		PhotonNetwork.CreateRoom( ArenaManager.GameRoomName, true, true, maxPlayers, roomProperties, new string[] { "k", "t" } );
 	}

@@ -69,6 +69,7 @@ public class PlayerMP : MonoBehaviour {
 
 		if (PlayerSettingsManagerMP.Instance.invicibleOnRespawn) {
 			playerStats.IsInvincible = true;
+			BroadcastMessage("ColorOnPlayerRespawned", SendMessageOptions.DontRequireReceiver);
 			Invoke("EndRespawnInvincibility", respawnInvincibleTime);
 		}
 	}

@@ -433,6 +433,7 @@ public class Stats: MonoBehaviour, IGetSaved
 	
 	public void PickupStim(float duration) {
 		if(connected) {
+			invincible = true;
 			invincibleField.gameObject.SetActive(true);
 			invincibleField.gameObject.SendMessage("OnStimKitPickedUp", SendMessageOptions.DontRequireReceiver);
 		} else {
@@ -444,6 +445,7 @@ public class Stats: MonoBehaviour, IGetSaved
 	
 	void LostStim() {
 		if(connected) {
+			invincible = false;
 			invincibleField.gameObject.SendMessage("OnStimKitExpired", SendMessageOptions.DontRequireReceiver);
 		} else {
 			IsInvincible = false;
