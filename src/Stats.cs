@@ -434,6 +434,7 @@ public class Stats: MonoBehaviour, IGetSaved
 	
 	public void PickupStim(float duration) {
 		if(connected) {
+			invincible = true;
 			invincibleField.gameObject.SetActive(true);
 			invincibleField.gameObject.SendMessage("OnStimKitPickedUp", SendMessageOptions.DontRequireReceiver);
 		} else {
@@ -445,6 +446,7 @@ public class Stats: MonoBehaviour, IGetSaved
 	
 	void LostStim() {
 		if(connected) {
+			invincible = false;
 			invincibleField.gameObject.SendMessage("OnStimKitExpired", SendMessageOptions.DontRequireReceiver);
 		} else {
 			IsInvincible = false;
