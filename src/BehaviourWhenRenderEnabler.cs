@@ -43,6 +43,7 @@ public class BehaviourWhenRenderEnabler : MonoBehaviour
 				{
 					switch (setting.mode)
 					{
+						case Mode.OnAndStayOn:
 						case Mode.Default:
 							if (setting.behaviour != null && setting.behaviour.gameObject != null)
 							{

@@ -21,7 +21,7 @@ public class InstantiationDebugAlert : MonoBehaviour {
 	private void Start () {
 		if( alertWhen == AlertWhen.Start ) {
 			if( Debug.isDebugBuild ) {
-				Debug.Log( string.Format( "{0}.Awake()", this.gameObject ) );
+				Debug.Log( string.Format( "{0}.Start()", this.gameObject ) );
 			}
 		}
 	}

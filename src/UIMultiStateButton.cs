@@ -18,10 +18,6 @@ public class UIMultiStateButton : MonoBehaviour
 		}
 
 		targetScale = target.transform.localScale;
-	}
-
-	protected virtual void Start()
-	{
 		currentState = defaultState;
 	}
 	

@@ -89,10 +89,18 @@ public class InvEquipment : MonoBehaviour
 	}
 }
 
-// a slot that shows one item and swaps it for another
+// a slot that shows one item and swaps it for another: a click puts the item in hand into the slot and takes up what
+// the slot gives back (its old item, or the one in hand when the slot refuses it)
 public abstract class UIItemSlot : MonoBehaviour
 {
+	static InvGameItem mHeld;
+
 	protected abstract InvGameItem observedItem { get; }
 
 	protected abstract InvGameItem Replace(InvGameItem item);
+
+	void OnClick()
+	{
+		mHeld = Replace(mHeld);
+	}
 }
