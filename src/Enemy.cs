@@ -436,9 +436,7 @@ public class Enemy : MonoBehaviour
 			}
 		}
 
-		StopCoroutine ("EngagePlayer");
-		StopCoroutine ("ReturnFromKite");
-		StopCoroutine ("MoveAwayFromPlayer");
+		StopAllCoroutines ();
 		SendMessage ("OnKilled", SendMessageOptions.DontRequireReceiver);
 
 		Invoke ("Deactivate", deathDuration);
@@ -608,7 +606,7 @@ public class Enemy : MonoBehaviour
 				}
                 else if (CanAttackPlayer(rangedAttackDistance))
 				{
-					canAttackPlayer = navMeshAgent.remainingDistance <= 0.1f || (isRobotWarrior ? robotWarriorGuns[0].firing : rangedWeapons[currentRangedWeapon].firing);
+					canAttackPlayer = navMeshAgent.remainingDistance <= stoppingDistance + 0.1f || (isRobotWarrior ? robotWarriorGuns[0].firing : rangedWeapons[currentRangedWeapon].firing);
 
 					if (canAttackPlayer && !isRobotWarrior && Vector3.Distance(me.position, player.position) <= rangedMinimumDistance)
                     {

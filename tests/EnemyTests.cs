@@ -1,0 +1,266 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+public class EnemyTests : GameTest
+{
+	// J21: a zombie senses the player, walks up, claws him in melee and, shot dead, gives XP and clears its room
+	[Fact]
+	public void ZombieChasesClawsAndDiesForXPAndItsRoom()
+	{
+		Application.RegisterLogCallback((t, tr, ty) => { if (ty == LogType.Error || ty == LogType.Exception) errors.Add(t + "\n" + tr); });
+		Player player = MakePlayer(new Vector3(0f, 0f, 4.5f));
+		Enemy zombie = MakeEnemy("Zombie", Vector3.zero, typeof(ZombieAnimationController), "idle", "walk01", "run", "attack");
+		Claw(zombie);
+		Light cleared = InRoom(zombie.gameObject);
+		var sounds = zombie.gameObject.AddComponent<EnemyAudioController>();
+		sounds.death.source = Sound(zombie.gameObject);
+		zombie.gameObject.SetActive(true);
+
+		bool hit = Host.RunUntil(() => player.Stats.health < 100f, 10f);
+		Assert.True(errors.Count == 0, string.Join("\n", errors));
+		Assert.True(hit, zombie.transform.position + " " + zombie.animation["attack"].enabled);
+		Assert.True(zombie.animation["attack"].enabled);
+		Assert.Equal(99f, player.Stats.health);
+
+		zombie.GetComponent<Stats>().OnDamage(500f, Vector3.forward, WeaponType.Ballistic);
+		Host.RunFor(0.6f);
+		Assert.True(sounds.death.source.isPlaying);
+		Host.RunFor(2f);
+		Assert.False(zombie.gameObject.activeSelf);
+		Assert.Equal(7, player.XP);
+		Assert.True(cleared.enabled);
+		Assert.Empty(errors);
+	}
+
+	// an enemy lured further than its kite distance (20) from where it bounces back to walks home invincible, and
+	// is healed once there
+	[Fact]
+	public void KitedEnemyReturnsHomeInvincibleAndHealed()
+	{
+		Player player = MakePlayer(new Vector3(0f, 0f, 4.5f));
+		Enemy zombie = MakeEnemy("Zombie", Vector3.zero, typeof(ZombieAnimationController), "idle", "walk01", "run", "attack");
+		zombie.bounceBackReference = Make("Post").transform;
+		zombie.bounceBackReference.position = new Vector3(0f, 0f, -19.6f);
+		zombie.gameObject.SetActive(true);
+		var stats = zombie.GetComponent<Stats>();
+		stats.OnDamage(60f, Vector3.forward, WeaponType.Ballistic);
+
+		Assert.True(Host.RunUntil(() => stats.invincible, 10f));
+		Assert.True(stats.invincibleField.gameObject.activeSelf);
+		Assert.False(stats.OnDamage(60f, Vector3.forward, WeaponType.Ballistic));
+		Assert.True(Host.RunUntil(() => !stats.invincible, 5f));
+		Assert.True(zombie.transform.position.magnitude < 0.3f);
+		Assert.Equal(100f, stats.health);
+		Assert.Empty(errors);
+	}
+
+	// a melee enemy with no weapon of its own, killed during its swing, does not hit the player after it has died
+	[Fact]
+	public void EnemyKilledMidSwingDoesNotHitAfterDeath()
+	{
+		Player player = MakePlayer(new Vector3(0f, 0f, 3f));
+		Enemy alien = MakeEnemy("Alien", Vector3.zero, typeof(AlienAnimationController), "idle", "idle-stretch", "death", "walk", "attack");
+		alien.gameObject.SetActive(true);
+
+		Assert.True(Host.RunUntil(() => alien.animation["attack"].enabled, 5f));
+		alien.GetComponent<Stats>().OnDamage(500f, Vector3.forward, WeaponType.Ballistic);
+		Host.RunFor(2.5f);
+		Assert.Equal(100f, player.Stats.health);
+		Assert.Empty(errors);
+	}
+
+	// J22 (and J21's ranged attack): a cyborg runs its patrol toward the player, stops to shoot him with its gun pose up,
+	// and plays its death when shot dead
+	[Fact]
+	public void CyborgAnimatesPatrolAttackAndDeath()
+	{
+		Player player = MakePlayer(new Vector3(0f, 0f, 7f));
+		Enemy cyborg = MakeEnemy("Cyborg", Vector3.zero, typeof(CyborgAnimationController), "idle", "death", "run", "gun-start");
+		cyborg.GetComponent<CyborgAnimationController>().gunArmBone = cyborg.transform;
+		cyborg.attackType = Enemy.AttackType.Ranged;
+		cyborg.rangedWeapons = new AutoFire[] { Gun(cyborg.transform) };
+		Patrol(cyborg, new Vector3(0f, 0f, 3f), new Vector3(0f, 0f, 4f));
+		cyborg.gameObject.SetActive(true);
+		Animation animation = cyborg.animation;
+
+		Host.RunFor(1f);
+		Assert.True(animation["run"].weight > 0.5f);
+		Assert.Equal(0.05f, animation["run"].speed, 3);
+		Assert.True(Host.RunUntil(() => player.Stats.health < 100f, 20f));
+		Assert.True(animation["gun-start"].enabled);
+		Assert.False(animation["run"].enabled);
+
+		cyborg.GetComponent<Stats>().OnDamage(500f, Vector3.forward, WeaponType.Ballistic);
+		Host.RunFor(0.5f);
+		Assert.True(animation["death"].enabled);
+		Assert.False(cyborg.rangedWeapons[0].firing);
+		Assert.Empty(errors);
+	}
+
+	// J23: a zombie walks its waypoint group in order, waits where a waypoint says, and stops at the last one
+	[Fact]
+	public void ZombiePatrolsItsWaypointsPausingAndStopping()
+	{
+		Enemy zombie = MakeEnemy("Zombie", Vector3.zero, typeof(ZombieAnimationController), "idle", "walk01", "run", "attack");
+		Patrol(zombie, new Vector3(1f, 0f, 0f), new Vector3(1f, 0f, 1f), new Vector3(0f, 0f, 1f));
+		zombie.gameObject.SetActive(true);
+		var agent = zombie.GetComponent<NavMeshAgent>();
+		Transform me = zombie.transform;
+
+		Host.Frame();
+		Assert.Equal(new Vector3(1f, 0f, 0f), agent.destination);
+		Assert.True(Host.RunUntil(() => agent.destination.z == 1f, 10f));
+		Assert.Equal(1f, agent.destination.x);
+		Assert.True(Host.RunUntil(() => agent.velocity == Vector3.zero, 10f));
+		Vector3 pause = me.position;
+		Host.RunFor(0.9f);
+		Assert.Equal(pause, me.position);
+		Assert.True(Host.RunUntil(() => agent.destination.x == 0f, 1f));
+		Assert.True(Host.RunUntil(() => agent.velocity == Vector3.zero, 10f));
+		Vector3 stop = me.position;
+		Host.RunFor(3f);
+		Assert.Equal(stop, me.position);
+		Assert.True(Vector3.Distance(stop, new Vector3(0f, 0f, 1f)) < 0.75f);
+		Assert.Empty(errors);
+	}
+
+	// ---- the scene's objects ----
+
+	// a waypoint group "patrol" (on the Ignore Raycast layer) through the given points (the second one pauses 1 s, the last one stops), in the scene's
+	// WaypointManager, and the enemy's WaypointFollower on it
+	protected static WaypointGroup Patrol(Enemy enemy, params Vector3[] points)
+	{
+		if (UnityEngine.Object.FindObjectOfType<WaypointManager>() == null) Make("Waypoints", typeof(WaypointManager));
+		var go = Inactive("Patrol");
+		var group = go.AddComponent<WaypointGroup>();
+		group.name = "patrol";
+		for (int i = 0; i < points.Length; i++)
+		{
+			var w = Make("Waypoint " + i, typeof(Waypoint)).GetComponent<Waypoint>();
+			w.transform.position = points[i];
+			w.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
+			w.stopHere = i == points.Length - 1;
+			w.pauseAndWaitForMin = w.pauseAndWaitForMax = i == 1 ? 1f : 0f;
+			group.waypoints.Add(w);
+		}
+		go.SetActive(true);
+		enemy.gameObject.AddComponent<WaypointFollower>().waypointGroupName = "patrol";
+		return group;
+	}
+
+	static GameObject Inactive(string name)
+	{
+		var go = new GameObject(name);
+		go.SetActive(false);
+		return go;
+	}
+
+	// a room (one segment) that must see the object destroyed, and the lamp its RoomLinks switch on once it is cleared
+	// (Photon's stand-in also has a class named Room, so the level's is reached through RoomObject.room)
+	protected static Light InRoom(GameObject member)
+	{
+		var go = Inactive("Room");
+		dynamic room = go.AddComponent(typeof(RoomObject).GetField("room").FieldType);
+		var ro = member.AddComponent<RoomObject>();
+		ro.mustBeDestroyed = true;
+		ro.room = room;
+		room.segments.Add(room);
+		room.roomObjects.Add(ro);
+		var lamp = Make("Lamp", typeof(Light), typeof(BehaviourEnabledRoomCleared));
+		lamp.GetComponent<BehaviourEnabledRoomCleared>().behaviours = new Behaviour[] { lamp.GetComponent<Light>() };
+		go.GetComponent<RoomLinks>().listeners = new[] { new RoomLinks.Listener { listener = lamp } };
+		go.SetActive(true);
+		return lamp.GetComponent<Light>();
+	}
+
+	// a claw: a trigger reaching 3.5 ahead (the melee enemy's stopping distance) holding its MeleeWeapon
+	protected static MeleeWeapon Claw(Enemy enemy)
+	{
+		var claw = new GameObject("Claw");
+		claw.layer = enemy.gameObject.layer;
+		claw.transform.parent = enemy.transform;
+		claw.transform.localPosition = new Vector3(0f, 0f, 2.5f);
+		claw.AddComponent<SphereCollider>().isTrigger = true;
+		claw.GetComponent<SphereCollider>().radius = 1f;
+		return enemy.meleeWeapon = claw.AddComponent<MeleeWeapon>();
+	}
+
+	// a gun on an arm of the holder: an AutoFireSingleBullet with its raycast (past the holder's layer and Ignore Raycast), muzzle flash and tracer bullet, endless ammo
+	protected static AutoFire Gun(Transform holder)
+	{
+		var bullet = Host.Prefab("Tracer");
+		bullet.AddComponent<SimpleBullet>();
+		var arm = new GameObject("Arm");
+		arm.transform.parent = holder;
+		arm.transform.localPosition = Vector3.zero;
+		var gun = new GameObject("Gun");
+		gun.transform.parent = arm.transform;
+		gun.transform.localPosition = Vector3.zero;
+		var flash = new GameObject("Flash");
+		flash.transform.parent = gun.transform;
+		gun.AddComponent<PerFrameRaycast>().layersToIgnore = 1 << holder.gameObject.layer | 1 << LayerMask.NameToLayer("Ignore Raycast");
+		var autoFire = gun.AddComponent<AutoFireSingleBullet>();
+		autoFire.muzzleFlashFront = flash;
+		autoFire.bulletPrefab = bullet;
+		autoFire.infiniteAmmo = true;
+		return autoFire;
+	}
+
+	// a sound of an enemy: an AudioSource with a clip, that doesn't play by itself
+	protected static AudioSource Sound(GameObject on)
+	{
+		var source = new GameObject("Sound").AddComponent<AudioSource>();
+		source.transform.parent = on.transform;
+		source.clip = new AudioClip();
+		source.playOnAwake = false;
+		return source;
+	}
+
+	// the player as a mission scene holds him: Stats, a CharacterController, his armory with one gun; a DataManager beside him
+	protected static Player MakePlayer(Vector3 at)
+	{
+		Make("DataManager", typeof(DataManager));
+		var go = Inactive("Player");
+		go.tag = "Player";
+		go.layer = LayerMask.NameToLayer("Player");
+		go.transform.position = at;
+		go.AddComponent<CharacterController>();
+		go.AddComponent<Stats>();
+		var gun = new GameObject("Gun");
+		gun.transform.parent = go.transform;
+		var flash = new GameObject("Flash");
+		flash.transform.parent = gun.transform;
+		gun.AddComponent<PerFrameRaycast>();
+		var autoFire = gun.AddComponent<AutoFireSingleBullet>();
+		autoFire.muzzleFlashFront = flash;
+		autoFire.infiniteAmmo = true;
+		gun.AddComponent<LineRenderer>();
+		gun.AddComponent<LaserScope>().pointer = Make("Pointer", typeof(MeshRenderer));
+		go.AddComponent<Armory>().weapons = new[] { new Armory.Weapon { name = "rifle", nodeOnPlayer = gun.transform, infiniteAmmo = true } };
+		var player = go.AddComponent<Player>();
+		go.SetActive(true);
+		return player;
+	}
+
+	// an enemy, left inactive for the caller to finish: collider, Animation with the clips its controller plays, the
+	// controller, Enemy (with its Stats, HealthBar and NavMeshAgent), its invincibility field, and its death signal to Killed
+	protected static Enemy MakeEnemy(string name, Vector3 at, Type controller, params string[] clips)
+	{
+		var go = Inactive(name);
+		go.layer = LayerMask.NameToLayer("Enemy");
+		go.transform.position = at;
+		go.AddComponent<CharacterController>();
+		var animation = go.AddComponent<Animation>();
+		foreach (string clip in clips) animation.AddClip(new AnimationClip(), clip);
+		var animator = go.AddComponent(controller);
+		var own = controller.GetField("animation");
+		if (own != null) own.SetValue(animator, animation);
+		var enemy = go.AddComponent<Enemy>();
+		var field = new GameObject("Forcefield");
+		field.transform.parent = go.transform;
+		go.GetComponent<Stats>().invincibleField = field.transform;
+		go.GetComponent<Stats>().dieSignals.receivers = new[] { new ReceiverItem { receiver = go, action = "Killed" } };
+		return enemy;
+	}
+}
