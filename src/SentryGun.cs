@@ -190,6 +190,9 @@ public class SentryGun : Device {
     if (fowRevealer) {
       fowRevealer.enabled = false;
     }
+    if (OnSentryGunDestroyed != null) {
+      OnSentryGunDestroyed (this);
+    }
     
     RoomObject ro = GetComponent<RoomObject>();
     if (ro != null) {

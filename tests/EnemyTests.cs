@@ -70,6 +70,32 @@ public class EnemyTests : GameTest
 		Assert.Empty(errors);
 	}
 
+	// an enemy is scaled from the player's level (5) by its curves, and one qualified for a higher level is left out
+	[Fact]
+	public void EnemiesScaleWithThePlayersLevelOrStayOut()
+	{
+		Make("DataManager", typeof(DataManager)).GetComponent<DataManager>().SetInt("level", 5);
+		MakePlayer(new Vector3(0f, 0f, 20f));
+		Enemy brute = MakeEnemy("Brute", Vector3.zero, typeof(ZombieAnimationController), "idle", "walk01", "run", "attack");
+		MeleeWeapon claw = Claw(brute);
+		var scale = brute.gameObject.AddComponent<ScaleEnemyDifficulty>();
+		scale.levelCurve = AnimationCurve.Linear(1f, 1f, 11f, 11f);
+		scale.healthCurve = scale.meleeDamageCurve = AnimationCurve.Linear(0f, 0.5f, 200f, 0.5f);
+		scale.meleeAccuracyCurve = AnimationCurve.Linear(0f, -0.5f, 200f, -0.5f);
+		Enemy elite = MakeEnemy("Elite", Vector3.right, typeof(ZombieAnimationController), "idle", "walk01", "run", "attack");
+		elite.gameObject.AddComponent<QualifiedByPlayerLevel>().what = 6;
+		brute.gameObject.SetActive(true);
+		elite.gameObject.SetActive(true);
+		Host.Frame();
+
+		Assert.Equal(6, brute.level);
+		Assert.Equal(150f, brute.GetComponent<Stats>().health);
+		Assert.Equal(1.5f, claw.damage);
+		Assert.Equal(0.5f, claw.accuracy);
+		Assert.False(elite.gameObject.activeSelf);
+		Assert.Empty(errors);
+	}
+
 	// J22 (and J21's ranged attack): a cyborg runs its patrol toward the player, stops to shoot him with its gun pose up,
 	// and plays its death when shot dead
 	[Fact]
@@ -122,6 +148,53 @@ public class EnemyTests : GameTest
 		Host.RunFor(3f);
 		Assert.Equal(stop, me.position);
 		Assert.True(Vector3.Distance(stop, new Vector3(0f, 0f, 1f)) < 0.75f);
+		Assert.Empty(errors);
+	}
+
+	// J24: the player walks into a sentry gun's sensor; it turns to him, fires bursts, reloads when dry, and shot dead
+	// it hides, leaves its wreck, clears its room and gives XP
+	[Fact]
+	public void SentryGunTracksFiresReloadsAndDiesToAWreck()
+	{
+		Player player = MakePlayer(new Vector3(6f, 0f, 0f));
+		var mount = Inactive("Sentry");
+		mount.tag = "Enemy";
+		mount.AddComponent<BoxCollider>();
+		var stats = mount.AddComponent<Stats>();
+		stats.ammo = 6;
+		var wreck = mount.AddComponent<TurretDestruction>();
+		wreck.box = mount.collider;
+		wreck.scorchMarkPrefabs = new[] { Host.Prefab("Scorch") };
+		wreck.destructionPrefabs = new[] { Host.Prefab("Debris") };
+		var head = new GameObject("Head");
+		head.transform.parent = mount.transform;
+		new GameObject("muzzleFlash").transform.parent = head.transform;
+		new GameObject("bulletSpawn").transform.parent = head.transform;
+		head.AddComponent<SphereCollider>().isTrigger = true;
+		head.AddComponent<AudioSource>().clip = new AudioClip();
+		var sentry = head.AddComponent<SentryGun>();
+		var gun = head.AddComponent<AutoFireSingleBullet>();
+		gun.muzzleFlashFront = head.transform.Find("muzzleFlash").gameObject;
+		gun.bulletPrefab = Host.Prefab("Tracer");
+		gun.bulletPrefab.AddComponent<SimpleBullet>();
+		gun.infiniteAmmo = true;
+		Light cleared = InRoom(head);
+		stats.dieSignals.receivers = new[] { new ReceiverItem { receiver = head, action = "OnKilled" }, new ReceiverItem { receiver = mount, action = "OnKilled" } };
+		mount.SetActive(true);
+
+		Assert.True(Host.RunUntil(() => player.Stats.health < 100f, 2f));
+		Assert.True(Host.RunUntil(() => stats.ammo == 0, 2f));
+		Assert.True(Vector3.Angle(head.transform.forward, Vector3.right) < 1f);
+		Assert.True(Host.RunUntil(() => stats.ammo > 90, 2.5f));
+
+		stats.OnDamage(500f, Vector3.forward, WeaponType.Ballistic);
+		Host.Frame();
+		Assert.False(head.activeSelf);
+		Assert.True(wreck.scorchMarks[0].activeSelf);
+		Assert.False(mount.collider.enabled);
+		Assert.NotNull(GameObject.Find("Debris(Clone)"));
+		Assert.True(cleared.enabled);
+		Assert.Equal(7, player.XP);
 		Assert.Empty(errors);
 	}
 
@@ -217,10 +290,10 @@ public class EnemyTests : GameTest
 		return source;
 	}
 
-	// the player as a mission scene holds him: Stats, a CharacterController, his armory with one gun; a DataManager beside him
+	// the player as a mission scene holds him: Stats, a CharacterController, his armory with one gun; a DataManager beside him unless the scene has one
 	protected static Player MakePlayer(Vector3 at)
 	{
-		Make("DataManager", typeof(DataManager));
+		if (UnityEngine.Object.FindObjectOfType<DataManager>() == null) Make("DataManager", typeof(DataManager));
 		var go = Inactive("Player");
 		go.tag = "Player";
 		go.layer = LayerMask.NameToLayer("Player");

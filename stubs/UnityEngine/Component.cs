@@ -82,6 +82,8 @@ namespace UnityEngine
 			}
 		}
 		internal void SetEnabledSilently(bool value) { m_enabled = value; }
+		// as in Unity, switching itself off or on during its own Awake calls no OnDisable/OnEnable (Awake's end decides)
+		[NonSerialized] internal bool m_inAwake;
 		internal bool IsLive { get { return !m_destroyed && m_awoken && m_gameObject != null && m_gameObject.activeInHierarchy; } }
 		public bool isActiveAndEnabled { get { return m_enabled && IsLive; } }
 	}

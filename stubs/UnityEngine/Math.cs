@@ -427,6 +427,7 @@ namespace UnityEngine
 	public sealed class AnimationCurve
 	{
 		public Keyframe[] keys;
+		public AnimationCurve() { keys = new Keyframe[0]; }
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{

@@ -115,8 +115,13 @@ namespace UnityEngine
 		{
 			if (c.m_awoken || c.m_destroyed) return;
 			c.m_awoken = true;
-			if (c is MonoBehaviour) Call(c, "Awake");
 			var b = c as Behaviour;
+			if (c is MonoBehaviour)
+			{
+				b.m_inAwake = true;
+				Call(c, "Awake");
+				b.m_inAwake = false;
+			}
 			if (b != null && b.isActiveAndEnabled) Call(b, "OnEnable");
 		}
 
@@ -161,7 +166,7 @@ namespace UnityEngine
 
 		internal static void EnabledChanged(Behaviour b)
 		{
-			if (!b.IsLive) return;
+			if (!b.IsLive || b.m_inAwake) return;
 			Call(b, b.enabled ? "OnEnable" : "OnDisable");
 		}
 
