@@ -75,7 +75,7 @@ public class Turret : MonoBehaviour {
 	void Update () {
 		if (target != null && status == Status.On) {
 			Quaternion newRotation = Quaternion.LookRotation (target.position - transform.position);
-			transform.rotation = Quaternion.Slerp (transform.rotation, newRotation, Time.time * rotateSpeed);
+			transform.rotation = Quaternion.Slerp (transform.rotation, newRotation, Time.deltaTime * rotateSpeed);
       if (!freeRotate) {
         Vector3 euler = transform.eulerAngles;
         euler.x = 0f;

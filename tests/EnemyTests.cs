@@ -198,6 +198,75 @@ public class EnemyTests : GameTest
 		Assert.Empty(errors);
 	}
 
+	// J24: a turret turns to the player in its sensor at its rotate speed, fires at him, and stops when its circuit goes off
+	[Fact]
+	public void TurretTurnsFiresAndObeysItsCircuit()
+	{
+		Player player = MakePlayer(new Vector3(20f, 0f, 0f));
+		var mount = Inactive("Turret Mount");
+		mount.AddComponent<Stats>();
+		var head = new GameObject("Turret");
+		head.transform.parent = mount.transform;
+		head.AddComponent<SphereCollider>().isTrigger = true;
+		head.GetComponent<SphereCollider>().radius = 8f;
+		var turret = head.AddComponent<Turret>();
+		MultiMuzzle(head.transform);
+		var circuit = Make("Circuit", typeof(Circuit)).GetComponent<Circuit>();
+		circuit.startActive = true;
+		circuit.otherNodes.Add(head);
+		mount.SetActive(true);
+		Host.RunFor(1f);
+
+		player.GetComponent<CharacterController>().Move(new Vector3(-15f, 0f, 0f));
+		Host.RunFrames(3);
+		Assert.InRange(Vector3.Angle(head.transform.forward, Vector3.right), 60f, 85f);
+		Assert.True(Host.RunUntil(() => player.Stats.health < 100f, 3f));
+		Host.RunFor(1f);
+		Assert.True(Vector3.Angle(head.transform.forward, Vector3.right) < 1f);
+
+		circuit.Toggle();
+		Host.RunFor(0.5f);
+		float health = player.Stats.health;
+		Host.RunFor(2f);
+		Assert.Equal(health, player.Stats.health);
+		Assert.Empty(errors);
+	}
+
+	// J24: a robot's point-blank trigger hurts the player standing in it while its guns fire (weapon count times their
+	// damage, as often as they fire), and nobody else
+	[Fact]
+	public void RobotHurtsThePlayerAtPointBlankWhileFiring()
+	{
+		Player player = MakePlayer(new Vector3(10f, 0f, 0f));
+		var robot = Inactive("Robot");
+		robot.layer = LayerMask.NameToLayer("Enemy");
+		robot.transform.rotation = Quaternion.LookRotation(Vector3.back);
+		AutoFireMultiMuzzle guns = MultiMuzzle(robot.transform);
+		var blank = new GameObject("Point Blank");
+		blank.transform.parent = robot.transform;
+		blank.AddComponent<SphereCollider>().isTrigger = true;
+		blank.GetComponent<SphereCollider>().radius = 2f;
+		var upMyAss = blank.AddComponent<UpRobotsAss>();
+		upMyAss.robotAutoFireScript = guns;
+		upMyAss.weaponCountMultiplier = 2;
+		var crate = Make("Crate", typeof(BoxCollider), typeof(Stats), typeof(Rigidbody));
+		crate.GetComponent<Rigidbody>().isKinematic = true;
+		crate.transform.position = new Vector3(0f, 0f, 1f);
+		robot.SetActive(true);
+		guns.OnStartFire();
+
+		Host.RunFor(1f);
+		Assert.Equal(100f, player.Stats.health);
+		player.GetComponent<CharacterController>().Move(new Vector3(-9f, 0f, 0f));
+		Host.RunFor(0.51f);
+		Assert.Equal(100f - 5 * 4f, player.Stats.health, 3);
+		guns.OnStopFire();
+		Host.RunFor(0.5f);
+		Assert.Equal(80f, player.Stats.health, 3);
+		Assert.Equal(100f, crate.GetComponent<Stats>().health);
+		Assert.Empty(errors);
+	}
+
 	// ---- the scene's objects ----
 
 	// a waypoint group "patrol" (on the Ignore Raycast layer) through the given points (the second one pauses 1 s, the last one stops), in the scene's
@@ -288,6 +357,21 @@ public class EnemyTests : GameTest
 		source.clip = new AudioClip();
 		source.playOnAwake = false;
 		return source;
+	}
+
+	// the guns of a turret or robot under the holder: an AutoFireMultiMuzzle with its raycast, one muzzle and a tracer
+	protected static AutoFireMultiMuzzle MultiMuzzle(Transform holder)
+	{
+		var gun = new GameObject("Guns");
+		gun.transform.parent = holder;
+		gun.transform.localPosition = Vector3.zero;
+		gun.transform.localRotation = Quaternion.identity;
+		gun.AddComponent<PerFrameRaycast>().layersToIgnore = 1 << LayerMask.NameToLayer("Enemy");
+		var guns = gun.AddComponent<AutoFireMultiMuzzle>();
+		guns.spawnPoints = new[] { gun.transform };
+		guns.bulletPrefab = Host.Prefab("Tracer");
+		guns.bulletPrefab.AddComponent<SimpleBullet>();
+		return guns;
 	}
 
 	// the player as a mission scene holds him: Stats, a CharacterController, his armory with one gun; a DataManager beside him unless the scene has one
