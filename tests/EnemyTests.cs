@@ -8,7 +8,6 @@ public class EnemyTests : GameTest
 	[Fact]
 	public void ZombieChasesClawsAndDiesForXPAndItsRoom()
 	{
-		Application.RegisterLogCallback((t, tr, ty) => { if (ty == LogType.Error || ty == LogType.Exception) errors.Add(t + "\n" + tr); });
 		Player player = MakePlayer(new Vector3(0f, 0f, 4.5f));
 		Enemy zombie = MakeEnemy("Zombie", Vector3.zero, typeof(ZombieAnimationController), "idle", "walk01", "run", "attack");
 		Claw(zombie);
@@ -17,9 +16,8 @@ public class EnemyTests : GameTest
 		sounds.death.source = Sound(zombie.gameObject);
 		zombie.gameObject.SetActive(true);
 
-		bool hit = Host.RunUntil(() => player.Stats.health < 100f, 10f);
-		Assert.True(errors.Count == 0, string.Join("\n", errors));
-		Assert.True(hit, zombie.transform.position + " " + zombie.animation["attack"].enabled);
+		Assert.True(Host.RunUntil(() => player.Stats.health < 100f, 10f));
+		Assert.True(zombie.transform.position.z > 0.9f);
 		Assert.True(zombie.animation["attack"].enabled);
 		Assert.Equal(99f, player.Stats.health);
 
@@ -172,14 +170,17 @@ public class EnemyTests : GameTest
 		new GameObject("bulletSpawn").transform.parent = head.transform;
 		head.AddComponent<SphereCollider>().isTrigger = true;
 		head.AddComponent<AudioSource>().clip = new AudioClip();
-		var sentry = head.AddComponent<SentryGun>();
+		head.AddComponent<SentryGun>();
 		var gun = head.AddComponent<AutoFireSingleBullet>();
 		gun.muzzleFlashFront = head.transform.Find("muzzleFlash").gameObject;
 		gun.bulletPrefab = Host.Prefab("Tracer");
 		gun.bulletPrefab.AddComponent<SimpleBullet>();
 		gun.infiniteAmmo = true;
 		Light cleared = InRoom(head);
-		stats.dieSignals.receivers = new[] { new ReceiverItem { receiver = head, action = "OnKilled" }, new ReceiverItem { receiver = mount, action = "OnKilled" } };
+		stats.dieSignals.receivers = new[]
+		{
+			new ReceiverItem { receiver = head, action = "OnKilled" }, new ReceiverItem { receiver = mount, action = "OnKilled" }
+		};
 		mount.SetActive(true);
 
 		Assert.True(Host.RunUntil(() => player.Stats.health < 100f, 2f));
@@ -198,7 +199,8 @@ public class EnemyTests : GameTest
 		Assert.Empty(errors);
 	}
 
-	// J24: a turret turns to the player in its sensor at its rotate speed, fires at him, and stops when its circuit goes off
+	// J24: a turret turns to the player in its sensor at its rotate speed, fires at him, and stops when its circuit goes
+	// off
 	[Fact]
 	public void TurretTurnsFiresAndObeysItsCircuit()
 	{
@@ -209,7 +211,7 @@ public class EnemyTests : GameTest
 		head.transform.parent = mount.transform;
 		head.AddComponent<SphereCollider>().isTrigger = true;
 		head.GetComponent<SphereCollider>().radius = 8f;
-		var turret = head.AddComponent<Turret>();
+		head.AddComponent<Turret>();
 		MultiMuzzle(head.transform);
 		var circuit = Make("Circuit", typeof(Circuit)).GetComponent<Circuit>();
 		circuit.startActive = true;
@@ -267,11 +269,174 @@ public class EnemyTests : GameTest
 		Assert.Empty(errors);
 	}
 
+	// J25: a barrel shot dead explodes: every Stats in range it can see takes its damage by the falloff curve, one behind
+	// a wall none; the camera shakes, the explosion plays and the scorch mark shows
+	[Fact]
+	public void ShotBarrelExplodesOnWhatItCanSee()
+	{
+		Player player = MakePlayer(new Vector3(4f, 0f, 0f));
+		Transform camera = ShakyCamera();
+		Stats near = Target(new Vector3(0f, 0f, 2f)), hidden = Target(new Vector3(-3f, 0f, 0f)), far = Target(new Vector3(0f, 0f, -12f));
+		Make("Wall", typeof(BoxCollider)).transform.position = new Vector3(-1.5f, 0f, 0f);
+		var go = Inactive("Exploding Barrel");
+		go.AddComponent<CapsuleCollider>();
+		var stats = go.AddComponent<Stats>();
+		stats.dieSignals.receivers = new[] { new ReceiverItem { receiver = go, action = "Explode" } };
+		var barrel = go.AddComponent<ExplodingBarrel>();
+		barrel.damageLayers = 1 << LayerMask.NameToLayer("Player") | 1 << LayerMask.NameToLayer("Enemy");
+		barrel.damageCurve = AnimationCurve.Linear(0f, 1f, 10f, 0f);
+		barrel.explodeEffect = Host.Prefab("Explosion");
+		barrel.scorchMarkFloorPrefab = Host.Prefab("Scorch");
+		barrel.scorchFloorRef = go.transform;
+		go.SetActive(true);
+		Host.Frame();
+		Assert.False(barrel.scorchMarkFloor.activeSelf);
+
+		stats.OnDamage(200f, Vector3.forward, WeaponType.Ballistic);
+		Host.RunFrames(2);
+		Assert.Equal(100f - 25f * 0.6f, player.Stats.health, 3);
+		Assert.Equal(100f - 25f * 0.8f, near.health, 3);
+		Assert.Equal(100f, hidden.health);
+		Assert.Equal(100f, far.health);
+		Assert.NotEqual(Vector3.zero, camera.localPosition);
+		Assert.NotNull(GameObject.Find("Explosion(Clone)"));
+		Assert.True(barrel.scorchMarkFloor.activeSelf);
+		Assert.Empty(errors);
+	}
+
+	// J25: a launched grenade that strikes an enemy first explodes there, hurting it and, less, what else is in range; one
+	// that strikes nothing explodes when its fuse runs out
+	[Fact]
+	public void GrenadeExplodesOnItsTargetOrOnItsFuse()
+	{
+		ShakyCamera();
+		Stats struck = Target(new Vector3(0f, 0f, 1.5f)), beside = Target(new Vector3(3f, 0f, 1.5f));
+		var grenade = Host.Prefab("Grenade");
+		grenade.AddComponent<Rigidbody>();
+		grenade.AddComponent<SphereCollider>().radius = 0.2f;
+		var bullet = grenade.AddComponent<GrenadeBullet>();
+		bullet.lifeTime = 2f;
+		bullet.damageLayers = 1 << LayerMask.NameToLayer("Enemy");
+		bullet.damageCurve = AnimationCurve.Linear(0f, 1f, 5f, 0f);
+		bullet.explosionRadius = 5f;
+		bullet.explodeEffect = Host.Prefab("Explosion");
+		var launcher = Inactive("Launcher");
+		launcher.AddComponent<AudioSource>();
+		var fire = launcher.AddComponent<AutoFireProjectile>();
+		fire.muzzleFlashFront = new GameObject("Flash");
+		fire.bulletPrefab = grenade;
+		fire.infiniteAmmo = true;
+		fire.frequency = 1f;
+		fire.damagePerSecond = 50f;
+		launcher.SetActive(true);
+		Func<int> explosions = () =>
+			Array.FindAll(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == "Explosion(Clone)").Length;
+
+		fire.OnStartFire();
+		Host.Frame();
+		fire.OnStopFire();
+		Assert.True(Host.RunUntil(() => explosions() == 1, 1f));
+		Assert.InRange(struck.health, 50f, 75f);
+		Assert.InRange(beside.health, struck.health + 1f, 99f);
+
+		launcher.transform.rotation = Quaternion.LookRotation(Vector3.back);
+		Host.RunFor(1f);
+		fire.OnStartFire();
+		Host.Frame();
+		fire.OnStopFire();
+		Host.RunFor(1.8f);
+		Assert.Equal(1, explosions());
+		Assert.True(Host.RunUntil(() => explosions() == 2, 0.5f));
+		Assert.Null(GameObject.Find("Grenade(Clone)"));
+		Assert.Empty(errors);
+	}
+
+	// J25: the player crosses a trip laser; its bomb blows up the wall it is set to, hurts what is in range by the falloff
+	// curve, shakes the camera, shows its scorch marks a moment later and is gone
+	[Fact]
+	public void TrippedLaserSetsOffItsBomb()
+	{
+		Player player = MakePlayer(new Vector3(3f, 0f, 4f));
+		Transform camera = ShakyCamera();
+		Stats crate = Target(new Vector3(2f, 0f, 0f));
+		Make("Wall", typeof(BoxCollider)).transform.position = new Vector3(0f, 0f, 6.5f);
+		var blowUp = Make("Weak Wall", typeof(WallBlowUp));
+		var go = Inactive("TripLaserBomb");
+		var bomb = go.AddComponent<TripLaserBomb>();
+		bomb.damageLayers = 1 << LayerMask.NameToLayer("Player") | 1 << LayerMask.NameToLayer("Enemy");
+		bomb.damageCurve = AnimationCurve.Linear(0f, 1f, 6f, 0f);
+		bomb.explosionPrefab = Host.Prefab("Explosion");
+		bomb.spawnExplosionAt = bomb.scorchFloorRef = bomb.scorchWallRef = go.transform;
+		bomb.scorchMarkFloorPrefab = Host.Prefab("Floor Scorch");
+		bomb.scorchMarkWallPrefab = Host.Prefab("Wall Scorch");
+		bomb.signalsOnDestroy.receivers = new[] { new ReceiverItem { receiver = blowUp, action = "BlowUp" } };
+		var laser = new GameObject("Laser");
+		laser.transform.parent = go.transform;
+		laser.transform.localPosition = Vector3.forward;
+		laser.AddComponent<LineRenderer>();
+		laser.AddComponent<CapsuleCollider>().isTrigger = true;
+		laser.GetComponent<CapsuleCollider>().direction = 2;
+		laser.AddComponent<TripLaser>().tripListener = go;
+		go.SetActive(true);
+		Host.RunFrames(3);
+
+		var walk = player.GetComponent<CharacterController>();
+		walk.Move(new Vector3(-3f, 0f, 0f));
+		Host.RunFrames(2);
+		walk.Move(new Vector3(-3f, 0f, 0f));
+		Host.Frame();
+		Assert.Equal(100f - 100f / 3f, player.Stats.health, 3);
+		Assert.Equal(100f - 100f * 2f / 3f, crate.health, 3);
+		Assert.NotEqual(Vector3.zero, camera.localPosition);
+		Assert.NotNull(GameObject.Find("Explosion(Clone)"));
+		Assert.False(blowUp.activeSelf);
+		Assert.False(bomb.scorchMarkFloor.activeSelf);
+		Host.RunFor(0.6f);
+		Assert.True(bomb.scorchMarkFloor.activeSelf && bomb.scorchMarkWall.activeSelf);
+		Assert.False(go.activeSelf);
+		Assert.Empty(errors);
+	}
+
+	// J23: a PathFollow object goes along its path and back again; its PlayerAnimation plays the move animation whose
+	// velocity matches its own (MoveAnimation), sideways on the first leg and forward on the second
+	[Fact]
+	public void PathFollowerGoesBackAndForthWithMatchingMoveAnimations()
+	{
+		var go = Inactive("Drone");
+		var animation = go.AddComponent<Animation>();
+		var moves = new MoveAnimation[2];
+		string[] names = { "strafe", "walk" };
+		Vector3[] velocities = { Vector3.right, Vector3.forward };
+		for (int i = 0; i < 2; i++)
+		{
+			var clip = new AnimationClip { name = names[i] };
+			animation.AddClip(clip, names[i]);
+			moves[i] = new MoveAnimation { clip = clip, velocity = velocities[i] };
+		}
+		go.AddComponent<PlayerAnimation>().moveAnimations = moves;
+		var follow = go.AddComponent<PathFollow>();
+		follow.Path = new[] { Vector3.zero, new Vector3(2f, 0f, 0f), new Vector3(2f, 0f, 2f) };
+		go.SetActive(true);
+
+		Host.RunFor(1f);
+		Assert.True(Vector3.Distance(go.transform.position, new Vector3(1f, 0f, 0f)) < 0.05f);
+		Assert.True(moves[0].currentBest && animation.IsPlaying("strafe"));
+		Assert.Equal(90f, moves[0].angle);
+		Host.RunFor(2f);
+		Assert.True(Vector3.Distance(go.transform.position, new Vector3(2f, 0f, 1f)) < 0.05f);
+		Assert.True(moves[1].currentBest && animation.IsPlaying("walk"));
+		Host.RunFor(2f);
+		Assert.True(Vector3.Distance(go.transform.position, new Vector3(2f, 0f, 1f)) < 0.05f);
+		Host.RunFor(2f);
+		Assert.True(Vector3.Distance(go.transform.position, new Vector3(1f, 0f, 0f)) < 0.05f);
+		Assert.Empty(errors);
+	}
+
 	// ---- the scene's objects ----
 
-	// a waypoint group "patrol" (on the Ignore Raycast layer) through the given points (the second one pauses 1 s, the last one stops), in the scene's
-	// WaypointManager, and the enemy's WaypointFollower on it
-	protected static WaypointGroup Patrol(Enemy enemy, params Vector3[] points)
+	// a waypoint group "patrol" (on the Ignore Raycast layer) through the given points (the second one pauses 1 s, the
+	// last one stops), in the scene's WaypointManager, and the enemy's WaypointFollower on it
+	protected static void Patrol(Enemy enemy, params Vector3[] points)
 	{
 		if (UnityEngine.Object.FindObjectOfType<WaypointManager>() == null) Make("Waypoints", typeof(WaypointManager));
 		var go = Inactive("Patrol");
@@ -288,7 +453,6 @@ public class EnemyTests : GameTest
 		}
 		go.SetActive(true);
 		enemy.gameObject.AddComponent<WaypointFollower>().waypointGroupName = "patrol";
-		return group;
 	}
 
 	static GameObject Inactive(string name)
@@ -328,7 +492,8 @@ public class EnemyTests : GameTest
 		return enemy.meleeWeapon = claw.AddComponent<MeleeWeapon>();
 	}
 
-	// a gun on an arm of the holder: an AutoFireSingleBullet with its raycast (past the holder's layer and Ignore Raycast), muzzle flash and tracer bullet, endless ammo
+	// a gun on an arm of the holder: an AutoFireSingleBullet with its raycast (past the holder's layer and Ignore
+	// Raycast), muzzle flash and tracer bullet, endless ammo
 	protected static AutoFire Gun(Transform holder)
 	{
 		var bullet = Host.Prefab("Tracer");
@@ -374,7 +539,29 @@ public class EnemyTests : GameTest
 		return guns;
 	}
 
-	// the player as a mission scene holds him: Stats, a CharacterController, his armory with one gun; a DataManager beside him unless the scene has one
+	// the main camera with its shake
+	protected static Transform ShakyCamera()
+	{
+		var camera = Make("Main Camera", typeof(Camera), typeof(CameraShake));
+		camera.tag = "MainCamera";
+		var shake = camera.GetComponent<CameraShake>();
+		shake.shakeTime = 0.5f;
+		shake.shakeDistance = 0.1f;
+		return camera.transform;
+	}
+
+	// something with Stats, tagged Enemy on the Enemy layer, at the given place
+	protected static Stats Target(Vector3 at)
+	{
+		var go = Make("Crate", typeof(BoxCollider), typeof(Stats));
+		go.tag = "Enemy";
+		go.layer = LayerMask.NameToLayer("Enemy");
+		go.transform.position = at;
+		return go.GetComponent<Stats>();
+	}
+
+	// the player as a mission scene holds him: Stats, a CharacterController, his armory with one gun; a DataManager
+	// beside him unless the scene has one
 	protected static Player MakePlayer(Vector3 at)
 	{
 		if (UnityEngine.Object.FindObjectOfType<DataManager>() == null) Make("DataManager", typeof(DataManager));
