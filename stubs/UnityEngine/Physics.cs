@@ -459,6 +459,7 @@ namespace UnityEngine
 		public bool pathPending { get { return false; } }
 		public float remainingDistance { get { return m_hasPath ? Vector3.Distance(transform.position, m_destination) : 0f; } }
 
+		// as in Unity 4, a new destination also sets a stopped agent going again
 		public bool SetDestination(Vector3 target)
 		{
 			m_destination = target;
