@@ -27,11 +27,7 @@ public class BootTests : GameTest
 		kits.Give(5);
 		Host.Reset(dataPath);
 		Listen();
-		string file = Path.Combine(dataPath, "GameData", "vg-item-health_kit");
-		string record = File.ReadAllLines(file)[1];
-		Assert.Contains("<quantity>5</quantity>", record);
-		string edited = record.Replace("<quantity>5</quantity>", "<quantity>50</quantity>");
-		File.WriteAllText(file, CRC32.Secure(edited) + "\n" + edited);
+		EditSaved("vg-item-health_kit", "<quantity>5</quantity>", "<quantity>50</quantity>");
 
 		Assert.True(Boot());
 		Assert.Equal(0, VirtualGoodsManager.instance.FindGoodByName("health_kit").quantity);

@@ -37,6 +37,16 @@ public abstract class GameTest : IDisposable
 		return true;
 	}
 
+	// edits a saved GameData record and signs its file anew, so that only the record's own checks can tell
+	protected void EditSaved(string key, string from, string to)
+	{
+		string file = Path.Combine(dataPath, "GameData", key);
+		string record = File.ReadAllLines(file)[1];
+		Assert.Contains(from, record);
+		string edited = record.Replace(from, to);
+		File.WriteAllText(file, CRC32.Secure(edited) + "\n" + edited);
+	}
+
 	// a scene object with the given components
 	protected static GameObject Make(string name, params Type[] components)
 	{

@@ -303,11 +303,7 @@ public class MissionTests : GameTest
 		mission.SendMessage("CompletedMission");
 		Host.Reset(dataPath);
 		Listen();
-		string file = Path.Combine(dataPath, "GameData", "glory-warehouse");
-		string record = File.ReadAllLines(file)[1];
-		Assert.Contains(":1250:", record);
-		string edited = record.Replace(":1250:", ":99999:");
-		File.WriteAllText(file, CRC32.Secure(edited) + "\n" + edited);
+		EditSaved("glory-warehouse", ":1250:", ":99999:");
 
 		Assert.True(BootWithGlories());
 		Assert.Equal(0, GloryManager.instance.GetGloryById("warehouse").Value);
