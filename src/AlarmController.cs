@@ -38,7 +38,7 @@ public class AlarmController : MonoBehaviour
 	
 	void Update()
 	{
-		alertLevelTimeRemaining = Mathf.CeilToInt((alarmTriggerTime + alarmDecayTime) * (int)alertLevel - Time.time);
+		alertLevelTimeRemaining = Mathf.CeilToInt(alarmTriggerTime + alarmDecayTime * (int)alertLevel - Time.time);
 		print(alertLevelTimeRemaining);
 		if (alertLevelTimeRemaining == 0) {
 			DecreaseLevel();

@@ -62,8 +62,8 @@ public class DoorController : Device
 			if (!doorToken)
 			{
 				doorToken = collider.gameObject.AddComponent<DoorToken>();
-				doorToken.door = gameObject;
 			}
+			doorToken.door = gameObject;
 			
 			if (IsLocked || !IsClosed)
 			{

@@ -227,6 +227,11 @@ public class Enemy : MonoBehaviour
 				bounceBackPosition = bounceBackReference.position;
 			}
 		}
+
+		foreach (AlarmController alarm in FindObjectsOfType(typeof(AlarmController)))
+		{
+			alarm.HandleNotifyEnemies += HandleHandleNotifyEnemies;
+		}
 	}
 
 	void Start ()

@@ -2,7 +2,7 @@
  * The fog over the level. Each frame the fog starts closed: while UpdateFog is true the revealers clear a
  * circle each with Reveal, and IsVisible tells whether a point lies (seen from above) inside a circle cleared
  * this frame, so that the visibility checkers hide whatever stands outside every circle. Setting ClearAll lifts
- * the whole fog for the next frame.
+ * the whole fog for the next frame; switching the fog's object off (FPSDisplay's toggle) lifts it until it is back.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -18,7 +18,7 @@ public class FogOfWar : MonoBehaviour
 
 	public bool UpdateFog
 	{
-		get { return enabled && gameObject.activeInHierarchy; }
+		get { return enabled; }
 	}
 
 	void Update()
@@ -44,7 +44,7 @@ public class FogOfWar : MonoBehaviour
 
 	public bool IsVisible( Vector3 position )
 	{
-		if( clearFrame == Time.frameCount )
+		if( clearFrame == Time.frameCount || !gameObject.activeInHierarchy )
 		{
 			return true;
 		}

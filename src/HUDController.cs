@@ -767,6 +767,7 @@ public class HUDController : MonoBehaviour {
 	public void ShowKeypad(string requiredSequence, GameObject objectOfInterest) {
 		keypadRequiredSequence = requiredSequence;
 		keypadObjectOfInterest = objectOfInterest;
+		keypadHUD.keypadController.ClearKeypad();
 		
 		playerHUD.Show(false);
 		playerHUD.EnableInput(false);

@@ -47,6 +47,8 @@ public class NurseryKeypad : Switch {
 	{
 		if( other.gameObject.tag == "Player" )
 		{
+			if( !oneTimeUse )
+				triggered = false;
 			if( disarmStartAudioSource )
 				disarmStartAudioSource.Stop ();
 			miniGameInProgress = false;

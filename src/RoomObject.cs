@@ -50,6 +50,28 @@ public class RoomObject : MonoBehaviour
 		}
 	}
 
+	private void OnDisable()
+	{
+		if( whenToNotifyDestroy == WhenToNotifyDestroyed.Disable )
+			NotifyRoom();
+	}
+
+	private void OnDestroy()
+	{
+		if( whenToNotifyDestroy == WhenToNotifyDestroyed.Destroy )
+			NotifyRoom();
+	}
+
+	// An Enemy reports its own death and sets destroyedMessageAlreadySent, so its later deactivation is not counted again.
+	private void NotifyRoom()
+	{
+		if( room != null && destroyedMessageAlreadySent == false )
+		{
+			destroyedMessageAlreadySent = true;
+			room.RoomObjectDestroyed( this );
+		}
+	}
+
 	public Room Room
 	{
 		get { return room; }

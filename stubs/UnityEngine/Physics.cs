@@ -463,6 +463,7 @@ namespace UnityEngine
 		{
 			m_destination = target;
 			m_hasPath = true;
+			m_stopped = false;
 			return true;
 		}
 		public void Stop() { Stop(false); }
