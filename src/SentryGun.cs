@@ -195,7 +195,7 @@ public class SentryGun : Device {
     }
     
     RoomObject ro = GetComponent<RoomObject>();
-    if (ro != null) {
+    if (ro != null && !ro.destroyedMessageAlreadySent) {
       ro.room.RoomObjectDestroyed(ro);
       ro.destroyedMessageAlreadySent = true;
     }
