@@ -116,7 +116,6 @@ namespace UnityEngine
 			AnimationState s = this[name];
 			return s == null ? null : s.clip;
 		}
-		public int GetClipCount() { return States.Count; }
 		public IEnumerator GetEnumerator() { return new List<AnimationState>(States.Values).GetEnumerator(); }
 
 		public bool isPlaying
@@ -230,7 +229,6 @@ namespace UnityEngine
 			s.m_fadeSpeed = 0f;
 		}
 		public void SyncLayer(int layer) { }
-		public void Sample() { }
 
 		internal override void EngineTick(float dt)
 		{

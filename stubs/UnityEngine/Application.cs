@@ -26,7 +26,6 @@ namespace UnityEngine
 		static List<string> s_levels = new List<string>();
 		internal static string s_dataPath = "";
 		internal static LogCallback s_logCallback;
-		internal static List<string> s_openedUrls = new List<string>();
 
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
@@ -49,9 +48,7 @@ namespace UnityEngine
 			s_loadedLevel = s_levels.IndexOf(name);
 		}
 
-		public static void OpenURL(string url) { s_openedUrls.Add(url); }
 		public static void RegisterLogCallback(LogCallback handler) { s_logCallback = handler; }
-		public static void Quit() { }
 	}
 
 	public sealed class Time
@@ -95,11 +92,6 @@ namespace UnityEngine
 		public static void LogError(object message) { Write(message, LogType.Error, Environment.StackTrace); }
 		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { Write(exception.GetType().Name + ": " + exception.Message, LogType.Exception, exception.StackTrace); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void Break() { }
 	}
 
 	public sealed class PlayerPrefs
@@ -213,6 +205,5 @@ namespace UnityEngine
 			return null;
 		}
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
-		public static void UnloadUnusedAssets() { }
 	}
 }

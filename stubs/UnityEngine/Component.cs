@@ -106,7 +106,6 @@ namespace UnityEngine
 			object r = m.GetParameters().Length == 1 ? m.Invoke(this, new object[] { value }) : m.Invoke(this, null);
 			return World.StartCoroutine(this, r as IEnumerator, methodName);
 		}
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
 		public void StopCoroutine(string methodName) { World.StopCoroutines(this, methodName); }
 		public void StopAllCoroutines() { World.StopCoroutines(this, null); }
 

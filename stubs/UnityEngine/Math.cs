@@ -28,7 +28,6 @@ namespace UnityEngine
 		public static float Floor(float f) { return (float)Math.Floor(f); }
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-		public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
 		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
 		public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
@@ -68,15 +67,6 @@ namespace UnityEngine
 			}
 		}
 		public static Vector3 insideUnitSphere { get { return onUnitSphere * Mathf.Pow(value, 1f / 3f); } }
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				float a = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(value);
-				return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r);
-			}
-		}
-		public static int seed { set { s_random = new System.Random(value); } }
 	}
 
 	public struct Vector2
@@ -145,17 +135,6 @@ namespace UnityEngine
 		public static float Angle(Vector3 from, Vector3 to)
 		{
 			return Mathf.Acos(Mathf.Clamp(Dot(from.normalized, to.normalized), -1f, 1f)) * Mathf.Rad2Deg;
-		}
-		public static Vector3 Project(Vector3 v, Vector3 onNormal)
-		{
-			float d = Dot(onNormal, onNormal);
-			return d < 1e-12f ? zero : onNormal * (Dot(v, onNormal) / d);
-		}
-		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-		{
-			Vector3 d = target - current;
-			float m = d.magnitude;
-			return m <= maxDistanceDelta || m == 0f ? target : current + d / m * maxDistanceDelta;
 		}
 		public static Vector3 ClampMagnitude(Vector3 v, float maxLength)
 		{
@@ -317,11 +296,6 @@ namespace UnityEngine
 		{
 			return Mathf.Acos(Mathf.Min(Mathf.Abs(Dot(a, b)), 1f)) * 2f * Mathf.Rad2Deg;
 		}
-		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-		{
-			float angle = Angle(from, to);
-			return angle == 0f ? to : Slerp(from, to, Mathf.Min(1f, maxDegreesDelta / angle));
-		}
 	}
 
 	public struct Color
@@ -394,7 +368,6 @@ namespace UnityEngine
 			extents = (hi - lo) * 0.5f;
 		}
 		public Vector3 ClosestPoint(Vector3 p) { return Vector3.Max(min, Vector3.Min(max, p)); }
-		public float SqrDistance(Vector3 p) { return (ClosestPoint(p) - p).sqrMagnitude; }
 	}
 
 	public struct Ray
@@ -414,7 +387,6 @@ namespace UnityEngine
 		public static implicit operator int(LayerMask m) { return m.m_mask; }
 		public static implicit operator LayerMask(int i) { return new LayerMask { m_mask = i }; }
 		public static int NameToLayer(string layerName) { return Array.IndexOf(s_builtin, layerName); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < s_builtin.Length ? s_builtin[layer] : ""; }
 	}
 
 	public struct Keyframe

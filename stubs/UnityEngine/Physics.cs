@@ -180,11 +180,6 @@ namespace UnityEngine
 			m_grounded = motion.y <= 0f;
 			return m_grounded ? CollisionFlags.Below : CollisionFlags.None;
 		}
-		public bool SimpleMove(Vector3 speed)
-		{
-			Move(new Vector3(speed.x, 0f, speed.z) * Time.deltaTime);
-			return true;
-		}
 	}
 
 	public class Rigidbody : Component
@@ -482,7 +477,6 @@ namespace UnityEngine
 			m_velocity = Vector3.zero;
 		}
 		public void Resume() { m_stopped = false; }
-		public void ResetPath() { m_hasPath = false; m_velocity = Vector3.zero; }
 
 		internal override void EngineTick(float dt)
 		{

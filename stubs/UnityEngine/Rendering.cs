@@ -194,7 +194,6 @@ namespace UnityEngine
 		public Texture texture;
 		public Color color = Color.gray;
 		public Rect pixelInset;
-		public bool HitTest(Vector3 screenPosition) { return enabled && pixelInset.Contains(screenPosition); }
 	}
 
 	public sealed class GUIText : Behaviour

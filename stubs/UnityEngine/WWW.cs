@@ -124,12 +124,6 @@ namespace UnityEngine
 			return Path.Combine(Application.persistentDataPath, "Cache", hash + "_" + version);
 		}
 		public static bool IsVersionCached(string url, int version) { return File.Exists(FileFor(url, version)); }
-		public static bool CleanCache()
-		{
-			string dir = Path.Combine(Application.persistentDataPath, "Cache");
-			if (Directory.Exists(dir)) Directory.Delete(dir, true);
-			return true;
-		}
 	}
 
 	public sealed class Ping
