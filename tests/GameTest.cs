@@ -47,6 +47,38 @@ public abstract class GameTest : IDisposable
 		File.WriteAllText(file, CRC32.Secure(edited) + "\n" + edited);
 	}
 
+	// the menu scene's controller with the roots and widgets its Awake and Start reach, asleep until the test has added the rest
+	protected static MenuController MenuScene()
+	{
+		var go = new GameObject("MenuController");
+		go.SetActive(false);
+		var menu = go.AddComponent<MenuController>();
+		menu.mainRoot = new GameObject("Main");
+		menu.newGameRoot = new GameObject("New Game");
+		menu.loadingRoot = new GameObject("Loading");
+		menu.optionsRoot = new GameObject("Options");
+		menu.helpRoot = new GameObject("Help");
+		menu.armoryRoot = new GameObject("Armory");
+		menu.multiplayerRoot = new GameObject("Multiplayer");
+		menu.leaderboardButton = new GameObject("Leaderboard");
+		menu.loadingLabel = Child<UILabel>("Label", menu.loadingRoot.transform);
+		menu.loadingProgressLabel = Child<UILabel>("Progress", menu.loadingRoot.transform);
+		menu.uiCamera = Child<UICamera>("UI Camera", go.transform);
+		menu.titleShowBehaviour = Child<UIPanel>("Title", go.transform);
+		menu.phTokenTextfield = Child<Textfield>("Token", go.transform);
+		menu.phSecretTextfield = Child<Textfield>("Secret", go.transform);
+		menu.phTokenLabel = Child<UILabel>("Token Label", go.transform);
+		menu.phSecretLabel = Child<UILabel>("Secret Label", go.transform);
+		return menu;
+	}
+
+	protected static T Child<T>(string name, Transform parent) where T : Component
+	{
+		var go = new GameObject(name);
+		go.transform.parent = parent;
+		return go.AddComponent<T>();
+	}
+
 	// a scene object with the given components
 	protected static GameObject Make(string name, params Type[] components)
 	{

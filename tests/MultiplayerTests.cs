@@ -478,24 +478,7 @@ public class MultiplayerTests : GameTest
 	// the loading screen and the main menu's multiplayer button
 	void BuildMenu()
 	{
-		var go = new GameObject("MenuController");
-		go.SetActive(false);
-		menu = go.AddComponent<MenuController>();
-		menu.mainRoot = new GameObject("Main");
-		menu.newGameRoot = new GameObject("New Game");
-		menu.optionsRoot = new GameObject("Options");
-		menu.helpRoot = new GameObject("Help");
-		menu.leaderboardButton = new GameObject("Leaderboard");
-		menu.multiplayerRoot = new GameObject("Multiplayer");
-		menu.loadingRoot = new GameObject("Loading");
-		menu.loadingLabel = Label(menu.loadingRoot, "Label");
-		menu.loadingProgressLabel = Label(menu.loadingRoot, "Progress");
-		menu.uiCamera = Make("UI Camera", typeof(UICamera)).GetComponent<UICamera>();
-		menu.titleShowBehaviour = Make("Title", typeof(TweenColor)).GetComponent<TweenColor>();
-		menu.phTokenTextfield = Make("Token", typeof(Textfield)).GetComponent<Textfield>();
-		menu.phSecretTextfield = Make("Secret", typeof(Textfield)).GetComponent<Textfield>();
-		menu.phTokenLabel = menu.phTokenTextfield.gameObject.AddComponent<UILabel>();
-		menu.phSecretLabel = menu.phSecretTextfield.gameObject.AddComponent<UILabel>();
+		menu = MenuScene();
 
 		var lobbyGo = new GameObject("Lobby");
 		lobbyGo.SetActive(false);
@@ -521,6 +504,6 @@ public class MultiplayerTests : GameTest
 		multiplayerButton.transform.parent = menu.mainRoot.transform;
 		multiplayerButton.GetComponent<ButtonMultiplayer>().menuController = menu;
 		lobbyGo.SetActive(true);
-		go.SetActive(true);
+		menu.gameObject.SetActive(true);
 	}
 }

@@ -135,35 +135,13 @@ public class StoreTests : GameTest
 		return store;
 	}
 
-	// the menu scene's controller with the roots and widgets its Awake and Start reach
+	// the menu scene's controller, holding the store
 	static MenuController Menu(ArmoryStoreManager store)
 	{
-		var go = new GameObject("Menu");
-		go.SetActive(false);
-		var menu = go.AddComponent<MenuController>();
-		menu.mainRoot = new GameObject("Main");
-		menu.newGameRoot = new GameObject("New Game");
-		menu.loadingRoot = new GameObject("Loading");
-		menu.optionsRoot = new GameObject("Options");
-		menu.helpRoot = new GameObject("Help");
-		menu.armoryRoot = new GameObject("Armory");
-		menu.leaderboardButton = new GameObject("Leaderboard");
-		menu.uiCamera = Child<UICamera>("UI Camera", go.transform);
-		menu.titleShowBehaviour = Child<UIPanel>("Title", go.transform);
-		menu.phTokenTextfield = Child<Textfield>("Token", go.transform);
-		menu.phSecretTextfield = Child<Textfield>("Secret", go.transform);
-		menu.phTokenLabel = Child<UILabel>("Token Label", go.transform);
-		menu.phSecretLabel = Child<UILabel>("Secret Label", go.transform);
+		MenuController menu = MenuScene();
 		menu.armoryStoreManager = store;
-		go.SetActive(true);
+		menu.gameObject.SetActive(true);
 		return menu;
-	}
-
-	static T Child<T>(string name, Transform parent) where T : Component
-	{
-		var go = new GameObject(name);
-		go.transform.parent = parent;
-		return go.AddComponent<T>();
 	}
 
 	// J12: Armory from the main menu, then BUY on the bioscanner: unpaid it fails and gives nothing; paid it is given, saved and OWNED
