@@ -35,6 +35,9 @@ public class Encounter : MonoBehaviour
 	
 	void NotifyEnemies()
 	{
+		foreach (Enemy enemy in enemies) {
+			enemy.PlayerDetected();
+		}
 	}
 	
 	/// <summary>

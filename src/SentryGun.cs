@@ -195,7 +195,7 @@ public class SentryGun : Device {
     }
     
     RoomObject ro = GetComponent<RoomObject>();
-    if (ro != null && !ro.destroyedMessageAlreadySent) {
+    if (ro != null) {
       ro.room.RoomObjectDestroyed(ro);
       ro.destroyedMessageAlreadySent = true;
     }

@@ -53,6 +53,33 @@ public class EnemyTests : GameTest
 		Assert.Empty(errors);
 	}
 
+	// J21: the player walking into an encounter's trigger sets its enemies on him, though they are too far off to see him
+	[Fact]
+	public void AnEncounterSetsItsEnemiesOnThePlayerWhoWalksIn()
+	{
+		Player player = MakePlayer(Vector3.zero);
+		var go = Inactive("Encounter");
+		go.transform.position = new Vector3(0f, 0f, 3f);
+		go.AddComponent<BoxCollider>().isTrigger = true;
+		var enemies = new Enemy[2];
+		for (int i = 0; i < 2; i++)
+		{
+			enemies[i] = MakeEnemy("Zombie", new Vector3(i == 0 ? 8f : -8f, 0f, 3f), typeof(ZombieAnimationController), "idle", "walk01", "run", "attack");
+			enemies[i].transform.parent = go.transform;
+			enemies[i].gameObject.SetActive(true);
+		}
+		var encounter = go.AddComponent<Encounter>();
+		go.SetActive(true);
+		Host.RunFor(1f);
+		Assert.Equal(8f, enemies[0].transform.position.x);
+
+		player.GetComponent<CharacterController>().Move(new Vector3(0f, 0f, 3f));
+		Host.RunFor(2f);
+		Assert.True(encounter.Started);
+		foreach (Enemy enemy in enemies) Assert.True(Vector3.Distance(enemy.transform.position, player.transform.position) < 7.5f);
+		Assert.Empty(errors);
+	}
+
 	// a melee enemy with no weapon of its own, killed during its swing, does not hit the player after it has died
 	[Fact]
 	public void EnemyKilledMidSwingDoesNotHitAfterDeath()
@@ -462,7 +489,8 @@ public class EnemyTests : GameTest
 		return go;
 	}
 
-	// a room (one segment) that must see the object destroyed, and the lamp its RoomLinks switch on once it is cleared
+	// a room (one segment) that must see the object destroyed, and the lamp its RoomLinks switch on once it is cleared; the
+	// object's own script (an enemy's, a sentry gun's) reports its death, so its RoomObject is set to Never as in a scene
 	// (Photon's stand-in also has a class named Room, so the level's is reached through RoomObject.room)
 	protected static Light InRoom(GameObject member)
 	{
@@ -470,6 +498,7 @@ public class EnemyTests : GameTest
 		dynamic room = go.AddComponent(typeof(RoomObject).GetField("room").FieldType);
 		var ro = member.AddComponent<RoomObject>();
 		ro.mustBeDestroyed = true;
+		ro.whenToNotifyDestroy = RoomObject.WhenToNotifyDestroyed.Never;
 		ro.room = room;
 		room.segments.Add(room);
 		room.roomObjects.Add(ro);
