@@ -113,6 +113,25 @@ public class MenuTests : GameTest
 		Assert.Empty(errors);
 	}
 
+	// J08: the thumbpads' height set in the options is kept when the game is quit from the menu
+	[Fact]
+	public void TheThumbpadPositionSurvivesAQuitFromTheMenu()
+	{
+		Assert.True(Boot());
+		Launch();
+		Go(On<ButtonOptions>(menu.mainRoot));
+		On<SliderThumbpadPosition>(menu.optionsRoot).GetComponent<UISlider>().sliderValue = 0.3f;
+		Host.Quit();
+		Host.Reset(dataPath);
+		Listen();
+
+		Assert.True(Boot());
+		Launch();
+		Go(On<ButtonOptions>(menu.mainRoot));
+		Assert.Equal(0.3f, On<SliderThumbpadPosition>(menu.optionsRoot).GetComponent<UISlider>().sliderValue);
+		Assert.Empty(errors);
+	}
+
 	// J09: the rate prompt once the menu is up; Facebook, more games and support reach the device and PlayHaven
 	[Fact]
 	public void SocialButtonsAndTheRatePromptReachTheirServices()

@@ -59,10 +59,12 @@ namespace UnityEngine
 			return true;
 		}
 
-		// what the engine does when the application quits: OnApplicationQuit to every script, the preferences written
+		// what the engine does when the application quits: OnApplicationQuit to every script, every object disabled and
+		// destroyed (OnDisable, OnDestroy), then the preferences written
 		public static void Quit()
 		{
 			World.SendToAll("OnApplicationQuit", null);
+			World.DestroyScene();
 			PlayerPrefs.Save();
 		}
 

@@ -768,11 +768,16 @@ namespace UnityEngine
 			SendToAll("OnLevelWasLoaded", Application.loadedLevel);
 		}
 
-		// ends the world: quit messages, every object destroyed with its callbacks, then a clean slate
-		internal static void Clear()
+		// every object of the scene destroyed with its callbacks
+		internal static void DestroyScene()
 		{
 			foreach (GameObject g in SceneObjects())
 				if (g.transform.parent == null && !g.m_destroyed) DestroyNow(g);
+		}
+
+		// ends the world: what is left (the prefabs) destroyed, then a clean slate
+		internal static void Clear()
+		{
 			foreach (GameObject g in s_objects.ToArray())
 				if (!g.m_destroyed && g.transform.parent == null) DestroyNow(g);
 			s_objects.Clear();
