@@ -427,7 +427,8 @@ public class LevelTests : GameTest
 	}
 
 	// J32: the player walks into a TriggerSignalSender: each receiver gets its action after its delay (a gate's collider
-	// switched off at once, a sound played after half a second, a crate destroyed after a second)
+	// switched off at once, a sound played after half a second, a crate destroyed after a second); an object whose sound
+	// plays on awake goes once its clip has played
 	[Fact]
 	public void ATriggerSendsEachSignalAfterItsDelay()
 	{
@@ -455,6 +456,15 @@ public class LevelTests : GameTest
 		Assert.True(crate != null);
 		Host.RunFor(0.5f);
 		Assert.True(crate == null);
+
+		GameObject blast = Asleep("Blast");
+		blast.AddComponent<AudioSource>().clip = new AudioClip();
+		blast.AddComponent<ObjectDestroyWhenAudioDone>();
+		blast.SetActive(true);
+		Host.RunFor(0.9f);
+		Assert.True(blast != null && blast.audio.isPlaying);
+		Host.RunFor(0.2f);
+		Assert.True(blast == null);
 		Assert.Empty(errors);
 	}
 

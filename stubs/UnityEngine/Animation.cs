@@ -259,7 +259,6 @@ namespace UnityEngine
 		public float maxDistance = 500f;
 		[NonSerialized] bool m_playing;
 		[NonSerialized] float m_started;
-		[NonSerialized] bool m_woke;
 
 		public bool isPlaying
 		{
@@ -282,13 +281,9 @@ namespace UnityEngine
 		public void PlayOneShot(AudioClip clip) { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 
-		internal override void EngineTick(float dt)
+		internal override void OnAwake()
 		{
-			if (!m_woke)
-			{
-				m_woke = true;
-				if (playOnAwake && clip != null && enabled) Play();
-			}
+			if (playOnAwake && clip != null && enabled) Play();
 		}
 
 		// a temporary object that plays the clip and is destroyed once it has played

@@ -63,6 +63,8 @@ namespace UnityEngine
 		// called by the host when the component joins its object (built-in components keep their state here)
 		internal virtual void OnAttach() { }
 		internal virtual void OnDetach() { }
+		// called by the host when the component wakes with its object, before any script's Start
+		internal virtual void OnAwake() { }
 		// built-in components that move by themselves (animation, audio, navigation) advance here once a frame
 		internal virtual void EngineTick(float dt) { }
 	}

@@ -122,6 +122,7 @@ namespace UnityEngine
 				Call(c, "Awake");
 				b.m_inAwake = false;
 			}
+			else c.OnAwake();
 			if (b != null && b.isActiveAndEnabled) Call(b, "OnEnable");
 		}
 
