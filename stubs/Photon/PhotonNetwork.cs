@@ -20,7 +20,7 @@ public static class PhotonNetwork
 	static Room s_room;
 	static List<Room> s_rooms = new List<Room>();
 	static List<GameObject> s_instantiated = new List<GameObject>();
-	static PhotonPlayer s_player = new PhotonPlayer(1, true);
+	static PhotonPlayer s_player = new PhotonPlayer(1);
 	static int s_lastPlayerId = 1;
 
 	// the RPCs sent to the other players of the room, oldest first
@@ -32,7 +32,6 @@ public static class PhotonNetwork
 	internal static object[] s_spawnData;
 
 	public static bool connected { get { return s_connected; } }
-	public static bool insideLobby { get { return s_insideLobby; } }
 	public static Room room { get { return s_room; } }
 	public static PhotonPlayer player { get { return s_player; } }
 	public static bool isMasterClient { get { return s_room != null; } }
@@ -174,7 +173,7 @@ public static class PhotonNetwork
 	// host side: another client comes into the local player's room
 	internal static PhotonPlayer Join(string name)
 	{
-		var other = new PhotonPlayer(++s_lastPlayerId, false);
+		var other = new PhotonPlayer(++s_lastPlayerId);
 		other.name = name;
 		s_room.m_others.Add(other);
 		SendMonoMessage("OnPhotonPlayerConnected", other);
@@ -311,7 +310,7 @@ public static class PhotonNetwork
 		s_rooms.Clear();
 		s_instantiated.Clear();
 		sent.Clear();
-		s_player = new PhotonPlayer(1, true);
+		s_player = new PhotonPlayer(1);
 	}
 }
 

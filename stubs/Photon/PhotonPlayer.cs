@@ -7,15 +7,13 @@ using System.Collections.Generic;
 
 public class PhotonPlayer
 {
-	internal PhotonPlayer(int id, bool isLocal)
+	internal PhotonPlayer(int id)
 	{
 		ID = id;
-		this.isLocal = isLocal;
 		name = "";
 	}
 
 	public int ID { get; private set; }
-	public bool isLocal { get; private set; }
 	public string name { get; internal set; }
 
 	public override string ToString() { return name; }

@@ -66,8 +66,6 @@ public class PlayHavenManager : MonoBehaviour
 
 	// the placements asked for, in order; a request's id is its place in this list counted from 1
 	public ReadOnlyCollection<string> placementsRequested { get { return placements.AsReadOnly(); } }
-	// how often the notification badge was asked for
-	public int notificationsOpened { get; private set; }
 	public ReadOnlyCollection<PurchaseResolution> resolutionsReported { get { return resolutions.AsReadOnly(); } }
 	public ReadOnlyCollection<KeyValuePair<Purchase, PurchaseResolution>> purchasesTracked { get { return trackedPurchases.AsReadOnly(); } }
 
@@ -96,7 +94,6 @@ public class PlayHavenManager : MonoBehaviour
 
 	public void OpenNotification()
 	{
-		notificationsOpened++;
 	}
 
 	public int ContentRequest(string placement)

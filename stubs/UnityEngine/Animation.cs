@@ -1,14 +1,12 @@
 // Stand-in for the Unity engine (legacy Animation and audio: states with layer, wrap mode, speed, time and weight; a clip with no
 // art lasts 1 s; an AudioSource plays until its clip's length has passed): a plain host that lets the scripts run.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-	public enum AnimationBlendMode { Blend = 0, Additive = 1 }
 
 	public sealed class AnimationClip : Object
 	{
@@ -29,7 +27,6 @@ namespace UnityEngine
 		public float time;
 		public float weight;
 		public bool enabled;
-		public AnimationBlendMode blendMode;
 
 		public float length { get { return clip != null ? clip.length : 1f; } }
 		public void AddMixingTransform(Transform mix) { }
@@ -64,12 +61,11 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class Animation : Behaviour, IEnumerable
+	public sealed class Animation : Behaviour
 	{
 		public AnimationClip clip;
 		public bool playAutomatically = true;
 		public WrapMode wrapMode;
-		public bool animatePhysics;
 		public List<AnimationClip> m_clips = new List<AnimationClip>();
 		public List<string> m_clipNames = new List<string>();
 		[NonSerialized] Dictionary<string, AnimationState> m_states;
@@ -111,12 +107,6 @@ namespace UnityEngine
 			m_clipNames.Add(newName);
 			if (m_states != null) MakeState(clip, newName);
 		}
-		public AnimationClip GetClip(string name)
-		{
-			AnimationState s = this[name];
-			return s == null ? null : s.clip;
-		}
-		public IEnumerator GetEnumerator() { return new List<AnimationState>(States.Values).GetEnumerator(); }
 
 		public bool isPlaying
 		{
@@ -254,8 +244,6 @@ namespace UnityEngine
 		public bool playOnAwake = true;
 		public float volume = 1f;
 		public float pitch = 1f;
-		public bool mute;
-		public float minDistance = 1f;
 		public float maxDistance = 500f;
 		[NonSerialized] bool m_playing;
 		[NonSerialized] float m_started;
@@ -279,7 +267,6 @@ namespace UnityEngine
 		public void Play(ulong delay) { Play(); }
 		public void Stop() { m_playing = false; }
 		public void Pause() { m_playing = false; }
-		public void PlayOneShot(AudioClip clip) { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 
 		internal override void EngineTick(float dt)

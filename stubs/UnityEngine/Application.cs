@@ -36,7 +36,6 @@ namespace UnityEngine
 		public static int targetFrameRate { get; set; }
 		public static string loadedLevelName { get { return s_loadedLevelName; } }
 		public static int loadedLevel { get { return s_loadedLevel; } }
-		public static bool isLoadingLevel { get { return World.s_pendingLevel != null; } }
 
 		public static void LoadLevel(string name) { World.s_pendingLevel = name; }
 		public static void LoadLevel(int index) { LoadLevel(index < s_levels.Count ? s_levels[index] : "level" + index); }
@@ -53,21 +52,19 @@ namespace UnityEngine
 
 	public sealed class Time
 	{
-		internal static float s_time, s_deltaTime, s_unscaledDeltaTime, s_realtime, s_fixedTime;
+		internal static float s_time, s_deltaTime, s_unscaledDeltaTime, s_realtime;
 		internal static int s_frameCount;
 
 		public static float time { get { return s_time; } }
 		public static float deltaTime { get { return s_deltaTime; } }
-		public static float smoothDeltaTime { get { return s_deltaTime; } }
 		public static float realtimeSinceStartup { get { return s_realtime; } }
-		public static float fixedTime { get { return s_fixedTime; } }
 		public static int frameCount { get { return s_frameCount; } }
 		public static float timeScale { get; set; } = 1f;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 
 		internal static void Reset()
 		{
-			s_time = s_deltaTime = s_unscaledDeltaTime = s_realtime = s_fixedTime = 0f;
+			s_time = s_deltaTime = s_unscaledDeltaTime = s_realtime = 0f;
 			s_frameCount = 0;
 			timeScale = 1f;
 			fixedDeltaTime = 0.02f;

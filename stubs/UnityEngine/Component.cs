@@ -22,7 +22,6 @@ namespace UnityEngine
 			get { return m_gameObject.tag; }
 			set { m_gameObject.tag = value; }
 		}
-		public bool CompareTag(string tag) { return m_gameObject.CompareTag(tag); }
 
 		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
@@ -44,10 +43,6 @@ namespace UnityEngine
 		public void BroadcastMessage(string methodName, object parameter) { m_gameObject.BroadcastMessage(methodName, parameter); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { m_gameObject.BroadcastMessage(methodName, options); }
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { m_gameObject.BroadcastMessage(methodName, parameter, options); }
-		public void SendMessageUpwards(string methodName) { m_gameObject.SendMessageUpwards(methodName); }
-		public void SendMessageUpwards(string methodName, object value) { m_gameObject.SendMessageUpwards(methodName, value); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { m_gameObject.SendMessageUpwards(methodName, options); }
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessageUpwards(methodName, value, options); }
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
@@ -81,7 +76,6 @@ namespace UnityEngine
 				World.EnabledChanged(this);
 			}
 		}
-		internal void SetEnabledSilently(bool value) { m_enabled = value; }
 		// as in Unity, switching itself off or on during its own Awake calls no OnDisable/OnEnable (Awake's end decides)
 		[NonSerialized] internal bool m_inAwake;
 		internal bool IsLive { get { return !m_destroyed && m_awoken && m_gameObject != null && m_gameObject.activeInHierarchy; } }
@@ -113,8 +107,6 @@ namespace UnityEngine
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { World.AddInvoke(this, methodName, time, repeatRate); }
 		public void CancelInvoke() { World.CancelInvoke(this, null); }
 		public void CancelInvoke(string methodName) { World.CancelInvoke(this, methodName); }
-		public bool IsInvoking() { return World.IsInvoking(this, null); }
-		public bool IsInvoking(string methodName) { return World.IsInvoking(this, methodName); }
 
 		public static void print(object message) { Debug.Log(message); }
 	}

@@ -44,11 +44,6 @@ namespace UnityEngine
 				return p == null || p.gameObject.activeInHierarchy;
 			}
 		}
-		public bool active
-		{
-			get { return activeInHierarchy; }
-			set { SetActive(value); }
-		}
 		internal bool IsAsset { get { return m_transform.root.gameObject.m_asset; } }
 
 		public void SetActive(bool value)
@@ -56,12 +51,6 @@ namespace UnityEngine
 			if (m_activeSelf == value) return;
 			World.SetActive(this, value);
 		}
-		public void SetActiveRecursively(bool state)
-		{
-			foreach (Transform t in transform.Walk()) t.gameObject.SetActive(state);
-		}
-
-		public bool CompareTag(string tag) { return m_tag == tag; }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type componentType) { return World.AddComponent(this, componentType); }
@@ -138,10 +127,6 @@ namespace UnityEngine
 		public void BroadcastMessage(string methodName, object parameter) { World.BroadcastMessage(this, methodName, parameter, true, SendMessageOptions.RequireReceiver); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { World.BroadcastMessage(this, methodName, null, false, options); }
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { World.BroadcastMessage(this, methodName, parameter, true, options); }
-		public void SendMessageUpwards(string methodName) { World.SendMessageUpwards(this, methodName, null, false, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, object value) { World.SendMessageUpwards(this, methodName, value, true, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { World.SendMessageUpwards(this, methodName, null, false, options); }
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { World.SendMessageUpwards(this, methodName, value, true, options); }
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
@@ -155,12 +140,6 @@ namespace UnityEngine
 		public GUIText guiText { get { return GetComponent<GUIText>(); } }
 
 		public static GameObject Find(string name) { return World.Find(name); }
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			GameObject[] all = FindGameObjectsWithTag(tag);
-			return all.Length > 0 ? all[0] : null;
-		}
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			return World.SceneObjects().FindAll(g => g.activeInHierarchy && g.tag == tag).ToArray();

@@ -9,9 +9,7 @@ namespace UnityEngine
 	{
 		public int fingerId { get; internal set; }
 		public Vector2 position { get; internal set; }
-		public Vector2 deltaPosition { get; internal set; }
 		public TouchPhase phase { get; internal set; }
-		public int tapCount { get; internal set; }
 	}
 
 	public sealed class Input
@@ -20,7 +18,6 @@ namespace UnityEngine
 
 		public static int touchCount { get { return s_touches.Count; } }
 		public static Touch GetTouch(int index) { return s_touches[index]; }
-		public static Touch[] touches { get { return s_touches.ToArray(); } }
 
 		// after each frame a touch that began is held still, and one that ended is lifted
 		internal static void EndFrame()
@@ -32,7 +29,6 @@ namespace UnityEngine
 				if (t.phase == TouchPhase.Began || t.phase == TouchPhase.Moved)
 				{
 					t.phase = TouchPhase.Stationary;
-					t.deltaPosition = Vector2.zero;
 					s_touches[i] = t;
 				}
 			}
@@ -43,15 +39,11 @@ namespace UnityEngine
 			int i = s_touches.FindIndex(t => t.fingerId == fingerId);
 			if (i < 0)
 			{
-				if (down) s_touches.Add(new Touch { fingerId = fingerId, position = position, phase = TouchPhase.Began, tapCount = 1 });
+				if (down) s_touches.Add(new Touch { fingerId = fingerId, position = position, phase = TouchPhase.Began });
 				return;
 			}
 			Touch touch = s_touches[i];
-			if (down)
-			{
-				touch.deltaPosition = position - touch.position;
-				touch.position = position;
-			}
+			if (down) touch.position = position;
 			touch.phase = down ? TouchPhase.Moved : TouchPhase.Ended;
 			s_touches[i] = touch;
 		}

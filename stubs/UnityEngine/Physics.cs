@@ -33,21 +33,17 @@ namespace UnityEngine
 	{
 		public Vector3 point { get; internal set; }
 		public Vector3 normal { get; internal set; }
-		public Collider thisCollider { get; internal set; }
-		public Collider otherCollider { get; internal set; }
 	}
 
 	public class Collision
 	{
 		internal Collider m_collider;
 		internal ContactPoint[] m_contacts;
-		internal Vector3 m_relativeVelocity;
 		public Collider collider { get { return m_collider; } }
 		public GameObject gameObject { get { return m_collider.gameObject; } }
 		public Transform transform { get { return m_collider.transform; } }
 		public Rigidbody rigidbody { get { return m_collider.attachedRigidbody; } }
 		public ContactPoint[] contacts { get { return m_contacts; } }
-		public Vector3 relativeVelocity { get { return m_relativeVelocity; } }
 	}
 
 	public class Collider : Component
@@ -158,13 +154,10 @@ namespace UnityEngine
 		public float radius = 0.5f;
 		public float height = 2f;
 		public Vector3 center = Vector3.zero;
-		public float slopeLimit = 45f;
-		public float stepOffset = 0.3f;
 		[NonSerialized] Vector3 m_velocity;
 		[NonSerialized] bool m_grounded = true;
 
 		public Vector3 velocity { get { return m_velocity; } }
-		public bool isGrounded { get { return m_grounded; } }
 
 		internal override void Shape(out Vector3 a, out Vector3 b, out float r)
 		{
@@ -437,18 +430,14 @@ namespace UnityEngine
 			Vector3 a, b; float r;
 			self.Shape(out a, out b, out r);
 			Vector3 point = other.ClosestPointOnBounds((a + b) * 0.5f);
-			Rigidbody ra = self.attachedRigidbody, rb = other.attachedRigidbody;
-			Vector3 v = (ra != null ? ra.velocity : Vector3.zero) - (rb != null ? rb.velocity : Vector3.zero);
-			var contact = new ContactPoint { point = point, normal = ((a + b) * 0.5f - point).normalized, thisCollider = self, otherCollider = other };
-			return new Collision { m_collider = other, m_contacts = new[] { contact }, m_relativeVelocity = -v };
+			var contact = new ContactPoint { point = point, normal = ((a + b) * 0.5f - point).normalized };
+			return new Collision { m_collider = other, m_contacts = new[] { contact } };
 		}
 	}
 
 	public class NavMeshAgent : Behaviour
 	{
 		public float speed = 3.5f;
-		public float angularSpeed = 120f;
-		public float acceleration = 8f;
 		public float stoppingDistance;
 		public bool updateRotation = true;
 		[NonSerialized] Vector3 m_destination;
@@ -458,8 +447,6 @@ namespace UnityEngine
 
 		public Vector3 destination { get { return m_destination; } set { SetDestination(value); } }
 		public Vector3 velocity { get { return m_velocity; } }
-		public bool hasPath { get { return m_hasPath; } }
-		public bool pathPending { get { return false; } }
 		public float remainingDistance { get { return m_hasPath ? Vector3.Distance(transform.position, m_destination) : 0f; } }
 
 		// as in Unity 4, a new destination also sets a stopped agent going again

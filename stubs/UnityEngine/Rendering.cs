@@ -24,7 +24,6 @@ namespace UnityEngine
 	public sealed class Shader : Object
 	{
 		public static int globalMaximumLOD = int.MaxValue;
-		public int maximumLOD = int.MaxValue;
 		public static Shader Find(string name) { return new Shader { name = name }; }
 	}
 
@@ -130,14 +129,12 @@ namespace UnityEngine
 		public int particleCount { get; private set; }
 		public void Emit() { particleCount++; }
 		public void Emit(int count) { particleCount += count; }
-		public void ClearParticles() { particleCount = 0; }
 	}
 
 	public sealed class Light : Behaviour
 	{
 		public Color color = Color.white;
 		public float intensity = 1f;
-		public float range = 10f;
 	}
 
 	public struct RenderBuffer { internal int m_display; internal bool m_depth; }
@@ -149,10 +146,6 @@ namespace UnityEngine
 		public int cullingMask = -1;
 		public float depth;
 		public float fieldOfView = 60f;
-		public bool orthographic;
-		public float orthographicSize = 5f;
-		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
 		[NonSerialized] internal RenderBuffer m_color, m_depthBuffer;
 
 		public static Camera main
@@ -191,7 +184,6 @@ namespace UnityEngine
 
 	public sealed class GUITexture : Behaviour
 	{
-		public Texture texture;
 		public Color color = Color.gray;
 		public Rect pixelInset;
 	}
@@ -215,7 +207,6 @@ namespace UnityEngine
 	[Serializable]
 	public sealed class GUIStyleState
 	{
-		public Texture2D background;
 		public Color textColor;
 	}
 
@@ -223,7 +214,6 @@ namespace UnityEngine
 	public sealed class GUIStyle
 	{
 		public TextAnchor alignment;
-		public int fontSize;
 		public float fixedWidth;
 		public RectOffset border = new RectOffset();
 		public GUIStyleState normal = new GUIStyleState();
@@ -261,7 +251,6 @@ namespace UnityEngine
 	public sealed class GUILayout
 	{
 		public static GUILayoutOption Height(float height) { return new GUILayoutOption { m_value = height }; }
-		public static GUILayoutOption Width(float width) { return new GUILayoutOption { m_value = width }; }
 		public static void BeginArea(Rect screenRect) { }
 		public static void EndArea() { }
 		public static void BeginVertical(params GUILayoutOption[] options) { }
@@ -336,7 +325,6 @@ namespace UnityEngine
 		internal static TouchScreenKeyboard s_open;
 		public string text { get; set; }
 		public bool done { get; internal set; }
-		public bool active { get { return s_open == this; } set { if (!value && s_open == this) s_open = null; } }
 
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline, bool secure)
 		{

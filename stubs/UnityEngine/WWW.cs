@@ -131,7 +131,6 @@ namespace UnityEngine
 		Task<long> m_task;
 		public Ping(string address)
 		{
-			this.ip = address;
 			m_task = Task.Run(() =>
 			{
 				try
@@ -142,8 +141,6 @@ namespace UnityEngine
 				catch (Exception) { return -1L; }
 			});
 		}
-		public string ip { get; private set; }
 		public bool isDone { get { m_task.Wait(2000); return m_task.IsCompleted && m_task.Result >= 0; } }
-		public int time { get { return isDone ? (int)m_task.Result : -1; } }
 	}
 }

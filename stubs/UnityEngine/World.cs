@@ -512,15 +512,6 @@ namespace UnityEngine
 				Debug.LogError("BroadcastMessage " + name + " has no receiver!");
 		}
 
-		internal static void SendMessageUpwards(GameObject go, string name, object arg, bool hasArg, SendMessageOptions options)
-		{
-			bool any = false;
-			for (Transform t = go.transform; t != null; t = t.parent)
-				if (Deliver(t.gameObject, name, arg, hasArg)) any = true;
-			if (!any && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessageUpwards " + name + " has no receiver!");
-		}
-
 		static bool Deliver(GameObject go, string name, object arg, bool hasArg)
 		{
 			if (go.m_destroyed || !go.activeInHierarchy) return false;
@@ -634,11 +625,6 @@ namespace UnityEngine
 			s_invokes.RemoveAll(e => e.target == (object)target && (method == null || e.method == method));
 		}
 
-		internal static bool IsInvoking(MonoBehaviour target, string method)
-		{
-			return s_invokes.Exists(e => e.target == (object)target && (method == null || e.method == method));
-		}
-
 		static void RunInvokes()
 		{
 			var due = s_invokes.FindAll(e => e.due <= Time.time);
@@ -728,7 +714,6 @@ namespace UnityEngine
 			while (s_fixedAccumulator >= Time.fixedDeltaTime * 0.999f && Time.fixedDeltaTime > 0f)
 			{
 				s_fixedAccumulator -= Time.fixedDeltaTime;
-				Time.s_fixedTime += Time.fixedDeltaTime;
 				Time.s_deltaTime = Time.fixedDeltaTime;
 				CallAll("FixedUpdate");
 				Physics.Simulate(Time.fixedDeltaTime);
