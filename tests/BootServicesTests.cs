@@ -17,7 +17,7 @@ public class BootServicesTests : GameTest
 		int shown = Count(ChartBoostAndroid.log.calls, "showInterstitial(menu)");
 		int asked = Count(TapjoyAndroid.log.calls, "getFullScreenAd()");
 
-		Assert.True(BootWithAdConfiguration("file://" + file));
+		Assert.True(Boot(() => AdNetworkManager.Instance.configurationEndpoint = "file://" + file));
 		var ads = MenuAds("menu");
 
 		Assert.Equal(cached + 1, Count(ChartBoostAndroid.log.calls, "cacheInterstitial(launch)"));
@@ -32,7 +32,7 @@ public class BootServicesTests : GameTest
 	public void AnUnreachableAdConfigurationLeavesTheDefaults()
 	{
 		int shown = Count(ChartBoostAndroid.log.calls, "showInterstitial(menu)");
-		Assert.True(BootWithAdConfiguration("file://" + Path.Combine(dataPath, "missing.xml")));
+		Assert.True(Boot(() => AdNetworkManager.Instance.configurationEndpoint = "file://" + Path.Combine(dataPath, "missing.xml")));
 		MenuAds("menu");
 
 		Assert.Contains("launch", PlayHavenManager.instance.placementsRequested);
@@ -124,14 +124,14 @@ public class BootServicesTests : GameTest
 	public void LocalizedComponentsWriteTheirTagsText()
 	{
 		Assert.True(Boot());
-		var label = Hold("PlayLabel", typeof(UILabel), typeof(Localized));
+		var label = Asleep("PlayLabel", typeof(UILabel), typeof(Localized));
 		label.GetComponent<Localized>().component = label.GetComponent<UILabel>();
 		label.GetComponent<Localized>().tag = LocalizedTags.Text.Play;
-		var back = Hold("BackText", typeof(LocalizedBehaviour), typeof(LocalizedMethod));
+		var back = Asleep("BackText", typeof(LocalizedBehaviour), typeof(LocalizedMethod));
 		back.GetComponent<LocalizedMethod>().component = back.GetComponent<LocalizedBehaviour>();
 		back.GetComponent<LocalizedMethod>().method = "Text";
 		back.GetComponent<LocalizedMethod>().tag = LocalizedTags.Text.Back;
-		var untagged = Hold("Untagged", typeof(TextMesh), typeof(Localized));
+		var untagged = Asleep("Untagged", typeof(TextMesh), typeof(Localized));
 		foreach (var go in new[] { label, back, untagged }) go.SetActive(true);
 		Host.Frame();
 
@@ -145,7 +145,7 @@ public class BootServicesTests : GameTest
 	[Fact]
 	public void AMissingLanguageTableFallsBackToTheFallbackLanguage()
 	{
-		var go = Hold("LocalizationManager", typeof(LocalizationManager));
+		var go = Asleep("LocalizationManager", typeof(LocalizationManager));
 		go.GetComponent<LocalizationManager>().forceLanguage = "xx";
 		go.SetActive(true);
 
@@ -163,7 +163,7 @@ public class BootServicesTests : GameTest
 		Assert.True(Boot());
 		Assert.Equal(sessions + 1, Count(FlurryAndroid.log.calls, "onStartSession(YOUR_FLURRY_API_KEY)"));
 		VirtualGoodsManager.instance.FindGoodByName("health_kit").Give(2);
-		var player = Hold("Player", typeof(PlayerAnalytics));
+		var player = Asleep("Player", typeof(PlayerAnalytics));
 		player.GetComponent<PlayerAnalytics>().infiniteBuffs = false;
 		player.GetComponent<Stats>().health = 40f;
 		player.SetActive(true);
@@ -185,7 +185,7 @@ public class BootServicesTests : GameTest
 	public void ATimedAnalyticEventEndsWhenItsObjectIsDestroyed()
 	{
 		Assert.True(Boot());
-		var go = Hold("MenuVisit", typeof(AnalyticEvent));
+		var go = Asleep("MenuVisit", typeof(AnalyticEvent));
 		go.GetComponent<AnalyticEvent>().marker = "menu_visit";
 		go.GetComponent<AnalyticEvent>().type = AnalyticEvent.AnalyticEventType.Timed;
 		int started = Count(FlurryAndroid.log.calls, "logEvent(menu_visit, true)");
@@ -196,16 +196,6 @@ public class BootServicesTests : GameTest
 		Object.Destroy(go);
 		Host.Frame();
 		Assert.Equal(ended + 1, Count(FlurryAndroid.log.calls, "endTimedEvent(menu_visit)"));
-	}
-
-	// the boot scene whose AdNetworkManager names this configuration endpoint, run until the menu (with its camera) is loaded
-	static bool BootWithAdConfiguration(string endpoint)
-	{
-		BootScene.Load();
-		AdNetworkManager.Instance.configurationEndpoint = endpoint;
-		if (!Host.RunUntil(() => Application.loadedLevelName == "menu", 30f)) return false;
-		Make("Main Camera", typeof(Camera)).tag = "MainCamera";
-		return true;
 	}
 
 	// the menu's ad objects, started
@@ -221,19 +211,10 @@ public class BootServicesTests : GameTest
 	// a scene's DataManager that keeps progress mechanics
 	static DataManager HoldDataManager()
 	{
-		var go = Hold("DataManager", typeof(DataManager));
+		var go = Asleep("DataManager", typeof(DataManager));
 		go.GetComponent<DataManager>().numStateMechanicsKeys = 4;
 		go.SetActive(true);
 		return go.GetComponent<DataManager>();
-	}
-
-	// a scene object with its components, asleep until the test has set their fields
-	static GameObject Hold(string name, params System.Type[] components)
-	{
-		var go = new GameObject(name);
-		go.SetActive(false);
-		foreach (System.Type t in components) go.AddComponent(t);
-		return go;
 	}
 
 	void Restart()

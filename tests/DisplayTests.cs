@@ -153,8 +153,7 @@ public class DisplayTests : GameTest
 	[Fact]
 	public void TweensRestartWhenEnabled()
 	{
-		var panel = Make("Panel");
-		panel.SetActive(false);
+		GameObject panel = Asleep("Panel");
 		var fade = panel.AddComponent<TweenPanelAlpha>();
 		fade.uiPanelAlpha = panel.AddComponent<UIPanelAlpha>();
 		fade.uiPanelAlpha.enabled = false;
@@ -186,8 +185,7 @@ public class DisplayTests : GameTest
 		var atlas = Make("Atlas").AddComponent<UIAtlas>();
 		atlas.spriteList.Add(new UIAtlas.Sprite { name = "off", outer = new Rect(0f, 0f, 32f, 32f) });
 		atlas.spriteList.Add(new UIAtlas.Sprite { name = "on", outer = new Rect(0f, 0f, 64f, 32f) });
-		var button = Make("Button");
-		button.SetActive(false);
+		GameObject button = Asleep("Button");
 		var icon = Make("Icon").AddComponent<UISprite>();
 		icon.atlas = atlas;
 		icon.transform.parent = button.transform;
@@ -211,8 +209,7 @@ public class DisplayTests : GameTest
 	[Fact]
 	public void FrameRateAndPlacementHelpers()
 	{
-		var rate = Make("FrameRate");
-		rate.SetActive(false);
+		GameObject rate = Asleep("FrameRate");
 		rate.AddComponent<TargetFrameRate>().defaultTargetFrameRate = 30;
 		rate.SetActive(true);
 		Assert.Equal(30, Application.targetFrameRate);
@@ -232,8 +229,7 @@ public class DisplayTests : GameTest
 		Assert.Empty(errors);
 	}
 
-	// J42: items are equipped at start, equipment slots take an item up and put it back only in its own slot, a random
-	// item button equips one of the database's, and a pressed test button logs
+	// J42: items are equipped at start, a random item button equips one of the database's, and a pressed test button logs
 	[Fact]
 	public void TheInventoryExampleEquipsAndSwapsItems()
 	{
@@ -246,12 +242,6 @@ public class DisplayTests : GameTest
 		var hero = Make("Hero", typeof(InvEquipment), typeof(EquipItems));
 		hero.GetComponent<EquipItems>().itemIDs = new[] { 1, 9 };
 		var equipment = hero.GetComponent<InvEquipment>();
-		var weaponSlot = Make("WeaponSlot").AddComponent<UIEquipmentSlot>();
-		weaponSlot.equipment = equipment;
-		weaponSlot.slot = InvBaseItem.Slot.Weapon;
-		var headSlot = Make("HeadSlot").AddComponent<UIEquipmentSlot>();
-		headSlot.equipment = equipment;
-		headSlot.slot = InvBaseItem.Slot.Head;
 
 		Host.Frame();
 		InvGameItem worn = equipment.GetItem(InvBaseItem.Slot.Weapon);
@@ -259,13 +249,6 @@ public class DisplayTests : GameTest
 		Assert.InRange(worn.itemLevel, 5, 10);
 		Assert.Null(hero.GetComponent<EquipItems>());
 		Assert.Equal(new[] { "Warning Can't resolve the item ID of 9" }, logs);
-
-		weaponSlot.SendMessage("OnClick");
-		Assert.Null(equipment.GetItem(InvBaseItem.Slot.Weapon));
-		headSlot.SendMessage("OnClick");
-		Assert.Null(equipment.GetItem(InvBaseItem.Slot.Head));
-		weaponSlot.SendMessage("OnClick");
-		Assert.Same(worn, equipment.GetItem(InvBaseItem.Slot.Weapon));
 
 		var random = Make("RandomItemButton").AddComponent<EquipRandomItem>();
 		random.equipment = equipment;

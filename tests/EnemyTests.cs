@@ -58,7 +58,7 @@ public class EnemyTests : GameTest
 	public void AnEncounterSetsItsEnemiesOnThePlayerWhoWalksIn()
 	{
 		Player player = MakePlayer(Vector3.zero);
-		var go = Inactive("Encounter");
+		var go = Asleep("Encounter");
 		go.transform.position = new Vector3(0f, 0f, 3f);
 		go.AddComponent<BoxCollider>().isTrigger = true;
 		var enemies = new Enemy[2];
@@ -182,7 +182,7 @@ public class EnemyTests : GameTest
 	public void SentryGunTracksFiresReloadsAndDiesToAWreck()
 	{
 		Player player = MakePlayer(new Vector3(6f, 0f, 0f));
-		var mount = Inactive("Sentry");
+		var mount = Asleep("Sentry");
 		mount.tag = "Enemy";
 		mount.AddComponent<BoxCollider>();
 		var stats = mount.AddComponent<Stats>();
@@ -232,7 +232,7 @@ public class EnemyTests : GameTest
 	public void TurretTurnsFiresAndObeysItsCircuit()
 	{
 		Player player = MakePlayer(new Vector3(20f, 0f, 0f));
-		var mount = Inactive("Turret Mount");
+		var mount = Asleep("Turret Mount");
 		mount.AddComponent<Stats>();
 		var head = new GameObject("Turret");
 		head.transform.parent = mount.transform;
@@ -267,7 +267,7 @@ public class EnemyTests : GameTest
 	public void RobotHurtsThePlayerAtPointBlankWhileFiring()
 	{
 		Player player = MakePlayer(new Vector3(10f, 0f, 0f));
-		var robot = Inactive("Robot");
+		var robot = Asleep("Robot");
 		robot.layer = LayerMask.NameToLayer("Enemy");
 		robot.transform.rotation = Quaternion.LookRotation(Vector3.back);
 		AutoFireMultiMuzzle guns = MultiMuzzle(robot.transform);
@@ -305,7 +305,7 @@ public class EnemyTests : GameTest
 		Transform camera = ShakyCamera();
 		Stats near = Target(new Vector3(0f, 0f, 2f)), hidden = Target(new Vector3(-3f, 0f, 0f)), far = Target(new Vector3(0f, 0f, -12f));
 		Make("Wall", typeof(BoxCollider)).transform.position = new Vector3(-1.5f, 0f, 0f);
-		var go = Inactive("Exploding Barrel");
+		var go = Asleep("Exploding Barrel");
 		go.AddComponent<CapsuleCollider>();
 		var stats = go.AddComponent<Stats>();
 		stats.dieSignals.receivers = new[] { new ReceiverItem { receiver = go, action = "Explode" } };
@@ -347,7 +347,7 @@ public class EnemyTests : GameTest
 		bullet.damageCurve = AnimationCurve.Linear(0f, 1f, 5f, 0f);
 		bullet.explosionRadius = 5f;
 		bullet.explodeEffect = Host.Prefab("Explosion");
-		var launcher = Inactive("Launcher");
+		var launcher = Asleep("Launcher");
 		launcher.AddComponent<AudioSource>();
 		var fire = launcher.AddComponent<AutoFireProjectile>();
 		fire.muzzleFlashFront = new GameObject("Flash");
@@ -388,7 +388,7 @@ public class EnemyTests : GameTest
 		Stats crate = Target(new Vector3(2f, 0f, 0f));
 		Make("Wall", typeof(BoxCollider)).transform.position = new Vector3(0f, 0f, 6.5f);
 		var blowUp = Make("Weak Wall", typeof(WallBlowUp));
-		var go = Inactive("TripLaserBomb");
+		var go = Asleep("TripLaserBomb");
 		var bomb = go.AddComponent<TripLaserBomb>();
 		bomb.damageLayers = 1 << LayerMask.NameToLayer("Player") | 1 << LayerMask.NameToLayer("Enemy");
 		bomb.damageCurve = AnimationCurve.Linear(0f, 1f, 6f, 0f);
@@ -429,7 +429,7 @@ public class EnemyTests : GameTest
 	[Fact]
 	public void PathFollowerGoesBackAndForthWithMatchingMoveAnimations()
 	{
-		var go = Inactive("Drone");
+		var go = Asleep("Drone");
 		var animation = go.AddComponent<Animation>();
 		var moves = new MoveAnimation[2];
 		string[] names = { "strafe", "walk" };
@@ -466,7 +466,7 @@ public class EnemyTests : GameTest
 	protected static void Patrol(Enemy enemy, params Vector3[] points)
 	{
 		if (UnityEngine.Object.FindObjectOfType<WaypointManager>() == null) Make("Waypoints", typeof(WaypointManager));
-		var go = Inactive("Patrol");
+		var go = Asleep("Patrol");
 		var group = go.AddComponent<WaypointGroup>();
 		group.name = "patrol";
 		for (int i = 0; i < points.Length; i++)
@@ -482,19 +482,12 @@ public class EnemyTests : GameTest
 		enemy.gameObject.AddComponent<WaypointFollower>().waypointGroupName = "patrol";
 	}
 
-	static GameObject Inactive(string name)
-	{
-		var go = new GameObject(name);
-		go.SetActive(false);
-		return go;
-	}
-
 	// a room (one segment) that must see the object destroyed, and the lamp its RoomLinks switch on once it is cleared; the
 	// object's own script (an enemy's, a sentry gun's) reports its death, so its RoomObject is set to Never as in a scene
 	// (Photon's stand-in also has a class named Room, so the level's is reached through RoomObject.room)
 	protected static Light InRoom(GameObject member)
 	{
-		var go = Inactive("Room");
+		var go = Asleep("Room");
 		dynamic room = go.AddComponent(typeof(RoomObject).GetField("room").FieldType);
 		var ro = member.AddComponent<RoomObject>();
 		ro.mustBeDestroyed = true;
@@ -594,7 +587,7 @@ public class EnemyTests : GameTest
 	protected static Player MakePlayer(Vector3 at)
 	{
 		if (UnityEngine.Object.FindObjectOfType<DataManager>() == null) Make("DataManager", typeof(DataManager));
-		var go = Inactive("Player");
+		var go = Asleep("Player");
 		go.tag = "Player";
 		go.layer = LayerMask.NameToLayer("Player");
 		go.transform.position = at;
@@ -620,7 +613,7 @@ public class EnemyTests : GameTest
 	// controller, Enemy (with its Stats, HealthBar and NavMeshAgent), its invincibility field, and its death signal to Killed
 	protected static Enemy MakeEnemy(string name, Vector3 at, Type controller, params string[] clips)
 	{
-		var go = Inactive(name);
+		var go = Asleep(name);
 		go.layer = LayerMask.NameToLayer("Enemy");
 		go.transform.position = at;
 		go.AddComponent<CharacterController>();

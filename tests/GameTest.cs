@@ -28,13 +28,21 @@ public abstract class GameTest : IDisposable
 		});
 	}
 
-	// the boot scene as the start program holds it, run until Bootstrap has loaded the menu, whose scene holds a main camera
-	protected static bool Boot()
+	// the boot scene as the start program holds it, with what the test sets on it before its first frame, run until
+	// Bootstrap has loaded the menu, whose scene holds a main camera
+	protected static bool Boot(Action loaded = null)
 	{
 		BootScene.Load();
+		if (loaded != null) loaded();
 		if (!Host.RunUntil(() => Application.loadedLevelName == "menu", 30f)) return false;
-		Make("Main Camera", typeof(Camera)).tag = "MainCamera";
+		MainCamera();
 		return true;
+	}
+
+	// the main camera that the menu and the level scenes hold
+	protected static void MainCamera()
+	{
+		Make("Main Camera", typeof(Camera)).tag = "MainCamera";
 	}
 
 	// edits a saved GameData record and signs its file anew, so that only the record's own checks can tell
@@ -50,8 +58,7 @@ public abstract class GameTest : IDisposable
 	// the menu scene's controller with the roots and widgets its Awake and Start reach, asleep until the test has added the rest
 	protected static MenuController MenuScene()
 	{
-		var go = new GameObject("MenuController");
-		go.SetActive(false);
+		GameObject go = Asleep("MenuController");
 		var menu = go.AddComponent<MenuController>();
 		menu.mainRoot = new GameObject("Main");
 		menu.newGameRoot = new GameObject("New Game");
@@ -61,22 +68,15 @@ public abstract class GameTest : IDisposable
 		menu.armoryRoot = new GameObject("Armory");
 		menu.multiplayerRoot = new GameObject("Multiplayer");
 		menu.leaderboardButton = new GameObject("Leaderboard");
-		menu.loadingLabel = Child<UILabel>("Label", menu.loadingRoot.transform);
-		menu.loadingProgressLabel = Child<UILabel>("Progress", menu.loadingRoot.transform);
-		menu.uiCamera = Child<UICamera>("UI Camera", go.transform);
-		menu.titleShowBehaviour = Child<UIPanel>("Title", go.transform);
-		menu.phTokenTextfield = Child<Textfield>("Token", go.transform);
-		menu.phSecretTextfield = Child<Textfield>("Secret", go.transform);
-		menu.phTokenLabel = Child<UILabel>("Token Label", go.transform);
-		menu.phSecretLabel = Child<UILabel>("Secret Label", go.transform);
+		menu.loadingLabel = Child<UILabel>(menu.loadingRoot, "Label");
+		menu.loadingProgressLabel = Child<UILabel>(menu.loadingRoot, "Progress");
+		menu.uiCamera = Child<UICamera>(go, "UI Camera");
+		menu.titleShowBehaviour = Child<UIPanel>(go, "Title");
+		menu.phTokenTextfield = Child<Textfield>(go, "Token");
+		menu.phSecretTextfield = Child<Textfield>(go, "Secret");
+		menu.phTokenLabel = Child<UILabel>(go, "Token Label");
+		menu.phSecretLabel = Child<UILabel>(go, "Secret Label");
 		return menu;
-	}
-
-	protected static T Child<T>(string name, Transform parent) where T : Component
-	{
-		var go = new GameObject(name);
-		go.transform.parent = parent;
-		return go.AddComponent<T>();
 	}
 
 	// a scene object with the given components
@@ -85,6 +85,45 @@ public abstract class GameTest : IDisposable
 		var go = new GameObject(name);
 		foreach (Type t in components) go.AddComponent(t);
 		return go;
+	}
+
+	// a scene object with its components, asleep until the test has set their fields and wakes it
+	protected static GameObject Asleep(string name, params Type[] components)
+	{
+		var go = new GameObject(name);
+		go.SetActive(false);
+		foreach (Type t in components) go.AddComponent(t);
+		return go;
+	}
+
+	// an object under the parent, at its place, with the given components (asleep while the parent is)
+	protected static GameObject Child(GameObject parent, string name, params Type[] components)
+	{
+		var go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = Vector3.zero;
+		foreach (Type t in components) go.AddComponent(t);
+		return go;
+	}
+
+	// the same with one component, which it returns
+	protected static T Child<T>(GameObject parent, string name) where T : Component
+	{
+		return Child(parent, name).AddComponent<T>();
+	}
+
+	// NGUI's UICamera: a finger lands on the button and lifts; a button that takes no press is an error unless told otherwise
+	protected static void Press(Component button, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+	{
+		button.SendMessage("OnPress", true, options);
+		button.SendMessage("OnPress", false, options);
+	}
+
+	// the player walks to the place (the joystick's part)
+	protected static void Walk(GameObject player, Vector3 to)
+	{
+		player.GetComponent<CharacterController>().Move(to - player.transform.position);
+		Host.RunFrames(2);
 	}
 
 	public virtual void Dispose()

@@ -25,7 +25,7 @@ public class LevelTests : GameTest
 		enemy.enabled = false;
 		Listen(room, door.gameObject, lamp);
 
-		Walk(new Vector3(0f, 0f, 10f));
+		Walk(player, new Vector3(0f, 0f, 10f));
 		Assert.True(enemy.enabled);
 		Assert.True(door.IsLocked);
 		Assert.False(lamp.light.enabled || lamp.renderer.enabled || lamp.collider.enabled);
@@ -49,7 +49,7 @@ public class LevelTests : GameTest
 		GameObject wall = Member(room, "Wall", RoomObject.WhenToNotifyDestroyed.Disable, typeof(WallBlowUp));
 		GameObject crate = Member(room, "Crate", RoomObject.WhenToNotifyDestroyed.Destroy, typeof(ObjectDestroyer));
 		crate.GetComponent<ObjectDestroyer>().objectToDestroy = crate;
-		Walk(new Vector3(0f, 0f, 10f));
+		Walk(player, new Vector3(0f, 0f, 10f));
 
 		wall.SendMessage("BlowUp");
 		Host.RunFrames(2);
@@ -90,7 +90,7 @@ public class LevelTests : GameTest
 		wake.doorAlarm = w.AddComponent<AudioSource>();
 		Listen(room, w);
 
-		Walk(new Vector3(0f, 0f, 10f));
+		Walk(player, new Vector3(0f, 0f, 10f));
 		wall.SendMessage("BlowUp");
 		Host.RunFor(wake.delayToAwakenRobot + 0.5f);
 		Assert.True(robot.GetComponent<Stats>().invincible);
@@ -201,14 +201,14 @@ public class LevelTests : GameTest
 		AnimationState opening = door.animation["Door_Large_Open"];
 		Assert.Equal(Color.green, door.indicatorLight.light.color);
 
-		Walk(new Vector3(0f, 0f, 5f));
+		Walk(player, new Vector3(0f, 0f, 5f));
 		Assert.True(door.animation.IsPlaying("Door_Large_Open") && opening.speed > 0f);
-		Walk(new Vector3(0f, 0f, 10f));
+		Walk(player, new Vector3(0f, 0f, 10f));
 		Assert.True(opening.speed < 0f);
-		Walk(new Vector3(0f, 0f, 15f));
+		Walk(player, new Vector3(0f, 0f, 15f));
 		Assert.True(door.IsLocked);
 		Assert.Equal(Color.red, door.indicatorLight.light.color);
-		Walk(new Vector3(0f, 0f, 5f));
+		Walk(player, new Vector3(0f, 0f, 5f));
 		Assert.True(opening.speed < 0f);
 		Assert.Empty(errors);
 	}
@@ -282,7 +282,7 @@ public class LevelTests : GameTest
 		Host.RunFrames(2);
 		Assert.True(f.renderer.enabled && f.light.enabled && f.collider.enabled);
 
-		Walk(new Vector3(0f, 0f, 5f));
+		Walk(player, new Vector3(0f, 0f, 5f));
 		Host.RunFor(pad.timeToWaitForTrigger);
 		Assert.False(circuit.IsOn);
 		Assert.Equal("ARMORY ACCESS GRANTED", hud.splatHUD.splatLabel.text);
@@ -305,10 +305,10 @@ public class LevelTests : GameTest
 		pads[0].transform.parent = pads[1].transform.parent = group.transform;
 		circuit.nodes.Add(group);
 
-		Walk(new Vector3(0f, 0f, 5f));
+		Walk(player, new Vector3(0f, 0f, 5f));
 		Host.RunFor(pads[0].timeToWaitForTrigger);
 		Assert.False(circuit.IsOn);
-		Walk(new Vector3(5f, 0f, 5f));
+		Walk(player, new Vector3(5f, 0f, 5f));
 		Host.RunFor(pads[1].timeToWaitForTrigger);
 		Assert.True(circuit.IsOn);
 		Assert.Empty(errors);
@@ -323,7 +323,7 @@ public class LevelTests : GameTest
 		platform.destination = Make("Platform end").transform;
 		platform.destination.position = new Vector3(0f, 0f, 15f);
 
-		Walk(new Vector3(0f, 0f, 5f));
+		Walk(player, new Vector3(0f, 0f, 5f));
 		Host.RunFor(3f);
 		Assert.True(platform.transform.position.z > 12f);
 		Assert.Equal(platform.transform.position, player.transform.position);
@@ -342,7 +342,7 @@ public class LevelTests : GameTest
 		pad.codeHQ.digits = Signs();
 		circuit.nodes.Add(pad);
 
-		Walk(new Vector3(0f, 0f, 5f));
+		Walk(player, new Vector3(0f, 0f, 5f));
 		OpenKeypad(pad);
 		string code = string.Concat(pad.codeHQ.digits[0].Digit, pad.codeHQ.digits[1].Digit, pad.codeHQ.digits[2].Digit);
 		Enter(code == "000" ? "111" : "000");
@@ -351,8 +351,8 @@ public class LevelTests : GameTest
 		Assert.False(hud.keypadHUD.uiCamera.enabled);
 		hud.SendMessage("OnKeypadFadedOut");
 
-		Walk(Vector3.zero);
-		Walk(new Vector3(0f, 0f, 5f));
+		Walk(player, Vector3.zero);
+		Walk(player, new Vector3(0f, 0f, 5f));
 		OpenKeypad(pad);
 		Enter(code);
 		Assert.False(circuit.IsOn);
@@ -376,21 +376,20 @@ public class LevelTests : GameTest
 
 		foreach (bool on in new[] { true, false })
 		{
-			Walk(new Vector3(0f, 0f, 5f));
+			Walk(player, new Vector3(0f, 0f, 5f));
 			OpenKeypad(pad);
 			Assert.Equal("", keypad.sequenceLabel.text);
 			Enter(code);
 			Assert.Equal(on, circuit.IsOn);
 			hud.SendMessage("OnKeypadFadedOut");
-			Walk(Vector3.zero);
+			Walk(player, Vector3.zero);
 		}
 		Assert.Empty(errors);
 	}
 
-	// J31: the player sets the alarm off: the alert level rises and the enemies are alerted; after its decay time the
-	// alarm is over
+	// J31: the player sets the alarm off: the alert level rises and the enemies are alerted (its decay is the next test's)
 	[Fact]
-	public void AnAlarmAlertsTheEnemiesAndDecays()
+	public void AnAlarmAlertsTheEnemies()
 	{
 		Mission();
 		AlarmController alarm = MakeAlarm(AlarmController.AlertLevel.Low);
@@ -399,12 +398,9 @@ public class LevelTests : GameTest
 		guard.OnPlayerDetected += e => alerted = true;
 		Host.RunFrames(1);
 
-		Walk(new Vector3(0f, 0f, 5f));
+		Walk(player, new Vector3(0f, 0f, 5f));
 		Assert.Equal(AlarmController.AlertLevel.Low, alarm.alertLevel);
 		Assert.True(alerted);
-		Host.RunFor(alarm.alarmDecayTime + 0.1f);
-		Assert.Equal(AlarmController.AlertLevel.None, alarm.alertLevel);
-		Assert.False(alarm.enabled);
 		Assert.Empty(errors);
 	}
 
@@ -416,13 +412,14 @@ public class LevelTests : GameTest
 		AlarmController alarm = MakeAlarm(AlarmController.AlertLevel.Low, AlarmController.AlertLevel.Medium);
 		Host.RunFor(30f);
 
-		Walk(new Vector3(0f, 0f, 5f));
-		Walk(new Vector3(0f, 0f, 10f));
+		Walk(player, new Vector3(0f, 0f, 5f));
+		Walk(player, new Vector3(0f, 0f, 10f));
 		Assert.Equal(AlarmController.AlertLevel.Medium, alarm.alertLevel);
 		Host.RunFor(2f * alarm.alarmDecayTime + 0.1f);
 		Assert.Equal(AlarmController.AlertLevel.Low, alarm.alertLevel);
 		Host.RunFor(alarm.alarmDecayTime);
 		Assert.Equal(AlarmController.AlertLevel.None, alarm.alertLevel);
+		Assert.False(alarm.enabled);
 		Assert.Empty(errors);
 	}
 
@@ -447,7 +444,7 @@ public class LevelTests : GameTest
 			new ReceiverItem { receiver = crate, action = "DestroyObject", delay = 1f },
 		};
 
-		Walk(new Vector3(0f, 0f, 5f));
+		Walk(player, new Vector3(0f, 0f, 5f));
 		Assert.False(gate.collider.enabled);
 		Assert.False(speaker.audio.isPlaying);
 		Host.RunFor(0.5f);
@@ -479,7 +476,7 @@ public class LevelTests : GameTest
 		Assert.Equal(player.transform.position, fog.transform.position);
 		Assert.True(near.enabled);
 		Assert.False(far.enabled);
-		Walk(new Vector3(0f, 0f, 6f));
+		Walk(player, new Vector3(0f, 0f, 6f));
 		Assert.True(far.enabled);
 		Assert.Equal(player.transform.position, fog.transform.position);
 
@@ -714,13 +711,6 @@ public class LevelTests : GameTest
 		Host.RunFrames(2);
 	}
 
-	// the player walks to the place (the joystick's part)
-	void Walk(Vector3 to)
-	{
-		player.GetComponent<CharacterController>().Move(to - player.transform.position);
-		Host.RunFrames(2);
-	}
-
 	// a circuit, on or off at the start; its nodes pair with it at its Start
 	static Circuit MakeCircuit(bool on)
 	{
@@ -791,10 +781,9 @@ public class LevelTests : GameTest
 	{
 		foreach (string key in new[] { code[0].ToString(), code[1].ToString(), code[2].ToString(), "enter" })
 		{
-			GameObject button = keypad.transform.Find(key).gameObject;
+			Transform button = keypad.transform.Find(key);
 			Assert.True(hud.keypadHUD.uiCamera.enabled && button.collider.enabled, key + " takes no touch");
-			button.SendMessage("OnPress", true);
-			button.SendMessage("OnPress", false);
+			Press(button);
 		}
 		Host.RunFrames(2);
 	}
@@ -806,20 +795,6 @@ public class LevelTests : GameTest
 		go.collider.isTrigger = true;
 		go.transform.position = at;
 		return go.AddComponent<T>();
-	}
-
-	static GameObject Asleep(string name)
-	{
-		var go = new GameObject(name);
-		go.SetActive(false);
-		return go;
-	}
-
-	static GameObject Child(GameObject parent, string name, params System.Type[] components)
-	{
-		GameObject go = Make(name, components);
-		go.transform.parent = parent.transform;
-		return go;
 	}
 
 	static UILabel Label()

@@ -330,12 +330,12 @@ public class MenuTests : GameTest
 		Assert.True(Host.RunUntil(() => uiCamera.enabled, 10f));
 	}
 
-	// a touch on the button as UICamera sends it, which finds only an active collider that is on while the UI camera is on
+	// a touch on the button as UICamera sends it, which finds only an active collider that is on while the UI camera is on;
+	// a checkbox takes the click, not the press
 	void Press(Component button)
 	{
 		Assert.True(uiCamera.enabled && button.gameObject.activeInHierarchy && button.collider.enabled, button.name + " takes no touch");
-		button.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-		button.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		Press(button, SendMessageOptions.DontRequireReceiver);
 		button.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 	}
 
@@ -380,14 +380,6 @@ public class MenuTests : GameTest
 		return panel.GetComponent<UIPanelAlpha>().alpha == 0f && panel.GetComponentsInChildren<Collider>().All(c => !c.enabled);
 	}
 
-	// an object of the scene, asleep until the scene is there
-	static GameObject Asleep(string name)
-	{
-		var go = new GameObject(name);
-		go.SetActive(false);
-		return go;
-	}
-
 	// a panel root, hidden, faded in and out by a show and a hide tween on its panel alpha
 	static GameObject Panel(string name, out Behaviour[] show, out Behaviour[] hide)
 	{
@@ -408,14 +400,6 @@ public class MenuTests : GameTest
 		tween.duration = 0.25f;
 		tween.enabled = false;
 		return tween;
-	}
-
-	static GameObject Child(GameObject parent, string name, params System.Type[] components)
-	{
-		var go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		foreach (System.Type t in components) go.AddComponent(t);
-		return go;
 	}
 
 	// a button of the panel: the collider UICamera finds, off until the menu turns its panel on, and the button's script

@@ -57,7 +57,7 @@ public class MissionTests : GameTest
 		var goal = Trigger<MessageTrigger>(new Vector3(0f, 0f, 10f)).GetComponent<MessageTrigger>();
 		goal.message = "CompletedMission";
 		goal.listeners = new[] { mission.gameObject };
-		Walk(new Vector3(0f, 0f, 10f));
+		Walk(player.gameObject, new Vector3(0f, 0f, 10f));
 		Assert.True(hud.missionCompleteHUD.IsVisible);
 		Assert.Equal(string.Format("{0:N0}", 1250), hud.missionCompleteHUD.statLabels[3].text);
 		Press(hud.missionCompleteHUD.continueButton);
@@ -76,7 +76,7 @@ public class MissionTests : GameTest
 		var trap = Trigger<TriggerSignalSender>(new Vector3(0f, 0f, 10f)).GetComponent<TriggerSignalSender>();
 		trap.collider.isTrigger = true;
 		trap.signals.receivers = new[] { new ReceiverItem { receiver = mission.gameObject, action = "FailMission" } };
-		Walk(new Vector3(0f, 0f, 10f));
+		Walk(player.gameObject, new Vector3(0f, 0f, 10f));
 		Assert.True(hud.missionFailedHUD.IsVisible);
 		Press(hud.missionFailedHUD.dismissButton);
 		hud.SendMessage("OnMissionFailedFadedOut");
@@ -101,9 +101,8 @@ public class MissionTests : GameTest
 		Directory.CreateDirectory(Path.Combine(server, "Android", "1"));
 		File.WriteAllBytes(Path.Combine(server, "Android", "1", "levelpack1.unity3d"), new byte[] { 1, 2, 3 });
 		LoadMission("warehouse", true);
-		var abm = new GameObject("AssetBundleManager");
-		abm.SetActive(false);
-		abm.AddComponent<AssetBundleManager>().baseEndpointURL = "file://" + server;
+		GameObject abm = Asleep("AssetBundleManager", typeof(AssetBundleManager));
+		abm.GetComponent<AssetBundleManager>().baseEndpointURL = "file://" + server;
 		abm.GetComponent<AssetBundleManager>().assets = new[] { new AssetBundleManager.Asset { name = "levelpack1", version = 1 } };
 		abm.SetActive(true);
 		Host.RunFrames(2);
@@ -173,8 +172,8 @@ public class MissionTests : GameTest
 		int saved = 0;
 		GameSaveManager.GameSaveManagerHandler onSaved = () => saved++;
 		GameSaveManager.OnSaved += onSaved;
-		Walk(new Vector3(0f, 0f, 5f));
-		Walk(new Vector3(0f, 0f, 10f));
+		Walk(player.gameObject, new Vector3(0f, 0f, 5f));
+		Walk(player.gameObject, new Vector3(0f, 0f, 10f));
 		GameSaveManager.OnSaved -= onSaved;
 		Assert.Equal(1, saved);
 
@@ -202,7 +201,7 @@ public class MissionTests : GameTest
 		Host.RunFrames(2);
 		Press(hud.missionBriefHUD.dismissButton);
 		hud.SendMessage("OnMissionBriefFadedOut");
-		Walk(new Vector3(0f, 0f, 5f));
+		Walk(player.gameObject, new Vector3(0f, 0f, 5f));
 		Assert.True(hud.healthKitButton.isEnabled);
 		Press(pause);
 		Press(hud.missionPauseHUD.resumeButton);
@@ -229,7 +228,7 @@ public class MissionTests : GameTest
 		exit.transform.position = new Vector3(0f, 0f, 10f);
 		exit.SetActive(true);
 		Host.RunFrames(2);
-		Walk(new Vector3(0f, 0f, 10f));
+		Walk(player.gameObject, new Vector3(0f, 0f, 10f));
 
 		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "warehouse-b", 2f));
 		Assert.Equal("warehouse-b", PlayerPrefs.GetString("progress"));
@@ -250,10 +249,10 @@ public class MissionTests : GameTest
 		exit.collider.isTrigger = true;
 		DataManager.instance.SetString("progress", "warehouse");
 		Host.RunFrames(2);
-		Walk(new Vector3(0f, 0f, 5f));
+		Walk(player.gameObject, new Vector3(0f, 0f, 5f));
 		Assert.Equal("infiltration", DataManager.instance.GetString("progress"));
 
-		Walk(new Vector3(0f, 0f, 10f));
+		Walk(player.gameObject, new Vector3(0f, 0f, 10f));
 		Assert.False(player.gameObject.activeSelf);
 		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "menu", 3f));
 		Assert.Empty(errors);
@@ -280,7 +279,7 @@ public class MissionTests : GameTest
 		acid.collider.isTrigger = true;
 		acid.GetComponent<AreaDamage>().damage = 30f;
 		Host.RunFrames(2);
-		Walk(new Vector3(0f, 0f, 5f));
+		Walk(player.gameObject, new Vector3(0f, 0f, 5f));
 		player.SendMessage("PickupHead");
 		mission.SendMessage("CompletedMission");
 
@@ -339,23 +338,24 @@ public class MissionTests : GameTest
 
 	// the boot scene whose GloryManager object holds the glories: a high score for the mission, the lifetime score and
 	// an achievement for three heads in all, each with its award sound
-	bool BootWithGlories(Action<GameObject> glories = null)
+	static bool BootWithGlories(Action<GameObject> glories = null)
 	{
-		BootScene.Load();
-		GameObject g = GloryManager.instance.gameObject;
-		g.SetActive(false);
-		if (glories == null)
+		return Boot(() =>
 		{
-			g.AddComponent<HighScore>().id = "warehouse";
-			g.AddComponent<Leaderboard>().id = "totalscore";
-			var heads = g.AddComponent<AchievementCounterToAward>();
-			heads.id = "totalheads";
-			heads.targetValue = 3;
-			foreach (Glory glory in g.GetComponents<Glory>()) glory.audioClip = new AudioClip();
-		}
-		else glories(g);
-		g.SetActive(true);
-		return Host.RunUntil(() => Application.loadedLevelName == "menu", 30f);
+			GameObject g = GloryManager.instance.gameObject;
+			g.SetActive(false);
+			if (glories == null)
+			{
+				g.AddComponent<HighScore>().id = "warehouse";
+				g.AddComponent<Leaderboard>().id = "totalscore";
+				var heads = g.AddComponent<AchievementCounterToAward>();
+				heads.id = "totalheads";
+				heads.targetValue = 3;
+				foreach (Glory glory in g.GetComponents<Glory>()) glory.audioClip = new AudioClip();
+			}
+			else glories(g);
+			g.SetActive(true);
+		});
 	}
 
 	// the mission level as its scene holds it: the main camera, the mission controller, the save manager, the HUD
@@ -364,7 +364,7 @@ public class MissionTests : GameTest
 	{
 		Application.LoadLevel(level);
 		Host.Frame();
-		Make("Main Camera", typeof(Camera)).tag = "MainCamera";
+		MainCamera();
 		Make("GameSaveManager", typeof(GameSaveManager));
 		mission = Make("MissionController", typeof(MissionController)).GetComponent<MissionController>();
 		mission.currentMisson = level;
@@ -460,19 +460,5 @@ public class MissionTests : GameTest
 		GameObject go = Make(typeof(T).Name, typeof(BoxCollider), typeof(T));
 		go.transform.position = at;
 		return go;
-	}
-
-	// NGUI's touch on a button: pressed, then released
-	static void Press(Component button)
-	{
-		button.SendMessage("OnPress", true);
-		button.SendMessage("OnPress", false);
-	}
-
-	// the player walks to the place (the joystick's part)
-	void Walk(Vector3 to)
-	{
-		player.GetComponent<CharacterController>().Move(to - player.transform.position);
-		Host.RunFrames(2);
 	}
 }

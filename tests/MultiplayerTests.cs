@@ -6,7 +6,7 @@ public class MultiplayerTests : GameTest
 {
 	MenuController menu;
 	Lobby lobby;
-	GameObject multiplayerButton;
+	ButtonMultiplayer multiplayerButton;
 	ArenaManager arena;
 	HUDControllerMP hud;
 
@@ -24,7 +24,7 @@ public class MultiplayerTests : GameTest
 		Assert.Equal("10 KILLS OR 5 MINUTES", row.descriptionLabel.text);
 		Assert.True(row.button.collider.enabled);
 
-		Press(row.button.gameObject);
+		Press(row.button);
 		Assert.True(Host.RunUntil(() => menu.loadingLabel.text == "LOADING", 2f));
 		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "mp-corridor", 5f));
 		Assert.Equal(10, PhotonNetwork.room.customProperties["k"]);
@@ -105,7 +105,7 @@ public class MultiplayerTests : GameTest
 		me.GetComponent<PhotonView>().RPC("DoNetworkDamage", PhotonNetwork.player, 50f, Vector3.forward, (int)WeaponType.Ballistic, rival.GetComponent<PhotonView>().viewID.ID);
 		Assert.Equal(75f, stats.health);
 
-		WalkTo(me, kit.transform.position);
+		Walk(me, kit.transform.position);
 		Assert.Equal(100f, stats.health);
 		Assert.Equal("100/100", hud.healthValueLabel.text);
 		Assert.False(kit.collider.enabled || kit.renderer.enabled || kit.light.enabled);
@@ -116,7 +116,7 @@ public class MultiplayerTests : GameTest
 
 		int ammo = me.GetComponent<Armory>().CurrentWeapon.CurrentAmmoAmount;
 		var pickup = (ArmoryItemMP)Object.FindObjectOfType(typeof(ArmoryItemMP));
-		WalkTo(me, pickup.transform.position);
+		Walk(me, pickup.transform.position);
 		Assert.Equal(ammo + 50, me.GetComponent<Armory>().CurrentWeapon.CurrentAmmoAmount);
 		Assert.False(pickup.collider.enabled);
 		Assert.True(Host.RunUntil(() => kit.collider.enabled && kit.renderer.enabled && pickup.collider.enabled, 10f));
@@ -187,7 +187,7 @@ public class MultiplayerTests : GameTest
 		Assert.True(Host.RunUntil(() => ArenaManager.gameRunning && !stim.collider.enabled, 11f));
 		Assert.True(Host.RunUntil(() => stim.collider.enabled, 2.1f));
 
-		WalkTo(me, stim.transform.position);
+		Walk(me, stim.transform.position);
 		Transform shield = me.transform.FindChild("Shield");
 		Assert.True(shield.gameObject.activeSelf);
 		Assert.Equal(Color.blue, shield.renderer.material.GetColor("_TintColor"));
@@ -212,7 +212,7 @@ public class MultiplayerTests : GameTest
 		Host.Frame();
 		Assert.Null(rival.transform.FindChild("rapidfire").FindChild("LaserDot"));
 
-		Press(GameObject.Find("Cycle Weapon"));
+		Press(GameObject.Find("Cycle Weapon").transform);
 		Assert.True(hud.armoryButtons[0].gameObject.activeSelf);
 		Assert.False(hud.armoryButtons[1].gameObject.activeSelf);
 		Assert.Equal(0, PhotonNetwork.sent.Last(r => r.methodName == "UpdateSelectionOverNetwork").parameters[0]);
@@ -220,11 +220,11 @@ public class MultiplayerTests : GameTest
 		Assert.True(rival.transform.FindChild("pistol").gameObject.activeSelf);
 		Assert.False(rival.transform.FindChild("rapidfire").gameObject.activeSelf);
 
-		Press(GameObject.Find("Pause"));
+		Press(GameObject.Find("Pause").transform);
 		Assert.True(hud.IsPaused);
 		Assert.False(hud.playerHUD.IsVisible);
 		hud.SendMessage("OnMissionPauseFadedIn");	// the message the pause panel's fade-in tween ends with
-		Press(hud.missionPauseHUD.menuButton.gameObject);
+		Press(hud.missionPauseHUD.menuButton);
 		hud.SendMessage("OnMissionPauseFadedOut");	// and its fade-out
 		Assert.True(hud.loadingHUD.IsVisible);
 		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "menu", 2f));
@@ -237,7 +237,7 @@ public class MultiplayerTests : GameTest
 		LobbyRoomItem row = GameObject.Find(game).GetComponent<LobbyRoomItem>();
 		Assert.Equal("1/8 PLAYERS", row.playerInfoLabel.text);
 		Assert.Equal("JOIN", row.buttonLabel.text);
-		Press(row.button.gameObject);
+		Press(row.button);
 		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "mp-corridor", 5f));
 		Assert.Equal(2, PhotonNetwork.room.playerCount);
 		Assert.Empty(errors);
@@ -263,12 +263,6 @@ public class MultiplayerTests : GameTest
 		Assert.Empty(errors);
 	}
 
-	static void WalkTo(GameObject player, Vector3 to)
-	{
-		player.GetComponent<CharacterController>().Move(to - player.transform.position);
-		Host.RunFrames(2);
-	}
-
 	// what the arena scene holds of its items: the item spawn manager with the item prefabs, a spawner each for a health,
 	// an armor and a stim kit, a rapid-fire ammo pickup and the forcefield manager with three forcefields
 	static ItemPrefabSpawner[] BuildItems()
@@ -291,7 +285,7 @@ public class MultiplayerTests : GameTest
 		for (int i = 0; i < 4; i++)
 		{
 			prefabs[3 + i] = Host.Prefab(guns[i] + "_pickup");
-			Child(prefabs[3 + i], "Weapon").AddComponent<MeshRenderer>();
+			Child(prefabs[3 + i], "Weapon", typeof(MeshRenderer));
 			prefabs[3 + i].AddComponent<PhotonView>();
 			prefabs[3 + i].AddComponent<SphereCollider>().isTrigger = true;
 			prefabs[3 + i].AddComponent<Light>();
@@ -331,7 +325,7 @@ public class MultiplayerTests : GameTest
 		lobby.minutesOfPlay = minutes;
 		Press(multiplayerButton);
 		Host.RunUntil(() => GameObject.Find("new game") != null, 5f);
-		Press(GameObject.Find("new game").GetComponent<LobbyRoomItem>().button.gameObject);
+		Press(GameObject.Find("new game").GetComponent<LobbyRoomItem>().button);
 		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "mp-corridor", 5f));
 	}
 
@@ -344,19 +338,10 @@ public class MultiplayerTests : GameTest
 		return avatar.transform.FindChild("Player").gameObject;
 	}
 
-	static GameObject Child(GameObject parent, string name)
-	{
-		var go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = Vector3.zero;
-		return go;
-	}
-
 	// a scene object that wakes when the scene is all there, with a PhotonView of the scene if it talks over the network
 	static T Asleep<T>(string name, bool networked = false) where T : Component
 	{
-		var go = new GameObject(name);
-		go.SetActive(false);
+		GameObject go = Asleep(name);
 		if (networked) go.AddComponent<PhotonView>();
 		return go.AddComponent<T>();
 	}
@@ -389,9 +374,8 @@ public class MultiplayerTests : GameTest
 			gun.muzzleFlashFront = Child(node, "Flash");
 			gun.infiniteAmmo = i == 0;
 			node.AddComponent<LineRenderer>();
-			node.AddComponent<LaserScope>().pointer = Child(node, "Pointer");
-			node.transform.FindChild("Pointer").gameObject.AddComponent<MeshRenderer>();
-			Child(node, "LaserDot").AddComponent<ParticleEmitter>();
+			node.AddComponent<LaserScope>().pointer = Child(node, "Pointer", typeof(MeshRenderer));
+			Child(node, "LaserDot", typeof(ParticleEmitter));
 			weapons[i] = new Armory.Weapon { name = names[i], infiniteAmmo = i == 0, nodeOnPlayer = node.transform, maxAmmoCount = 200 };
 		}
 		player.AddComponent<CharacterController>();
@@ -410,7 +394,7 @@ public class MultiplayerTests : GameTest
 	// the multiplayer HUD with its pause, dismiss and weapon buttons, and the ArenaManager, woken together
 	void BuildArena()
 	{
-		Make("Main Camera", typeof(Camera)).tag = "MainCamera";
+		MainCamera();
 		var settings = Asleep<PlayerSettingsManagerMP>("Player Settings");
 		settings.textures = new[] { new Texture2D(4, 4) };
 		var spawns = Asleep<PlayerSpawnManagerMP>("Spawn Manager", true);
@@ -426,18 +410,18 @@ public class MultiplayerTests : GameTest
 		hud = Asleep<HUDControllerMP>("HUD MP");
 		GameObject h = hud.gameObject;
 		hud.playerHUD.camera = Make("Player HUD", typeof(Camera)).camera;
-		hud.healthValueLabel = Label(h, "Health");
-		hud.armorValueLabel = Label(h, "Armor");
-		hud.killsLabel = Label(h, "Kills");
-		hud.clockLabel = Label(h, "Clock");
-		hud.healthValueSlider = Child(h, "Health Bar").AddComponent<UISlider>();
-		hud.armorValueSlider = Child(h, "Armor Bar").AddComponent<UISlider>();
-		hud.killsSlider = Child(h, "Kills Bar").AddComponent<UISlider>();
-		hud.clockSlider = Child(h, "Clock Bar").AddComponent<UISlider>();
-		hud.armoryButtons = new[] { Child(h, "Pistol").AddComponent<UIButton>(), Child(h, "Rapid Fire").AddComponent<UIButton>() };
-		hud.armoryAmmoLabels = new[] { Label(h, "Pistol Ammo"), Label(h, "Rapid Fire Ammo") };
+		hud.healthValueLabel = Child<UILabel>(h, "Health");
+		hud.armorValueLabel = Child<UILabel>(h, "Armor");
+		hud.killsLabel = Child<UILabel>(h, "Kills");
+		hud.clockLabel = Child<UILabel>(h, "Clock");
+		hud.healthValueSlider = Child<UISlider>(h, "Health Bar");
+		hud.armorValueSlider = Child<UISlider>(h, "Armor Bar");
+		hud.killsSlider = Child<UISlider>(h, "Kills Bar");
+		hud.clockSlider = Child<UISlider>(h, "Clock Bar");
+		hud.armoryButtons = new[] { Child<UIButton>(h, "Pistol"), Child<UIButton>(h, "Rapid Fire") };
+		hud.armoryAmmoLabels = new[] { Child<UILabel>(h, "Pistol Ammo"), Child<UILabel>(h, "Rapid Fire Ammo") };
 		hud.splatHUD.camera = Make("Splat HUD", typeof(Camera)).camera;
-		hud.splatHUD.splatLabel = Label(h, "Splat");
+		hud.splatHUD.splatLabel = Child<UILabel>(h, "Splat");
 		hud.missionPauseHUD.camera = Make("Pause HUD", typeof(Camera)).camera;
 		hud.missionPauseHUD.resumeButtonMessage = "OnMissionResumeButton";
 		hud.missionPauseHUD.menuButtonMessage = "OnMissionPauseQuitButton";
@@ -446,8 +430,8 @@ public class MultiplayerTests : GameTest
 		hud.missionPauseHUD.menuButton = HudButton<ButtonDismissMP>("Quit");
 		hud.missionPauseHUD.menuButton.hudController = hud;
 		hud.loadingHUD.camera = Make("Loading HUD", typeof(Camera)).camera;
-		hud.loadingHUD.loadingLabel = Label(h, "Loading");
-		hud.loadingHUD.progressLabel = Label(h, "Progress");
+		hud.loadingHUD.loadingLabel = Child<UILabel>(h, "Loading");
+		hud.loadingHUD.progressLabel = Child<UILabel>(h, "Progress");
 		HudButton<ButtonPauseMP>("Pause").hudController = hud;
 		HudButton<ButtonCycleWeaponMP>("Cycle Weapon").hudController = hud;
 		arena = Asleep<ArenaManager>("Arena", true);
@@ -460,49 +444,31 @@ public class MultiplayerTests : GameTest
 		return Make(name, typeof(BoxCollider), typeof(UIButton), typeof(T)).GetComponent<T>();
 	}
 
-	// NGUI's UICamera: a finger lands on the button and lifts
-	static void Press(GameObject button)
-	{
-		button.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-		button.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-	}
-
-	static UILabel Label(GameObject parent, string name)
-	{
-		var go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go.AddComponent<UILabel>();
-	}
-
 	// the menu scene's controller with what its multiplayer panel holds: the lobby, the row it copies for each room,
 	// the loading screen and the main menu's multiplayer button
 	void BuildMenu()
 	{
 		menu = MenuScene();
 
-		var lobbyGo = new GameObject("Lobby");
-		lobbyGo.SetActive(false);
+		GameObject lobbyGo = Asleep("Lobby");
 		lobby = lobbyGo.AddComponent<Lobby>();
 		lobby.menuController = menu;
 		lobby.draggablePanel = Make("Rooms", typeof(UIDraggablePanel)).GetComponent<UIDraggablePanel>();
 		lobby.itemHeight = 40f;
-		var rowGo = Make("Room Row", typeof(LobbyRoomItem));
-		rowGo.transform.parent = menu.multiplayerRoot.transform;
+		GameObject rowGo = Child(menu.multiplayerRoot, "Room Row", typeof(LobbyRoomItem));
 		LobbyRoomItem row = rowGo.GetComponent<LobbyRoomItem>();
-		row.titleLabel = Label(rowGo, "Title");
-		row.playerInfoLabel = Label(rowGo, "Players");
-		row.descriptionLabel = Label(rowGo, "Description");
-		var button = Make("Button", typeof(BoxCollider), typeof(UIButton), typeof(LobbyRoomButton));
-		button.transform.parent = rowGo.transform;
-		row.buttonLabel = Label(button, "Label");
+		row.titleLabel = Child<UILabel>(rowGo, "Title");
+		row.playerInfoLabel = Child<UILabel>(rowGo, "Players");
+		row.descriptionLabel = Child<UILabel>(rowGo, "Description");
+		GameObject button = Child(rowGo, "Button", typeof(BoxCollider), typeof(UIButton), typeof(LobbyRoomButton));
+		row.buttonLabel = Child<UILabel>(button, "Label");
 		row.button = button.GetComponent<UIButton>();
 		row.colliders = new Collider[] { button.collider };
 		lobby.referenceItem = rowGo;
 		menu.lobby = lobby;
 
-		multiplayerButton = Make("Multiplayer Button", typeof(BoxCollider), typeof(ButtonMultiplayer));
-		multiplayerButton.transform.parent = menu.mainRoot.transform;
-		multiplayerButton.GetComponent<ButtonMultiplayer>().menuController = menu;
+		multiplayerButton = Child(menu.mainRoot, "Multiplayer Button", typeof(BoxCollider), typeof(ButtonMultiplayer)).GetComponent<ButtonMultiplayer>();
+		multiplayerButton.menuController = menu;
 		lobbyGo.SetActive(true);
 		menu.gameObject.SetActive(true);
 	}

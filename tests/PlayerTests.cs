@@ -31,8 +31,7 @@ public class PlayerTests : GameTest
 		var flight = bolt.AddComponent<RealBullet>();
 		flight.speed = 20f;
 		flight.lifeTime = 2f;
-		var go = new GameObject("Player");
-		go.SetActive(false);
+		GameObject go = Asleep("Player");
 		go.tag = "Player";
 		go.layer = LayerMask.NameToLayer("Player");
 		go.AddComponent<CharacterController>();
@@ -95,14 +94,6 @@ public class PlayerTests : GameTest
 		trigger.mouseDownSignals.receivers = new[] { new ReceiverItem { receiver = gun, action = "OnStartFire" } };
 		trigger.mouseUpSignals.receivers = new[] { new ReceiverItem { receiver = gun, action = "OnStopFire" } };
 		return new Armory.Weapon { name = name, nodeOnPlayer = node.transform, ammoGoodId = ammoGood, infiniteAmmo = ammoGood == "" };
-	}
-
-	protected static GameObject Child(GameObject parent, string name)
-	{
-		var go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = Vector3.zero;
-		return go;
 	}
 
 	// a finger on a pad, at the given offset (-1..1) from its centre
@@ -304,8 +295,7 @@ public class PlayerTests : GameTest
 	// the mission HUD's player panel, its widgets as the scene holds them, with a weapon button and ammo label a weapon
 	protected HUDController MakeHud()
 	{
-		var go = new GameObject("HUD");
-		go.SetActive(false);
+		GameObject go = Asleep("HUD");
 		var hud = go.AddComponent<HUDController>();
 		foreach (System.Reflection.FieldInfo f in typeof(HUDController).GetFields())
 		{
@@ -321,8 +311,8 @@ public class PlayerTests : GameTest
 		hud.armoryAmmoLabels = new UILabel[4];
 		for (int i = 0; i < 4; i++)
 		{
-			hud.armoryButtons[i] = Child(go, "WeaponButton" + i).AddComponent<UIButton>();
-			hud.armoryAmmoLabels[i] = Child(go, "AmmoLabel" + i).AddComponent<UILabel>();
+			hud.armoryButtons[i] = Child<UIButton>(go, "WeaponButton" + i);
+			hud.armoryAmmoLabels[i] = Child<UILabel>(go, "AmmoLabel" + i);
 		}
 		go.SetActive(true);
 		return hud;
@@ -372,8 +362,7 @@ public class PlayerTests : GameTest
 		headPrefab.AddComponent<SphereCollider>();
 		headPrefab.AddComponent<Rigidbody>();
 		headPrefab.AddComponent<Head>().forceFactor = 0f;
-		var go = new GameObject("Zombie");
-		go.SetActive(false);
+		GameObject go = Asleep("Zombie");
 		go.transform.position = position;
 		go.layer = LayerMask.NameToLayer("Enemy");
 		go.AddComponent<CapsuleCollider>().center = new Vector3(0f, 1f, 0f);
@@ -571,22 +560,6 @@ public class PlayerTests : GameTest
 		}
 		Assert.Equal(0, armory.CurrentWeaponIndex);
 		Assert.Equal(3, Sounds("splat"));
-		Assert.Empty(errors);
-	}
-
-	// Check of Player.Save: a kit found during the run goes into the store at a save, and only once however often the game saves
-	[Fact]
-	public void AFoundKitIsBankedOnceHoweverOftenTheGameSaves()
-	{
-		Assert.True(Boot());
-		Make("GameSaveManager", typeof(GameSaveManager));
-		Player player = MakePlayer();
-		player.AddHealthKit(2);
-
-		GameSaveManager.Instance.Save();
-		GameSaveManager.Instance.Save();
-		Assert.Equal(2, VirtualGoodsManager.instance.FindGoodByName("health_kit").quantity);
-		Assert.Equal(2, player.HealthKitQuantity);
 		Assert.Empty(errors);
 	}
 

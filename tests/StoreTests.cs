@@ -22,11 +22,7 @@ public class StoreTests : GameTest
 	{
 		string file = Path.Combine(dataPath, "vgf-patch.xml");
 		File.WriteAllText(file, Patch);
-		BootScene.Load();
-		VirtualGoodsManager.instance.remoteXMLDataURL = "file://" + file;
-		if (!Host.RunUntil(() => Application.loadedLevelName == "menu", 30f)) return false;
-		Make("Main Camera", typeof(Camera)).tag = "MainCamera";
-		return true;
+		return Boot(() => VirtualGoodsManager.instance.remoteXMLDataURL = "file://" + file);
 	}
 
 	// J11: the shipped catalogue, then the remote patch: lookups, prices, categories and resources
@@ -53,8 +49,7 @@ public class StoreTests : GameTest
 		// a good a scene holds, whose resources come in a bundle fetched when it wakes
 		string file = Path.Combine(dataPath, "skins.unity3d");
 		File.WriteAllBytes(file, new byte[] { 1, 2, 3 });
-		var skins = new GameObject("skins");
-		skins.SetActive(false);
+		GameObject skins = Asleep("skins");
 		var bundle = skins.AddComponent<VirtualGoodBundle>();
 		bundle.id = "skins";
 		bundle.assetBundleURL = "file://" + file;
@@ -113,20 +108,19 @@ public class StoreTests : GameTest
 		{
 			atlas.spriteList.Add(new UIAtlas.Sprite { name = icon, outer = new Rect(0f, 0f, 64f, 64f) });
 		}
-		var go = new GameObject("Armory Store");
-		go.SetActive(false);
+		GameObject go = Asleep("Armory Store");
 		var store = go.AddComponent<ArmoryStoreManager>();
-		store.draggablePanel = Child<UIDraggablePanel>("Item Panel", go.transform);
-		store.buyAudioSource = Child<AudioSource>("Buy Sound", go.transform);
-		store.backButton = Child<UIButton>("Back", go.transform);
-		store.statusLabel = Child<UILabel>("Status", go.transform);
-		var item = Child<ArmoryStoreItem>("Item", store.draggablePanel.transform);
-		item.titleLabel = Child<UILabel>("Title", item.transform);
-		item.descriptionLabel = Child<UILabel>("Description", item.transform);
-		item.buttonLabel = Child<UILabel>("Price", item.transform);
-		item.iconSprite = Child<UISprite>("Icon", item.transform);
+		store.draggablePanel = Child<UIDraggablePanel>(go, "Item Panel");
+		store.buyAudioSource = Child<AudioSource>(go, "Buy Sound");
+		store.backButton = Child<UIButton>(go, "Back");
+		store.statusLabel = Child<UILabel>(go, "Status");
+		var item = Child<ArmoryStoreItem>(store.draggablePanel.gameObject, "Item");
+		item.titleLabel = Child<UILabel>(item.gameObject, "Title");
+		item.descriptionLabel = Child<UILabel>(item.gameObject, "Description");
+		item.buttonLabel = Child<UILabel>(item.gameObject, "Price");
+		item.iconSprite = Child<UISprite>(item.gameObject, "Icon");
 		item.iconSprite.atlas = atlas;
-		item.button = Child<UIButton>("Buy", item.transform);
+		item.button = Child<UIButton>(item.gameObject, "Buy");
 		item.button.gameObject.AddComponent<BoxCollider>();
 		item.button.gameObject.AddComponent<ArmoryStoreButton>().manager = store;
 		item.colliders = new Collider[] { item.button.collider };
@@ -198,7 +192,7 @@ public class StoreTests : GameTest
 		Make("PlayHaven IAP", typeof(PlayHavenIAPPurchaseHandler));
 		Application.LoadLevel("menu");
 		Host.Frame();
-		Make("Main Camera", typeof(Camera)).tag = "MainCamera";
+		MainCamera();
 		Make("PlayHaven IAP", typeof(PlayHavenIAPPurchaseHandler));
 		PlayHavenManager playHaven = PlayHavenManager.instance;
 		VirtualCurrency credits = VirtualGoodsManager.instance.FindCurrencyByName("credits");
@@ -227,8 +221,7 @@ public class StoreTests : GameTest
 	public void ARewardPlacementGivesItsRewardWhenThePlayerWalksIn()
 	{
 		Assert.True(Boot());
-		var spot = new GameObject("Reward Spot");
-		spot.SetActive(false);
+		GameObject spot = Asleep("Reward Spot");
 		spot.AddComponent<BoxCollider>().isTrigger = true;
 		spot.AddComponent<PlayHavenContentRequester>().placement = "level_reward";
 		spot.AddComponent<PlayHavenPlacementWithRewardRequest>();
@@ -249,9 +242,7 @@ public class StoreTests : GameTest
 	// a scene object with a PlayHaven handler; its requester asks for the placement of the object's name
 	static GameObject Placement<T>(string placement) where T : Component
 	{
-		var go = new GameObject(placement);
-		go.SetActive(false);
-		go.AddComponent<T>();
+		GameObject go = Asleep(placement, typeof(T));
 		go.GetComponent<PlayHavenContentRequester>().placement = placement;
 		go.SetActive(true);
 		return go;
@@ -296,8 +287,7 @@ public class StoreTests : GameTest
 		string folder = Path.Combine(dataPath, "bundles");
 		Directory.CreateDirectory(Path.Combine(folder, "Android", "1"));
 		File.WriteAllBytes(Path.Combine(folder, "Android", "1", "levelpack1.unity3d"), new byte[] { 1, 2, 3 });
-		var go = new GameObject("Content");
-		go.SetActive(false);
+		GameObject go = Asleep("Content");
 		var abm = go.AddComponent<AssetBundleManager>();
 		abm.baseEndpointURL = "file://" + folder;
 		abm.assets = new[] { new AssetBundleManager.Asset { name = "levelpack1", version = 1 }, new AssetBundleManager.Asset { name = "levelpack2", version = 1 } };
