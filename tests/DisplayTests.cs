@@ -231,7 +231,7 @@ public class DisplayTests : GameTest
 
 	// J42: items are equipped at start, a random item button equips one of the database's, and a pressed test button logs
 	[Fact]
-	public void TheInventoryExampleEquipsAndSwapsItems()
+	public void TheInventoryExampleEquipsItems()
 	{
 		var logs = new List<string>();
 		Application.RegisterLogCallback((text, trace, type) => logs.Add(type + " " + text));
