@@ -113,7 +113,7 @@ public class MenuTests : GameTest
 		Assert.Empty(errors);
 	}
 
-	// J08: the thumbpads' height set in the options is kept when the game is quit from the menu
+	// J08: the thumbpads' height set in the options is kept when the game is quit from the menu (Host.Reset quits first)
 	[Fact]
 	public void TheThumbpadPositionSurvivesAQuitFromTheMenu()
 	{
@@ -121,7 +121,6 @@ public class MenuTests : GameTest
 		Launch();
 		Go(On<ButtonOptions>(menu.mainRoot));
 		On<SliderThumbpadPosition>(menu.optionsRoot).GetComponent<UISlider>().sliderValue = 0.3f;
-		Host.Quit();
 		Host.Reset(dataPath);
 		Listen();
 
