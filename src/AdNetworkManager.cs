@@ -70,8 +70,8 @@ public class AdNetworkManager : MonoBehaviour {
 						tapJoy = Convert.ToBoolean(adNetworkNode.Attributes[enabledPlatform].Value);
 				}
 			}
-		} catch (XmlException xmlException) {
-			Debug.LogWarning(xmlException.Message);
+		} catch (Exception exception) {
+			Debug.LogWarning(exception.Message);
 		} finally {
 			reader.Close();
 		}

@@ -70,7 +70,7 @@ public class AnalyticsFlurry : AnalyticsFacilitator {
 					FlurryAndroid.setUserID(marker);
 					break;
 				case EventClass.Error:
-					FlurryAndroid.onError(marker, (string) data["message"], "unknown");
+					FlurryAndroid.onError(marker, data != null ? (string) data["message"] : null, "unknown");
 					break;
 			}
 		}

@@ -456,7 +456,8 @@ public class DataManager : MonoBehaviour
 	public static string ReadFromGameData(string fileName) {
 		string dataFilePath = GetDocumentsPath() + "GameData/" + fileName;
 		if (File.Exists(dataFilePath)) {
-			string[] lines = File.ReadAllLines(dataFilePath);
+			// the CRC header, then the data as it was written, line breaks and all
+			string[] lines = File.ReadAllText(dataFilePath).Split(new char[] { '\n' }, 2);
 			string crc32 = lines[0];
 			StringBuilder sb = new StringBuilder();
 			for(int i = 1; i < lines.Length; i++) {
@@ -482,7 +483,10 @@ public class DataManager : MonoBehaviour
 			string crc32 = lines[0];
 			StringBuilder sb = new StringBuilder();
 			for(int i = 1; i < lines.Length; i++) {
-				sb.AppendLine(lines[i]);
+				if(i > 1) {
+					sb.Append('\n');
+				}
+				sb.Append(lines[i]);
 			}
 			string data = sb.ToString();
 			if(CRC32.IsValidData(data, crc32)) {

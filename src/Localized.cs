@@ -50,7 +50,7 @@ public class Localized : MonoBehaviour
 	}
 	void Start()
 	{
-		if (this.whenToInitialize == When.Start)
+		if (this.whenToInitialize == When.Start && this.component != null)
 			Localize();
 	}
 	

@@ -45,7 +45,7 @@ public class LocalizedMethod : MonoBehaviour
 	}
 	void Start()
 	{
-		if (this.whenToInitialize == When.Start)
+		if (this.whenToInitialize == When.Start && this.component != null)
 			Localize();
 	}
 	

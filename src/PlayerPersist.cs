@@ -295,7 +295,7 @@ public class PlayerPersist: Persistable
 			mechanics = new Hashtable( mechanicsData.Length + 1 );
 			foreach( string data in mechanicsData )
 			{
-				string[] parsed = data.Split(':');
+				string[] parsed = data.Split(new char[] { ':' }, 2);
 				mechanics.Add( parsed[0], parsed[1] );
 			}
 		}
@@ -306,7 +306,7 @@ public class PlayerPersist: Persistable
 			achievements = new Hashtable( achievementData.Length + 1 );
 			foreach( string data in achievementData )
 			{
-				string[] parsed = data.Split(':');
+				string[] parsed = data.Split(new char[] { ':' }, 2);
 				achievements.Add( parsed[0], parsed[1] );
 			}
 			

@@ -125,7 +125,7 @@ public class StatePersist: Persistable
 			mechanics = new Hashtable( mechanicsData.Length + 1 );
 			foreach( string data in mechanicsData )
 			{
-				string[] parsed = data.Split(':');
+				string[] parsed = data.Split(new char[] { ':' }, 2);
 				mechanics.Add( parsed[0], parsed[1] );
 			}
 		}

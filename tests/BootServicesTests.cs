@@ -119,6 +119,26 @@ public class BootServicesTests : GameTest
 		Assert.Empty(errors);
 	}
 
+	// saved text comes back whole: a blob over several lines, the player's mechanics and achievement data holding colons
+	[Fact]
+	public void SavedTextComesBackWhole()
+	{
+		DataManager dm = HoldDataManager();
+		dm.SetData("notes", "first\nsecond");
+		dm.Player.SetMechanicsData("door-hq", "open:2");
+		dm.Player.SetAchievementData("kills", "12:40:3");
+		dm.SavePlayer();
+		Host.Reset(dataPath);
+		Listen();
+
+		dm = HoldDataManager();
+		Assert.Equal("first\nsecond", dm.GetData("notes"));
+		Assert.Equal(new[] { "first", "second" }, DataManager.ReadFromGameDataAsLines("notes").Skip(1));
+		Assert.Equal("open:2", dm.Player.GetMechanicsData("door-hq"));
+		Assert.Equal("12:40:3", dm.Player.GetAchievementData("kills"));
+		Assert.Empty(errors);
+	}
+
 	// J04: Localized writes its tag's text into a label and LocalizedMethod into a LocalizedBehaviour's Text; no tag gives brokenText
 	[Fact]
 	public void LocalizedComponentsWriteTheirTagsText()
@@ -177,6 +197,8 @@ public class BootServicesTests : GameTest
 		string log = File.ReadAllText(Directory.GetFiles(Path.Combine(dataPath, "GameData"), "playeranalytics-*.log").Single());
 		Assert.Contains("health:90", log);
 		Assert.Contains("kit:health", log);
+		AnalyticsFacilitator.instance.CommitLoggedEvent(AnalyticsFacilitator.EventClass.Error, "crash", null);
+		Assert.Equal("onError(crash, null, unknown)", FlurryAndroid.log.calls.Last());
 		Assert.Empty(errors);
 	}
 
@@ -213,6 +235,8 @@ public class BootServicesTests : GameTest
 	{
 		var go = Asleep("DataManager", typeof(DataManager));
 		go.GetComponent<DataManager>().numStateMechanicsKeys = 4;
+		go.GetComponent<DataManager>().numPlayerMechanicsKeys = 4;
+		go.GetComponent<DataManager>().numAchievementKeys = 4;
 		go.SetActive(true);
 		return go.GetComponent<DataManager>();
 	}
