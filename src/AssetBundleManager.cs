@@ -194,6 +194,8 @@ public class AssetBundleManager : MonoBehaviour {
 				OnAssetLoadStarted(asset, www);
 			}
 
+			yield return www;
+
 			++Asset.NumLoadedAssets;
 			
 			if (Debug.isDebugBuild) {

@@ -43,12 +43,13 @@ public class VirtualGoodBundle : VirtualGood
 	IEnumerator _Fetch ()
 	{
 		if(!fetched) {
-			if(assetBundleURL.IndexOf("file://") == 0 || assetBundleURL.IndexOf("http://") == 0) {
+			if(assetBundleURL.IndexOf("file://") == 0 || assetBundleURL.IndexOf("http://") == 0 || assetBundleURL.IndexOf("https://") == 0) {
 				download = new WWW(assetBundleURL);
 			} else {
 			switch (Application.platform) {
 				case RuntimePlatform.OSXWebPlayer:
 				case RuntimePlatform.WindowsWebPlayer:
+				default:
 					download = new WWW(assetBundleURL);
 					break;
 				case RuntimePlatform.OSXEditor:

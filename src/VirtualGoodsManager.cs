@@ -172,6 +172,7 @@ public class VirtualGoodsManager : MonoBehaviour {
 	//================================
 	// 
     private void OnDestroy() {
+        EndRestore();
         IABAndroidManager.purchaseSucceededEvent -= HandleIABAndroidManagerpurchaseSucceededEvent;
         IABAndroidManager.purchaseFailedEvent -= HandleIABAndroidManagerpurchaseFailedEvent;
         IABAndroidManager.purchaseCancelledEvent -= HandleIABAndroidManagerpurchaseCancelledEvent;
@@ -695,6 +696,12 @@ public class VirtualGoodsManager : MonoBehaviour {
     							Price price = null;
                                 bool isNewPrice = true;
 
+                                // the currency picks the price that the cost and quantity go to, wherever the block lists it
+                                XmlNode currencyNode = pricesChild[ "currency" ];
+                                if( currencyNode != null ) {
+                                    pricesChild.PrependChild( currencyNode );
+                                }
+
                                 foreach( XmlNode priceChildNode in pricesChild.ChildNodes ) {
                                     string priceChildName = priceChildNode.Name;
                                     string priceChildData = priceChildNode.InnerText;
@@ -1158,6 +1165,10 @@ public class VirtualGoodsManager : MonoBehaviour {
 	// 
 	public void RestorePreviousPurchases() {
 		if( !Application.isEditor ) {
+            // restored purchases come back as purchase successes: until the restore ends, the restore handler takes them
+            // in place of the purchase handler
+            EndRestore();
+            IABAndroidManager.purchaseSucceededEvent -= HandleIABAndroidManagerpurchaseSucceededEvent;
             IABAndroidManager.purchaseSucceededEvent += HandleIABAndroidManagerpurchaseRestoreSucceededEvent;
             IABAndroidManager.transactionsRestoredEvent += HandleIABAndroidManagertransactionsRestoredEvent;
             IABAndroidManager.transactionRestoreFailedEvent += HandleIABAndroidManagertransactionRestoreFailedEvent;
@@ -1165,6 +1176,17 @@ public class VirtualGoodsManager : MonoBehaviour {
 		}
 	}
 	
+    //==================================================================
+    // 
+    // the restore is over: purchase successes go to the purchase handler again, once
+    private void EndRestore() {
+        IABAndroidManager.purchaseSucceededEvent -= HandleIABAndroidManagerpurchaseRestoreSucceededEvent;
+        IABAndroidManager.transactionsRestoredEvent -= HandleIABAndroidManagertransactionsRestoredEvent;
+        IABAndroidManager.transactionRestoreFailedEvent -= HandleIABAndroidManagertransactionRestoreFailedEvent;
+        IABAndroidManager.purchaseSucceededEvent -= HandleIABAndroidManagerpurchaseSucceededEvent;
+        IABAndroidManager.purchaseSucceededEvent += HandleIABAndroidManagerpurchaseSucceededEvent;
+    }
+
     //==================================================================
     // 
     // special case where encounter price for non-consumable is 'cost-free' and in app store the transaction is OK, but wont come back
@@ -1180,6 +1202,7 @@ public class VirtualGoodsManager : MonoBehaviour {
     //==============================================
     // 
     private void HandleIABAndroidManagertransactionsRestoredEvent() {
+        EndRestore();
         if( OnRestoreTransactionsFinished != null ) {
             OnRestoreTransactionsFinished();
         }
@@ -1188,6 +1211,7 @@ public class VirtualGoodsManager : MonoBehaviour {
     //==================================================================
     // 
     void HandleIABAndroidManagertransactionRestoreFailedEvent( string error ) {
+        EndRestore();
         if( OnRestoreTransactionsFailed != null ) {
             OnRestoreTransactionsFailed( error );
         }

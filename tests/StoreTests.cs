@@ -7,7 +7,8 @@ using Xunit;
 
 public class StoreTests : GameTest
 {
-	// the remote catalogue patch the tests serve from a file: a new currency and a good priced in it, a changed price
+	// the remote catalogue patch the tests serve from a file: a new currency and goods priced in it (one price names its
+	// cost first), a changed price
 	const string Patch = "<vgf><currency name=\"medals\"><startAmount>1</startAmount></currency>"
 		+ "<consumableProduct id=\"health_kit_pack\"><realLifePrice>$0.49</realLifePrice></consumableProduct>"
 		+ "<goods><good id=\"medal_case\"><category>awards</category>"
@@ -15,7 +16,7 @@ public class StoreTests : GameTest
 		+ "<resources><resource><name>label</name><path>MEDAL CASE</path><type>StringData</type></resource></resources></good>"
 		+ "<good id=\"ration\"><consumable>true</consumable><initialQuantity>0</initialQuantity><maxQuantity>0</maxQuantity>"
 		+ "<startAutoAcquisition>OnLoad</startAutoAcquisition><acquisitionUnit>RealTime</acquisitionUnit><acquisitionInterval>1</acquisitionInterval>"
-		+ "</good></goods></vgf>";
+		+ "<prices><price><cost>2</cost><currency>medals</currency></price></prices></good></goods></vgf>";
 
 	// the boot scene with VirtualGoodsManager.remoteXMLDataURL pointed at the patch (read by Bootstrap after the scene woke)
 	bool BootPatched()
@@ -38,6 +39,7 @@ public class StoreTests : GameTest
 		Assert.Equal("tokens", vgm.FindConversionByName("credits_to_tokens").toCurrency);
 		VirtualGood medal = vgm.FindGoodsByCategory("awards", false).Single();
 		Assert.Equal("MEDAL CASE", vgm.FindDataResourceByName("medal_case", "label"));
+		Assert.Equal(2, vgm.FindGoodByName("ration").prices.Single(p => p.currency == "medals").cost);
 		VirtualCurrency medals = vgm.FindCurrencyByName("medals");
 		Assert.True(medal.CanAfford("medals"));
 		medals.Spend(medal.Buy("medals"));
@@ -58,6 +60,14 @@ public class StoreTests : GameTest
 		Host.RunFrames(2);
 		Assert.True(((VirtualGoodBundle)vgm.FindGoodByName("skins")).IsLoaded);
 		Assert.Empty(errors);
+
+		// a bundle named by its path alone, which the device build asks for as it stands: the failed load is reported
+		bundle.Unload();
+		bundle.assetBundleURL = "skins.unity3d";
+		bundle.Fetch();
+		Host.RunFrames(2);
+		Assert.False(bundle.IsLoaded);
+		Assert.Equal(new[] { "could not load virtual good asset bundle" }, errors);
 	}
 
 	// J13: goods and currencies keep what they are given and spent across a restart; a conversion trades credits for tokens
@@ -78,6 +88,31 @@ public class StoreTests : GameTest
 		Assert.Equal(2, vgm.FindGoodByName("stim_kit").quantity);
 		Assert.Equal(150, vgm.FindCurrencyByName("credits").Amount);
 		Assert.Equal(1, vgm.FindCurrencyByName("tokens").Amount);
+		Assert.Empty(errors);
+	}
+
+	// J13: a balance set lower is lowered; a conversion that the target's maximum refuses says it was not made; a RealTime
+	// currency loaded for the first time in a running game starts earning from nothing
+	[Fact]
+	public void CurrencyBalancesChangeOnlyAsAsked()
+	{
+		Assert.True(Boot());
+		var vgm = VirtualGoodsManager.instance;
+		VirtualCurrency credits = vgm.FindCurrencyByName("credits");
+		credits.Award(250);
+		credits.Amount = 220;
+		Assert.Equal(220, credits.Amount);
+		vgm.FindCurrencyByName("tokens").absoluteMax = 2;
+		VirtualCurrencyConversion conversion = vgm.FindConversionByName("credits_to_tokens");
+		Assert.True(conversion.Convert(0));
+		Assert.False(conversion.Convert(0));
+		Assert.Equal(120, credits.Amount);
+		Assert.True(Time.time > 0f);
+		var stars = new VirtualCurrency { name = "stars", startAutoAquisition = VirtualCurrency.StartAutoAquisition.OnLoad, acquisitionInterval = 60f, autoAcquisitionAmount = 1 };
+		stars.Manager = vgm;
+		stars.Load();
+		stars.StepAutoAcquisition();
+		Assert.Equal(0, stars.Amount);
 		Assert.Empty(errors);
 	}
 
@@ -180,6 +215,29 @@ public class StoreTests : GameTest
 		ArmoryStoreManager again = Store();
 		Host.Frame();
 		Assert.Equal(new[] { "lasersight_unlock" }, again.GetComponentsInChildren<ArmoryStoreButton>().Where(b => b.nonConsumable).Select(b => b.productId));
+		Assert.Empty(errors);
+	}
+
+	// a restore of earlier purchases, asked twice and finding none, leaves a later purchase given once
+	[Fact]
+	public void APurchaseAfterARestoreIsGivenOnce()
+	{
+		Assert.True(Boot());
+		var vgm = VirtualGoodsManager.instance;
+		vgm.RestorePreviousPurchases();
+		vgm.RestorePreviousPurchases();
+		Host.RunFrames(2);
+		try
+		{
+			IABAndroid.paid = true;
+			vgm.PurchaseConsumableProduct("health_kit_pack");
+			Host.RunFrames(2);
+		}
+		finally
+		{
+			IABAndroid.paid = false;
+		}
+		Assert.Equal(5, vgm.FindGoodByName("health_kit").quantity);
 		Assert.Empty(errors);
 	}
 

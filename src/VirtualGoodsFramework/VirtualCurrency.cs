@@ -212,7 +212,7 @@ namespace VirtualGoodsFramework
 			// Start values are set before any read, so they remain when no saved record exists or
 			// its version does not match.
 			amount = startAmount;
-			whenLastAutoAcquired = Time.time;
+			whenLastAutoAcquired = 0;
 		}
 
 		public VirtualGoodsManager Manager{
@@ -222,6 +222,7 @@ namespace VirtualGoodsFramework
 		public void Reset()
 		{
 			amount = startAmount;
+			amountGivenForFree = 0;
 			lastSyncedOn = 0;
 			amountGainedSinceLastSync = 0;
 			amountLostSinceLastSync = 0;
@@ -249,7 +250,7 @@ namespace VirtualGoodsFramework
 		public int Amount
 		{
 			get{ return amount; }
-			set{ Award(value - amount); }
+			set{ if(value < amount){ Spend(amount - value); }else{ Award(value - amount); } }
 		}
 		public int RemainingThatIsFree{
 			// Example: limit 100 and 30 given leave 70; with the default -1 and nothing given it

@@ -111,8 +111,8 @@ namespace VirtualGoodsFramework
 					if(vcTo.absoluteMax <= 0 || (vcTo.Amount + fixedTo) < vcTo.absoluteMax){
 						vcFrom.Spend(fixedFrom);
 						vcTo.Award(fixedTo);	
+						return true;
 					}
-					return true;
 				}
 				break;
 			case Mode.Variable:
