@@ -56,7 +56,8 @@ public class ButtonDeveloperLogin : MonoBehaviour {
 		ResetButton();
 		
 		PlayerPrefs.SetString("ph-developer-username", phDeveloperUsernameTextfield.labelWithText.text);
-		PlayerPrefs.SetString("ph-developer-password", phDeveloperPasswordTextfield.labelWithText.text);
+		// the password is kept nowhere on the device (and one kept before is dropped): it is typed for each log-in
+		PlayerPrefs.DeleteKey("ph-developer-password");
 		
 		playHavenAPI.FindSolRunnerGame();
 	}

@@ -198,6 +198,7 @@ public class QualityManager : MonoBehaviour
 	{
 		PlayerPrefs.SetInt(KEY_EFFECT_SETTING, (int)newSetting);
 		PlayerPrefs.Save();
+		this.currentEffectSetting = newSetting == (EffectSetting)AUTO ? this.AutoEffectSetting : newSetting;
 		
 		if (QualityManager.OnEffectSettingChanged != null)
 		{

@@ -100,6 +100,9 @@ public class MenuTests : GameTest
 		Assert.Equal("FASTEST", quality.valueLabel.text);
 		Assert.Equal(200, Shader.globalMaximumLOD);
 		Assert.False(Make("Sun", typeof(DirectionalLightDisabler)).light.enabled);
+		QualityManager qualityManager = QualityManager.Instance;
+		qualityManager.ApplyEffectSetting(qualityManager.NextEffectSetting, false);
+		Assert.Equal(QualityManager.EffectSetting.Medium, qualityManager.CurrentEffectSetting);
 
 		Press(On<CheckboxShowThumbpads>(menu.optionsRoot));
 		var slider = On<SliderThumbpadPosition>(menu.optionsRoot);
@@ -177,6 +180,7 @@ public class MenuTests : GameTest
 		Assert.Equal("game-secret", phm.secretAndroid);
 		Assert.Equal("game-token", PlayerPrefs.GetString("ph-token"));
 		Assert.Equal("dev@studio.example", PlayerPrefs.GetString("ph-developer-username"));
+		Assert.False(PlayerPrefs.HasKey("ph-developer-password"));
 
 		Type(menu.phTokenTextfield, "edited-token");
 		Assert.Equal("edited-token", phm.tokenAndroid);
