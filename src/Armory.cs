@@ -224,7 +224,7 @@ public class Armory : MonoBehaviour, IGetSaved {
 			if (selectUp)
 			       index = ( index = index + 1 ) % weapons.Length;
 			else
-				index -= 1;
+				index = ( index + weapons.Length - 1 ) % weapons.Length;
 			ammoAmount = weapons[index].CurrentAmmoAmount;
 		}
 		
@@ -263,12 +263,12 @@ public class Armory : MonoBehaviour, IGetSaved {
 	
 	void OnOutOfAmmo()
 	{
-		int index = currentWeapon - 1;
+		int index = ( currentWeapon + weapons.Length - 1 ) % weapons.Length;
 		int ammoAmount = weapons[index].CurrentAmmoAmount;
 		
 		while( ammoAmount <= 0 && ammoAmount != -1 )
 		{
-			index -= 1;
+			index = ( index + weapons.Length - 1 ) % weapons.Length;
 			ammoAmount = weapons[index].CurrentAmmoAmount;
 		}
 		
@@ -292,7 +292,8 @@ public class Armory : MonoBehaviour, IGetSaved {
 				{
 					if(w.CurrentAmmoAmount < w.maxAmmoCount || w.maxAmmoCount == 0 || w.infiniteAmmo == true)
 					{
-						w.autoFire.ammo += quantity;
+						if(w.autoFire.ammo != -1)
+							w.autoFire.ammo += quantity;
 						if(w.maxAmmoCount != 0 && w.autoFire.ammo > w.maxAmmoCount)
 							w.autoFire.ammo = w.maxAmmoCount;
 						foundIt = true;
@@ -304,7 +305,9 @@ public class Armory : MonoBehaviour, IGetSaved {
 			{
 				if (w.name == weaponName)
 				{
-					w.autoFire.ammo += quantity;
+					if (w.autoFire.ammo != -1)
+						w.autoFire.ammo += quantity;
+					foundIt = true;
 					break;
 				}
 			}

@@ -122,9 +122,11 @@ public class RealBullet : MonoBehaviour
     {
         if (connected)
         {
-            // Hiding the renderers on every client makes the bullet vanish at once, even though
-            // only the owner calls the network destroy.
+            // Hiding the renderers and stopping the bullet on every client makes it vanish at once,
+            // and hit or move no more, even though only the owner calls the network destroy.
             foreach (Renderer r in renderers) r.enabled = false;
+            collider.enabled = false;
+            enabled = false;
 
             if (pv.isMine) Invoke("DestroyIt", wait ? 2 : 0);
         }

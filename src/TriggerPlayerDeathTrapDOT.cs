@@ -5,6 +5,7 @@
  */
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 
 public class TriggerPlayerDeathTrapDOT : MonoBehaviour
 {
@@ -14,8 +15,8 @@ public class TriggerPlayerDeathTrapDOT : MonoBehaviour
 
     private Stats stats;
     private YieldInstruction tickYieldTime;
-    private bool doApplyDamage;
-    private int playerID;
+    private Dictionary<Stats, int> entries = new Dictionary<Stats, int>();
+    private int entryCount;
 
     private void Awake() 
     {
@@ -27,25 +28,28 @@ public class TriggerPlayerDeathTrapDOT : MonoBehaviour
         stats = collider.transform.GetComponentInChildren<Stats>();
         if(stats)
         {
-            StartCoroutine( ApplyDamage( stats ) );
+            entries[stats] = ++entryCount;
+            StartCoroutine( ApplyDamage( stats, entryCount ) );
         }
     }
 
     private void OnTriggerExit( Collider collider )
     {
-        // Clears one flag shared by every running damage coroutine, so any exit ends all of them.
-        doApplyDamage = false;
+        // Ends the damage of the object that left; each entry's coroutine stops once it is not the object's latest.
+        Stats left = collider.transform.GetComponentInChildren<Stats>();
+        if(left)
+            entries.Remove( left );
     }
 
-    private IEnumerator ApplyDamage( Stats stats )
+    private IEnumerator ApplyDamage( Stats stats, int entry )
     {
-        doApplyDamage = true;
         bool connected = PhotonNetwork.connected; // moved this out of the while loop to see if PhotonNetwork.connected gets called twice in one frame (a bug in the SDK)
-        if ( connected ) playerID = PhotonView.Get( stats ).viewID.ID;
+        int playerID = connected ? PhotonView.Get( stats ).viewID.ID : 0;
         // Computed once on entry. With 250 health and 5 ticks each tick is 50. With 60 health,
         // 60/5 = 12 is below the 20 minimum, so 20 is used.
         float amtToApplyPerTick = Mathf.Max( this.minDamagePerTick, stats.health / numTicks );
-        while( doApplyDamage && stats.health > 0 )
+        int latest;
+        while( entries.TryGetValue( stats, out latest ) && latest == entry && stats.health > 0 )
         {
             if ( connected )
                 stats.OnDamage( amtToApplyPerTick, Vector3.down, WeaponType.Chemical, playerID ); // added playerID to fix the fact that the room owner would have an ID of '0'.

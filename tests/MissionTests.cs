@@ -154,7 +154,8 @@ public class MissionTests : GameTest
 		Assert.Equal("ARMORY ACCESS GRANTED", hud.splatHUD.splatLabel.text);
 	}
 
-	// J35: AutoSaveNow from a level trigger saves the progress and every registered IGetSaved; a new run reads them back
+	// J35: AutoSaveNow from a level trigger saves the progress and every registered IGetSaved; the save manager's Load takes
+	// them back, and so does a new run
 	[Fact]
 	public void ACheckpointIsReadBackByTheNextRun()
 	{
@@ -176,6 +177,9 @@ public class MissionTests : GameTest
 		Walk(player.gameObject, new Vector3(0f, 0f, 10f));
 		GameSaveManager.OnSaved -= onSaved;
 		Assert.Equal(1, saved);
+		player.SendMessage("PickupHead");
+		GameSaveManager.Instance.Load();
+		Assert.Equal(2, player.Heads);
 
 		Host.Reset(dataPath);
 		Listen();

@@ -274,6 +274,51 @@ public class PlayerTests : GameTest
 		Assert.Empty(errors);
 	}
 
+	// a first weapon with a count of its own (not endless) that runs dry gives way downward, round to the last weapons, to
+	// the one with ammo; chosen again while empty it does the same
+	[Fact]
+	public void AnEmptyFirstWeaponGivesWayRoundToTheLastWithAmmo()
+	{
+		Assert.True(Boot());
+		VirtualGoodsManager.instance.FindGoodByName("rapidfire_ammo").quantity = 10;
+		MakeEnemy(new Vector3(0f, 0f, 6f));
+		MakePlayer();
+		armory.weapons[0].CurrentAmmoAmount = 2;
+
+		Touch(1, firePad, 0f, 0.5f);
+		Assert.True(Host.RunUntil(() => armory.CurrentWeaponIndex == 1, 2f));
+		Assert.Equal(0, armory.weapons[0].CurrentAmmoAmount);
+		Host.Lift(1);
+		armory.SelectWeapon(0, false);
+		Assert.Equal(1, armory.CurrentWeaponIndex);
+		Assert.Empty(errors);
+	}
+
+	// online (a room of the arena, its player settings): the player's own armory, and an ammo pickup for its endless pistol
+	// selects the pistol and leaves it endless
+	[Fact]
+	public void AnOnlinePickupForTheEndlessPistolLeavesItEndless()
+	{
+		Assert.True(Boot());
+		PhotonNetwork.ConnectUsingSettings("1");
+		PhotonNetwork.CreateRoom("arena", true, true, 2, null, null);
+		GameObject settings = Asleep("Player Settings");
+		settings.AddComponent<PlayerSettingsManagerMP>().textures = new[] { new Texture2D(4, 4) };
+		settings.SetActive(true);
+		GameObject go = Asleep("Player", typeof(PhotonView));
+		armory = go.AddComponent<Armory>();
+		armory.weapons = new[] {
+			Weapon(go, "pistol", "", WeaponType.Ballistic, typeof(AutoFireSingleBullet), null),
+			Weapon(go, "rapidfire", "rapidfire_ammo", WeaponType.Energy, typeof(AutoFireSingleBullet), null) };
+		go.SetActive(true);
+		Assert.Equal(1, armory.CurrentWeaponIndex);
+
+		Assert.True(armory.AddAmmo("pistol", 50));
+		Assert.Equal(0, armory.CurrentWeaponIndex);
+		Assert.Equal(-1, armory.CurrentWeapon.CurrentAmmoAmount);
+		Assert.Empty(errors);
+	}
+
 	// the laser sight bought in the store is on for every weapon, its pointer on what the weapon would hit
 	[Fact]
 	public void AnOwnedLaserSightPointsAtTheTarget()
@@ -540,6 +585,34 @@ public class PlayerTests : GameTest
 		Assert.Empty(errors);
 	}
 
+	// online a bolt that hits is hidden at once and goes no further: the wall behind the first sounds no hit; its owner
+	// removes it after the wait
+	[Fact]
+	public void AnOnlineBoltThatHitsGoesNoFurther()
+	{
+		Assert.True(Boot());
+		Make("MaterialImpactManager").AddComponent<MaterialImpactManager>().defaultBulletHitSound = new AudioClip { name = "ricochet" };
+		for (int i = 0; i < 2; i++) Make("Wall", typeof(BoxCollider)).transform.position = new Vector3(0f, 1f, 3f + 2f * i);
+		GameObject prefab = Host.Prefab("Bolt");
+		prefab.AddComponent<PhotonView>();
+		prefab.AddComponent<SphereCollider>().isTrigger = true;
+		prefab.AddComponent<Rigidbody>().useGravity = false;
+		var flight = prefab.AddComponent<RealBullet>();
+		flight.speed = 20f;
+		flight.lifeTime = 4f;
+		flight.renderers = new Renderer[] { prefab.AddComponent<MeshRenderer>() };
+		PhotonNetwork.ConnectUsingSettings("1");
+		PhotonNetwork.CreateRoom("arena", true, true, 2, null, null);
+
+		GameObject bolt = PhotonNetwork.Instantiate("Bolt", new Vector3(0f, 1f, 0f), Quaternion.identity, 0, new object[] { 1 });
+		Host.RunFor(0.5f);
+		Assert.Equal(1, Sounds("ricochet"));
+		Assert.False(bolt.renderer.enabled);
+		Host.RunFor(2f);
+		Assert.True(bolt == null);
+		Assert.Empty(errors);
+	}
+
 	// a shell hurts by range: a close target takes the full damage, one at mid range a third, a far one a fifth
 	[Fact]
 	public void AShotgunShellHurtsLessTheFurtherTheTarget()
@@ -644,6 +717,30 @@ public class PlayerTests : GameTest
 		body.Move(new Vector3(0f, 0f, -6f));
 		Host.RunFor(2f);
 		Assert.Equal(65f, stats.health);
+		Assert.Empty(errors);
+	}
+
+	// the death trap keeps each one inside apart: a player who steps out and back within a tick is hurt once a tick, and
+	// an enemy standing in it goes on being hurt after the player has left
+	[Fact]
+	public void TheDeathTrapHurtsEachOneInsideOnceATick()
+	{
+		Assert.True(Boot());
+		Player player = MakePlayer();
+		Stats enemy = MakeEnemy(new Vector3(1.5f, 0f, 6f));
+		enemy.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+		MakeZone("AcidPool", new Vector3(0f, 0f, 6f), typeof(TriggerPlayerDeathTrapDOT));
+
+		Walk(player.gameObject, new Vector3(0f, 0f, 6f));
+		Host.RunFor(0.5f);
+		Walk(player.gameObject, Vector3.zero);
+		Walk(player.gameObject, new Vector3(0f, 0f, 6f));
+		Host.RunFor(1.1f);
+		Assert.Equal(65f, stats.health);
+		Walk(player.gameObject, Vector3.zero);
+		Host.RunFor(1.5f);
+		Assert.Equal(65f, stats.health);
+		Assert.Equal(20f, enemy.health);
 		Assert.Empty(errors);
 	}
 }
