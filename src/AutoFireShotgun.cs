@@ -15,7 +15,7 @@ public class AutoFireShotgun : AutoFire
 	private List<RaycastHit> hits = new List<RaycastHit>(5);
 	private SimpleBullet[] bullets = new SimpleBullet[5];
 
-	static float[] ranges = {1, 10, 25};
+	float[] ranges = {1, 10, 25};
 	static float[] radii = {0.1f, 0.5f, 0.75f};
 
 	protected override void Awake()
@@ -95,7 +95,7 @@ public class AutoFireShotgun : AutoFire
 						if(PhotonNetwork.connected == true)
 						{
 							if(gameObject.tag == "Player")
-								stats.OnNetworkDamage( damagePerSecond / frequency, spawnPoint.forward, weaponType, playerPhotonViewID, PhotonView.Get(stats).viewID.ID);
+								stats.OnNetworkDamage( dmg, spawnPoint.forward, weaponType, playerPhotonViewID, PhotonView.Get(stats).viewID.ID);
 							// otherwise we are dealing with weird multiplayer weapons from the map that don't have proper owners. 
 						}
 						else

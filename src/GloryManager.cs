@@ -30,7 +30,7 @@ public class GloryManager : MonoBehaviour
 	
 	private Dictionary<string, Glory> glamour = new Dictionary<string, Glory>(32);
 	private Dictionary<string, List<Glory>> groups = new Dictionary<string, List<Glory>>(4);
-	private List<GameObject> customListeners = null;
+	private List<GameObject> customListeners = new List<GameObject>(4);
 	private bool autoSavingEnabled = false;
 	private bool dirty = false;
 	

@@ -42,6 +42,7 @@ public class TriggerOnMouseOrJoystick : MonoBehaviour
             if (joysticks[0].IsFingerDown())
             {
                 mouseDownSignals.SendSignals(this);                
+                isUp = true;
             }            
         }
     }
