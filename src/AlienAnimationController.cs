@@ -61,6 +61,11 @@ public class AlienAnimationController : CharacterAnimationController {
 		Invoke("Stretch", Random.Range(stretchCheckTime - 1f, stretchCheckTime + 1f));
 	}
 	
+	void OnDestroy() {
+		
+		if(Player.Instance) Player.Instance.Stats.OnDied -= HandlePlayerStatsOnDied;
+	}
+	
 	
 	void HandlePlayerStatsOnDied(Stats stats) {
 		

@@ -48,7 +48,7 @@ public abstract class CircuitNode : MonoBehaviour
 
 	protected virtual void UpdateAppearance()
 	{
-		Color c = circuit.IsOn ? stateOn : stateOff;
+		Color c = IsOn ? stateOn : stateOff;
 		
 		if(renderer) renderer.material.color = c;
 		if(stateLight) stateLight.color = c;

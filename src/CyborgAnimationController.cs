@@ -58,6 +58,11 @@ public class CyborgAnimationController : CharacterAnimationController {
 		animation.Play("idle");
 	}
 	
+	void OnDestroy() {
+		
+		if(Player.Instance) Player.Instance.Stats.OnDied -= HandlePlayerStatsOnDied;
+	}
+	
 	void Update() {
 		
 		animation.Blend("run", targetMovementWeight, 0.5f);

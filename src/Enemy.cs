@@ -247,6 +247,19 @@ public class Enemy : MonoBehaviour
 		}
 	}
 
+	void OnDestroy ()
+	{
+		if (playerStats != null)
+		{
+			playerStats.OnDied -= new Stats.StatsHandler(OnPlayerDied);
+		}
+
+		foreach (AlarmController alarm in FindObjectsOfType(typeof(AlarmController)))
+		{
+			alarm.HandleNotifyEnemies -= HandleHandleNotifyEnemies;
+		}
+	}
+
 	void LateUpdate ()
 	{
 		if (isEngagingPlayer && stats.IsAlive && !isRobotWarrior)

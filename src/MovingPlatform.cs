@@ -24,7 +24,9 @@ public class MovingPlatform : MonoBehaviour {
 	
 	void OnTriggerExit(Collider other)
 	{
-		if (rider != null)
+		Transform t = other.transform;
+		while (t != null && t != rider) t = t.parent;
+		if (rider != null && t == rider)
 		{
 			rider.transform.parent = null;
 			rider = null;

@@ -82,6 +82,12 @@ public class RobotWarriorAnimationController : CharacterAnimationController
 		}
 	}
 
+	private void OnDestroy()
+	{
+		if( player )
+			player.GetComponent<Stats>().OnDied -= HandlePlayerStatsOnDied;
+	}
+
 	private void Update()
 	{
 		// Moves the walk weight toward 0 or 1 over half a second. With runSpeedFactor 5, an agent

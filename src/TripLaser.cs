@@ -43,10 +43,10 @@ public class TripLaser : MonoBehaviour
 
         lRenderer = gameObject.GetComponent<LineRenderer>();
 
+        material = Application.isPlaying ? renderer.material : renderer.sharedMaterial;
+
         if(!Application.isEditor)
         {
-            material = renderer.material;
-
             StartCoroutine(ChoseNewAnimationTargetCoroutine());
         }
 

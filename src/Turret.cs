@@ -69,7 +69,9 @@ public class Turret : MonoBehaviour {
 	}
 	
 	void OnTriggerExit (Collider other) {
-    enabled = false;
+		if (other.tag == "Player") {
+			enabled = false;
+		}
 	}
 
 	void Update () {

@@ -1,7 +1,7 @@
 /*
- * Lets a turret hurt the player at close range. Entering or leaving this trigger sets
- * playerUpMyAss on the turret's AutoFireMultiMuzzle, and while the turret fires, the player Stats
- * cached in Start takes timed damage with a hit sound.
+ * Lets a turret hurt the player at close range. The player entering or leaving this trigger sets
+ * playerUpMyAss on the turret's AutoFireMultiMuzzle, and while the turret fires and he stays in it,
+ * the player Stats cached in Start takes timed damage with a hit sound.
  */
 using UnityEngine;
 
@@ -40,21 +40,22 @@ public class UpTurretsAss : MonoBehaviour
 	}
 	  
 	/// <summary>
-	/// No collider or tag test, so any object entering or leaving sets the flag.
+	/// Only the player entering or leaving sets the flag.
 	/// </summary>
-	void OnTriggerEnter () {
-		turretAutofireScript.playerUpMyAss = true;
+	void OnTriggerEnter ( Collider other ) {
+		if (other.tag == "Player")
+			turretAutofireScript.playerUpMyAss = true;
 		}
 	
-	void OnTriggerExit () {
-		turretAutofireScript.playerUpMyAss = false;
+	void OnTriggerExit ( Collider other ) {
+		if (other.tag == "Player")
+			turretAutofireScript.playerUpMyAss = false;
 	}
 	
 	void OnTriggerStay ( Collider other ) {
 		
-			// Any collider staying inside drives the damage, and the damage always goes to the
-			// cached player.
-			if (turretAutofireScript.firing) {
+			// Only the player staying inside drives the damage, which goes to the cached player.
+			if (turretAutofireScript.firing && other.tag == "Player") {
 				// Each hit is damagePerSecond / frequency, at most frequency times a second. For
 				// example, 30 DPS at 3 per second gives 10 damage every third of a second.
 				if ( Time.time > lastDamageTime + (1/frequency) )

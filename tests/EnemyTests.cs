@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -122,7 +123,7 @@ public class EnemyTests : GameTest
 	}
 
 	// J22 (and J21's ranged attack): a cyborg runs its patrol toward the player, stops to shoot him with its gun pose up,
-	// and plays its death when shot dead
+	// and plays its death when shot dead; destroyed, it leaves no handler on the player's death
 	[Fact]
 	public void CyborgAnimatesPatrolAttackAndDeath()
 	{
@@ -146,6 +147,10 @@ public class EnemyTests : GameTest
 		Host.RunFor(0.5f);
 		Assert.True(animation["death"].enabled);
 		Assert.False(cyborg.rangedWeapons[0].firing);
+		UnityEngine.Object.Destroy(cyborg.gameObject);
+		Host.Frame();
+		var died = (Delegate)typeof(Stats).GetField("OnDied", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(player.Stats);
+		Assert.DoesNotContain(died?.GetInvocationList() ?? new Delegate[0], d => d.Target is UnityEngine.Object o && o == null);
 		Assert.Empty(errors);
 	}
 
@@ -226,8 +231,8 @@ public class EnemyTests : GameTest
 		Assert.Empty(errors);
 	}
 
-	// J24: a turret turns to the player in its sensor at its rotate speed, fires at him, and stops when its circuit goes
-	// off
+	// J24: a turret turns to the player in its sensor at its rotate speed, fires at him, follows him there when something
+	// else has left its sensor, and stops when its circuit goes off
 	[Fact]
 	public void TurretTurnsFiresAndObeysItsCircuit()
 	{
@@ -252,6 +257,13 @@ public class EnemyTests : GameTest
 		Assert.True(Host.RunUntil(() => player.Stats.health < 100f, 3f));
 		Host.RunFor(1f);
 		Assert.True(Vector3.Angle(head.transform.forward, Vector3.right) < 1f);
+		var crate = Make("Crate", typeof(CharacterController)).GetComponent<CharacterController>();
+		crate.transform.position = new Vector3(0f, 0f, -5f);
+		Host.RunFrames(2);
+		crate.Move(new Vector3(0f, 0f, -20f));
+		player.GetComponent<CharacterController>().Move(new Vector3(0f, 0f, 4f));
+		Host.RunFor(1f);
+		Assert.True(Vector3.Angle(head.transform.forward, new Vector3(5f, 0f, 4f)) < 1f);
 
 		circuit.Toggle();
 		Host.RunFor(0.5f);
@@ -271,11 +283,7 @@ public class EnemyTests : GameTest
 		robot.layer = LayerMask.NameToLayer("Enemy");
 		robot.transform.rotation = Quaternion.LookRotation(Vector3.back);
 		AutoFireMultiMuzzle guns = MultiMuzzle(robot.transform);
-		var blank = new GameObject("Point Blank");
-		blank.transform.parent = robot.transform;
-		blank.AddComponent<SphereCollider>().isTrigger = true;
-		blank.GetComponent<SphereCollider>().radius = 2f;
-		var upMyAss = blank.AddComponent<UpRobotsAss>();
+		var upMyAss = PointBlank(robot.transform).AddComponent<UpRobotsAss>();
 		upMyAss.robotAutoFireScript = guns;
 		upMyAss.weaponCountMultiplier = 2;
 		var crate = Make("Crate", typeof(BoxCollider), typeof(Stats), typeof(Rigidbody));
@@ -293,6 +301,27 @@ public class EnemyTests : GameTest
 		Host.RunFor(0.5f);
 		Assert.Equal(80f, player.Stats.health, 3);
 		Assert.Equal(100f, crate.GetComponent<Stats>().health);
+		Assert.Empty(errors);
+	}
+
+	// J24: a turret's point-blank trigger hurts the player standing in it while its guns fire, and nobody while only
+	// something else stands in it
+	[Fact]
+	public void TurretHurtsOnlyThePlayerAtPointBlank()
+	{
+		Player player = MakePlayer(new Vector3(10f, 0f, 0f));
+		Make("Crate", typeof(CharacterController)).transform.position = new Vector3(0f, 0f, 1f);
+		var turret = Asleep("Turret");
+		AutoFireMultiMuzzle guns = MultiMuzzle(turret.transform);
+		PointBlank(turret.transform).AddComponent<UpTurretsAss>().turretAutofireScript = guns;
+		turret.SetActive(true);
+		guns.OnStartFire();
+
+		Host.RunFor(1f);
+		Assert.Equal(100f, player.Stats.health);
+		player.GetComponent<CharacterController>().Move(new Vector3(-9f, 0f, -1f));
+		Host.RunFor(0.51f);
+		Assert.Equal(100f - 5 * 2f, player.Stats.health, 3);
 		Assert.Empty(errors);
 	}
 
@@ -559,6 +588,16 @@ public class EnemyTests : GameTest
 		guns.bulletPrefab = Host.Prefab("Tracer");
 		guns.bulletPrefab.AddComponent<SimpleBullet>();
 		return guns;
+	}
+
+	// a point-blank trigger, 2 units round the holder
+	protected static GameObject PointBlank(Transform holder)
+	{
+		var blank = new GameObject("Point Blank");
+		blank.transform.parent = holder;
+		blank.AddComponent<SphereCollider>().isTrigger = true;
+		blank.GetComponent<SphereCollider>().radius = 2f;
+		return blank;
 	}
 
 	// the main camera with its shake

@@ -294,6 +294,24 @@ public class LevelTests : GameTest
 		Assert.Empty(errors);
 	}
 
+	// a node unpaired from its circuit keeps its looks when the circuit toggles
+	[Fact]
+	public void ANodeUnpairedFromItsCircuitNoLongerFollowsIt()
+	{
+		Circuit circuit = MakeCircuit(true);
+		var device = Make("Device", typeof(MeshRenderer)).AddComponent<Device>();
+		device.stateOn = Color.blue;
+		device.stateOff = Color.gray;
+		circuit.nodes.Add(device);
+		Host.RunFrames(1);
+		Assert.Equal(Color.blue, device.renderer.material.color);
+
+		device.PairNode(circuit, false);
+		circuit.Toggle();
+		Assert.Equal(Color.blue, device.renderer.material.color);
+		Assert.Empty(errors);
+	}
+
 	// a switch group turns its circuit on only once every switch in it is on
 	[Fact]
 	public void ASwitchGroupTurnsItsCircuitOnOnlyWhenAllItsSwitchesAreOn()
@@ -314,7 +332,8 @@ public class LevelTests : GameTest
 		Assert.Empty(errors);
 	}
 
-	// the moving platform carries the player who steps on it towards its destination
+	// the moving platform carries the player who steps on it towards its destination, though a crate gets on and off
+	// beside him
 	[Fact]
 	public void TheMovingPlatformCarriesThePlayer()
 	{
@@ -324,6 +343,10 @@ public class LevelTests : GameTest
 		platform.destination.position = new Vector3(0f, 0f, 15f);
 
 		Walk(player, new Vector3(0f, 0f, 5f));
+		var crate = Make("Crate", typeof(CharacterController)).GetComponent<CharacterController>();
+		crate.transform.position = platform.transform.position;
+		Host.RunFrames(2);
+		crate.Move(new Vector3(20f, 0f, 0f));
 		Host.RunFor(3f);
 		Assert.True(platform.transform.position.z > 12f);
 		Assert.Equal(platform.transform.position, player.transform.position);
