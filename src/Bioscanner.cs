@@ -274,7 +274,7 @@ public class Bioscanner : MonoBehaviour
 		
 		while( fadeIn ? color.a < maxRingOpacity : color.a > 0f )
 		{
-			float t = (Time.time-startTime) * timeMultiplier;
+			float t = (Time.time-startTime) / timeMultiplier;
 			actualMarkerOpacity = Mathf.Lerp( markerStartValue, markerEndValue, t );
 			color.a = Mathf.Lerp( ringStartValue, ringEndValue, t );
 			

@@ -175,6 +175,7 @@ public class Enemy : MonoBehaviour
 		stats = GetComponent<Stats>();
 		stats.armor = 0f;
 		stats.maxArmor = 0f;
+		originalRegenSpeed = stats.healthRegenerateSpeed;
         waypointFollower = GetComponent<WaypointFollower>();
 
         if (waypointFollower != null)
@@ -352,7 +353,7 @@ public class Enemy : MonoBehaviour
 
 		Vector3 toTarget = transformOfInterest.position - transform.position;
 
-		return (Vector3.Dot (transform.forward, toTarget) >= Mathf.Cos (Mathf.Deg2Rad * fieldOfView)) ? true : false;
+		return (Vector3.Dot (transform.forward, toTarget.normalized) >= Mathf.Cos (Mathf.Deg2Rad * fieldOfView)) ? true : false;
 	}
 
 	void HandleHandleNotifyEnemies (AlarmController.AlertLevel alertLevel)

@@ -26,6 +26,8 @@ public class FogOfWarSpawner : MonoBehaviour {
 				}
 			}
 
+			fowIndex = Mathf.Min(fowIndex, fogOfWarPrefabs.Length - 1);
+
 			fowInstance = Instantiate(fogOfWarPrefabs[fowIndex],
 			                           transform.position,
 			                           transform.rotation) as GameObject;
@@ -33,7 +35,7 @@ public class FogOfWarSpawner : MonoBehaviour {
 	}
 
 	private void Start() {
-		StickToTransformPosition sticker = fowInstance.GetComponent<StickToTransformPosition>();
+		StickToTransformPosition sticker = fowInstance ? fowInstance.GetComponent<StickToTransformPosition>() : null;
 
 		if (sticker != null) {
 			sticker.stickTo = Player.instanceGO.transform;

@@ -111,7 +111,7 @@ public class Forcefield : Device
 		}
 		
 		// This is effectively coming online when the powerOnAudioSource is 0 or null
-		if(onAudioSource) onAudioSource.Play ();
+		if(onAudioSource && IsOn) onAudioSource.Play ();
 	}
 
 	private void PowerDown()

@@ -15,6 +15,7 @@ public class MessageTrigger : MonoBehaviour {
 		if (collider == null) 
 		{ 
 			Debug.LogError("message trigger has no collider"); 
+			return;
 		}
 		collider.isTrigger = true;
 	}

@@ -122,12 +122,15 @@ public class RobotWarriorAnimationController : CharacterAnimationController
 		targetMovementWeight = 1;
 
 		// The guard keeps a single pair of step coroutines running; starting a second pair while
-		// walking would double the footsteps.
+		// walking would double the footsteps. A pair from an earlier walk may still be waiting, so
+		// it is stopped first.
 		if( isWalking == false )
 		{
 			isWalking = true;
-			StartCoroutine( PlayRightStepAudio() );
-			StartCoroutine( PlayLeftStepAudio() );
+			StopCoroutine( "PlayRightStepAudio" );
+			StopCoroutine( "PlayLeftStepAudio" );
+			StartCoroutine( "PlayRightStepAudio" );
+			StartCoroutine( "PlayLeftStepAudio" );
 		}
 	}
 

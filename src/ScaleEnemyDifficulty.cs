@@ -51,6 +51,11 @@ public class ScaleEnemyDifficulty : MonoBehaviour
 		}
 	}
 
+	private void OnDisable()
+	{
+		Player.OnPlayerSpawned -= HandlePlayerOnPlayerSpawned;
+	}
+
 	private void Scale( Player player )
 	{
 		float playerLevel = player.Level;

@@ -92,7 +92,7 @@ public class Turret : MonoBehaviour {
   
   private bool CanSee (Transform transformOfInterest) {
     Vector3 targetDirection = transformOfInterest.position - transform.position;
-    float deltaAngle = Vector3.Dot (transform.forward, targetDirection);
+    float deltaAngle = Vector3.Dot (transform.forward, targetDirection.normalized);
     float minimumAngle = Mathf.Cos (Mathf.Deg2Rad * halfFOV);
     return deltaAngle >= minimumAngle;
   }

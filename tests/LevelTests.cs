@@ -635,7 +635,7 @@ public class LevelTests : GameTest
 		scanner.effectiveRange = 15f;
 		scanner.maximumTracks = 8;
 		scanner.maxRingOpacity = scanner.maxMarkerOpacity = 1f;
-		scanner.fadeInTime = scanner.fadeOutTime = 4f;
+		scanner.fadeInTime = scanner.fadeOutTime = 0.25f;
 		player.SetActive(true);
 		h.SetActive(true);
 	}
