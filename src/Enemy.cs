@@ -175,6 +175,7 @@ public class Enemy : MonoBehaviour
 		stats = GetComponent<Stats>();
 		stats.armor = 0f;
 		stats.maxArmor = 0f;
+		originalRegenSpeed = stats.healthRegenerateSpeed;
         waypointFollower = GetComponent<WaypointFollower>();
 
         if (waypointFollower != null)
@@ -244,6 +245,19 @@ public class Enemy : MonoBehaviour
 		if (rangedWeapons.Length > 0)
 		{
 			SendMessage("SetRangedWeapon", rangedWeapons[currentRangedWeapon]);
+		}
+	}
+
+	void OnDestroy ()
+	{
+		if (playerStats != null)
+		{
+			playerStats.OnDied -= new Stats.StatsHandler(OnPlayerDied);
+		}
+
+		foreach (AlarmController alarm in FindObjectsOfType(typeof(AlarmController)))
+		{
+			alarm.HandleNotifyEnemies -= HandleHandleNotifyEnemies;
 		}
 	}
 
@@ -339,7 +353,7 @@ public class Enemy : MonoBehaviour
 
 		Vector3 toTarget = transformOfInterest.position - transform.position;
 
-		return (Vector3.Dot (transform.forward, toTarget) >= Mathf.Cos (Mathf.Deg2Rad * fieldOfView)) ? true : false;
+		return (Vector3.Dot (transform.forward, toTarget.normalized) >= Mathf.Cos (Mathf.Deg2Rad * fieldOfView)) ? true : false;
 	}
 
 	void HandleHandleNotifyEnemies (AlarmController.AlertLevel alertLevel)

@@ -82,6 +82,12 @@ public class RobotWarriorAnimationController : CharacterAnimationController
 		}
 	}
 
+	private void OnDestroy()
+	{
+		if( player )
+			player.GetComponent<Stats>().OnDied -= HandlePlayerStatsOnDied;
+	}
+
 	private void Update()
 	{
 		// Moves the walk weight toward 0 or 1 over half a second. With runSpeedFactor 5, an agent
@@ -116,12 +122,15 @@ public class RobotWarriorAnimationController : CharacterAnimationController
 		targetMovementWeight = 1;
 
 		// The guard keeps a single pair of step coroutines running; starting a second pair while
-		// walking would double the footsteps.
+		// walking would double the footsteps. A pair from an earlier walk may still be waiting, so
+		// it is stopped first.
 		if( isWalking == false )
 		{
 			isWalking = true;
-			StartCoroutine( PlayRightStepAudio() );
-			StartCoroutine( PlayLeftStepAudio() );
+			StopCoroutine( "PlayRightStepAudio" );
+			StopCoroutine( "PlayLeftStepAudio" );
+			StartCoroutine( "PlayRightStepAudio" );
+			StartCoroutine( "PlayLeftStepAudio" );
 		}
 	}
 
