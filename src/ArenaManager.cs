@@ -155,12 +155,15 @@ public class ArenaManager : Photon.MonoBehaviour
 
 	/// <summary>
 	/// Any player reaching maxKills ends the round for everyone through OnKillLimitReached. For
-	/// example, with maxKills 20 the twentieth kill triggers it.
+	/// example, with maxKills 20 the twentieth kill triggers it; that counter's later kills in this
+	/// scene end nothing more.
 	/// </summary>
 	void HandleKillCounterOnNumKillsChanged(KillCounterMP playerKillCounter)
 	{
-		if(playerKillCounter.Kills >= maxKills)
+		if(playerKillCounter.Kills >= maxKills) {
+			playerKillCounter.OnNumKillsChanged -= HandleKillCounterOnNumKillsChanged;
 			OnKillLimitReached();
+		}
 	}
 	
 	void Start()
@@ -357,13 +360,16 @@ public class ArenaManager : Photon.MonoBehaviour
 		
 		// Loop remaining time.
 		while(timeRemaining > 0) {
-			// The post-decrement passes the value before it is decremented, so the first tick
-			// reports the full time.
-			OnClockTick(timeRemaining--);
+			// The tick passes the value before it is decremented, so the first tick reports the
+			// full time.
+			if(OnClockTick != null)
+				OnClockTick(timeRemaining);
+			timeRemaining--;
 			yield return second;
 		}
 
-		OnClockTick(timeRemaining);
+		if(OnClockTick != null)
+			OnClockTick(timeRemaining);
 		if(PhotonNetwork.isMasterClient)
 			ScenePhotonView.RPC("EndGameOverNetwork", PhotonTargets.All, false);
 	}
@@ -405,9 +411,11 @@ public class ArenaManager : Photon.MonoBehaviour
 
 	/// <summary>
 	/// Invoked five seconds after enough players are present; starts the round on all clients with
-	/// the countdown.
+	/// the countdown, unless an earlier join's call already did.
 	/// </summary>
 	void LetsStartTheGame() {
+		if(gameRunning)
+			return;
 		ScenePhotonView.RPC("StartGameOverNetwork", PhotonTargets.All, timeRemaining, false);
 		gameRunning = true;
 	}
@@ -618,13 +626,13 @@ public class ArenaManager : Photon.MonoBehaviour
 
 	/// <summary>
 	/// Each player's kill count is read from the KillCounterMP on the child "Player" of a scene
-	/// object named after that player.
+	/// object named after that player; a player who has no such object yet is left out.
 	/// </summary>
 	private void SortPlayersByKills() {
 		// Create current kills list.
 		killTally = new List<KeyValuePair<PhotonPlayer,int>>(PhotonNetwork.room.playerCount);
 		foreach(PhotonPlayer player in PhotonNetwork.playerList) {
-			if(player is PhotonPlayer)
+			if(player is PhotonPlayer && GameObject.Find(player.name) is GameObject)
 			killTally.Add(new KeyValuePair<PhotonPlayer,int>(player, GameObject.Find(player.name).transform.FindChild("Player").GetComponent<KillCounterMP>().Kills));
 		}
 

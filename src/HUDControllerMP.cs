@@ -217,6 +217,7 @@ public class HUDControllerMP : MonoBehaviour {
 	}
 	
 	private void OnDestroy() {
+		PlayerMP.OnPlayerSpawned -= HandlePlayerMPOnPlayerSpawned;
 		ArenaManager.OnGameStart -= HandleArenaManagerOnGameStart;
 		ArenaManager.OnGameStarting -= HandleArenaManagerOnGameStarting;
 		ArenaManager.OnClockTick -= HandleArenaManagerOnClockTick;

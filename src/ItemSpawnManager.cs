@@ -65,6 +65,8 @@ public class ItemSpawnManager : MonoBehaviour {
 		itemSpawners = FindObjectsOfType(typeof(ItemPrefabSpawner)) as ItemPrefabSpawner[];
 		
 		int[] numItems = new int[7];
+		foreach(ItemPrefabSpawner spawner in itemSpawners)
+			++numItems[(int) spawner.itemType];
 		int totalCacheSize = 0;
 		for(int i = 0; i < numItems.Length; ++i) {
 			caches.Add(new ItemCache(i, prefabs[i], numItems[i]));
@@ -111,6 +113,8 @@ public class ItemSpawnManager : MonoBehaviour {
 	}
 	
 	private void OnDrawGizmosSelected() {
+		if(itemSpawners == null)
+			return;
         foreach (ItemPrefabSpawner spawn in itemSpawners)
         if (spawn != null)
             Gizmos.DrawLine(transform.position, spawn.transform.position);

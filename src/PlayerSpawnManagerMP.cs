@@ -113,6 +113,8 @@ public class PlayerSpawnManagerMP : MonoBehaviour {
 		}
 
 		if (psmp != null) {
+			// held for a while, as SpawnIt holds the master's own spawn point, so the next request gets another
+			psmp.StartCoroutine("SetOccupied", true);
 			this.GetComponent<PhotonView>().RPC("SpawnPointReply", player, System.Array.IndexOf(playerSpawners, psmp));
 		}
 	}

@@ -66,12 +66,15 @@ public class MultiplayerTests : GameTest
 		rival.GetComponent<PhotonView>().RPC("RegisterDeathWithShooter", PhotonNetwork.player, shooter);
 		Assert.True(Host.RunUntil(() => { Host.PressButton("Continue"); return Application.loadedLevelName == "mp-underground"; }, 4f));
 
-		// on the next map the round goes on at once, and its kill limit moves the rotation on by one map
+		// on the next map the round goes on at once, and its kill limit moves the rotation on by one map, though the kills go
+		// on and a third player is still loading
 		BuildArena();
 		Host.RunFrames(2);
 		rival = RivalJoins(Vector3.zero);
+		PhotonNetwork.Join("Latecomer");
 		Assert.True(Host.RunUntil(() => hud.clockLabel.text == "4:59", 4f));
 		shooter = arena.LocalPlayerGameObject.GetComponent<PhotonView>().viewID.ID;
+		rival.GetComponent<PhotonView>().RPC("RegisterDeathWithShooter", PhotonNetwork.player, shooter);
 		rival.GetComponent<PhotonView>().RPC("RegisterDeathWithShooter", PhotonNetwork.player, shooter);
 		rival.GetComponent<PhotonView>().RPC("RegisterDeathWithShooter", PhotonNetwork.player, shooter);
 		Assert.True(Host.RunUntil(() => { Host.PressButton("Continue"); return Application.loadedLevelName != "mp-underground"; }, 4f));
@@ -124,6 +127,9 @@ public class MultiplayerTests : GameTest
 		GameObject[] fields = ((ForcefieldManager)Object.FindObjectOfType(typeof(ForcefieldManager))).forcefields;
 		var flags = (bool[])PhotonNetwork.sent.Last(r => r.methodName == "RotateForcefieldsOverNetwork").parameters[0];
 		Assert.Equal(flags, fields.Select(f => f.activeSelf).ToArray());
+		// the item spawn manager keeps a kit of each kind for each of its spawners and hands it out where asked
+		GameObject cached = ItemSpawnManager.instance.Spawn(ItemType.HealthKit, Vector3.one, spawners[0]);
+		Assert.True(cached.activeSelf && cached.transform.position == Vector3.one);
 		Assert.Empty(errors);
 	}
 
@@ -155,6 +161,40 @@ public class MultiplayerTests : GameTest
 		Assert.Equal(Color.red, me.transform.FindChild("Shield").renderer.material.GetColor("_TintColor"));
 		Host.RunFor(3f);
 		Assert.False(stats.invincible);
+		Assert.Empty(errors);
+	}
+
+	// two rivals who come in together start one countdown, and when both respawn at once the master gives them spawn points
+	// of their own
+	[Fact]
+	public void TwoRivalsComingInTogetherStartOneRoundAndSpawnApart()
+	{
+		EnterArena();
+		BuildArena();
+		Host.RunFrames(2);
+		GameObject rival = RivalJoins(Vector3.forward * 5f);
+		GameObject second = RivalJoins(Vector3.back * 5f, "Second");
+		Assert.True(Host.RunUntil(() => hud.clockLabel.text == "4:59", 15f));
+		Assert.Single(PhotonNetwork.sent, r => r.methodName == "StartGameOverNetwork");
+		PhotonView spawns = PhotonView.Get(PlayerSpawnManagerMP.instance);
+		spawns.RPC("SpawnPointRequest", PhotonNetwork.player, rival.GetComponent<PhotonView>().owner);
+		spawns.RPC("SpawnPointRequest", PhotonNetwork.player, second.GetComponent<PhotonView>().owner);
+		var points = PhotonNetwork.sent.Where(r => r.methodName == "SpawnPointReply").Select(r => r.parameters[0]);
+		Assert.Equal(2, points.Distinct().Count());
+		Assert.Empty(errors);
+	}
+
+	// a HUD gone before its player spawned (as when he leaves while the arena loads) takes no part in what follows
+	[Fact]
+	public void AHudGoneBeforeItsPlayerSpawnedStaysOutOfTheRound()
+	{
+		EnterArena();
+		BuildArena();
+		Object.DestroyImmediate(hud.gameObject);
+		Host.RunFrames(2);
+		RivalJoins(Vector3.forward * 5f);
+		Assert.True(Host.RunUntil(() => ArenaManager.gameRunning, 12f));
+		Host.RunFor(9f);
 		Assert.Empty(errors);
 	}
 
@@ -330,9 +370,9 @@ public class MultiplayerTests : GameTest
 	}
 
 	// another client comes into the room: his player, made by his spawner, arrives, and his arena announces him
-	static GameObject RivalJoins(Vector3 at)
+	static GameObject RivalJoins(Vector3 at, string name = "Rival")
 	{
-		PhotonPlayer rival = PhotonNetwork.Join("Rival");
+		PhotonPlayer rival = PhotonNetwork.Join(name);
 		GameObject avatar = PhotonNetwork.InstantiateFor(rival, "PlayerMP", at, Quaternion.Euler(0f, 180f, 0f));
 		ArenaManager.ScenePhotonView.RPC("PlayerJoined", PhotonTargets.All, rival);
 		return avatar.transform.FindChild("Player").gameObject;
