@@ -1,9 +1,9 @@
 /*
  * Swaps the player's camera follow settings (smoothing, preview, preview bias) to this component's
- * values when a second display connects, and back to the values captured in Awake when it
- * disconnects. Because the original values are read only once in Awake, later changes to
- * PlayerMoveController's settings are overwritten on disconnect. The handlers are removed in
- * OnDestroy so the static events don't call a destroyed object.
+ * values when a second display connects, or at Start if one already has, and back to the values
+ * captured in Awake when it disconnects. Because the original values are read only once in Awake,
+ * later changes to PlayerMoveController's settings are overwritten on disconnect. The handlers are
+ * removed in OnDestroy so the static events don't call a destroyed object.
  */
 using UnityEngine;
 
@@ -27,6 +27,14 @@ public class SecondaryDisplayPlayerMovementModifier : MonoBehaviour
 
 		SecondaryDisplayManager.OnSecondaryDisplayConnected += HandleSecondaryDisplayManagerOnSecondaryDisplayConnected;
 		SecondaryDisplayManager.OnSecondaryDisplayDisconnected += HandleSecondaryDisplayManagerOnSecondaryDisplayDisconnected;
+	}
+
+	void Start()
+	{
+		if( SecondaryDisplayManager.Instance != null && SecondaryDisplayManager.Instance.SecondaryDisplay != null )
+		{
+			HandleSecondaryDisplayManagerOnSecondaryDisplayConnected( SecondaryDisplayManager.Instance.SecondaryDisplay );
+		}
 	}
 
 	void OnDestroy()

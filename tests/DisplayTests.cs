@@ -5,7 +5,8 @@ using Xunit;
 
 public class DisplayTests : GameTest
 {
-	// J40: a second display takes the TV camera and the fill camera's clear colour, also for a camera that starts later; all go back when it is unplugged
+	// J40: a second display takes the TV camera and the fill camera's clear colour, also for a camera and a player's camera follow that start
+	// later; all go back when it is unplugged
 	[Fact]
 	public void ASecondDisplayTakesTheCamerasAndGivesThemBack()
 	{
@@ -24,12 +25,15 @@ public class DisplayTests : GameTest
 		Assert.Equal(CameraClearFlags.SolidColor, fill.camera.clearFlags);
 		Assert.Equal(Color.black, fill.camera.backgroundColor);
 		Camera late = Make("LateCamera", typeof(SecondaryDisplayCamera)).camera;
+		var follow = Make("LatePlayer", typeof(CharacterController), typeof(PlayerMoveController), typeof(SecondaryDisplayPlayerMovementModifier)).GetComponent<PlayerMoveController>();
 		Host.Frame();
 		Assert.Equal(1, late.targetDisplay);
+		Assert.Equal(0f, follow.cameraPreview);
 
 		Host.DisconnectDisplay();
 		Host.RunFor(1.1f);
 		Assert.Equal(new[] { 0, 0 }, new[] { tv.targetDisplay, late.targetDisplay });
+		Assert.Equal(2f, follow.cameraPreview);
 		Assert.Equal(CameraClearFlags.Skybox, fill.camera.clearFlags);
 		Assert.Equal(original, fill.camera.backgroundColor);
 		Assert.Empty(errors);
