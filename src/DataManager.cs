@@ -88,11 +88,11 @@ public class DataManager : MonoBehaviour
 	}
 
 	private string KeyPlayer {
-		get { return keyPlayer + ((GamePersist)game).ActiveProfile; }
+		get { return keyPlayer + game.ActiveProfile; }
 	}
 
 	private string KeyState {
-		get { return keyState + keyPlayer + ((GamePersist)game).ActiveProfile; }
+		get { return keyState + keyPlayer + game.ActiveProfile; }
 	}
 	
 	void Awake() {
@@ -112,8 +112,8 @@ public class DataManager : MonoBehaviour
 		}
 		
 		player = new PlayerPersist();
-		((PlayerPersist)player).NumAchievements = numAchievementKeys;
-		((PlayerPersist)player).NumMechanics = numPlayerMechanicsKeys;
+		player.NumAchievements = numAchievementKeys;
+		player.NumMechanics = numPlayerMechanicsKeys;
 		string k = KeyPlayer;
 		if (!Unpersister.Read (player, k)) {
 			Persister.Write(player, k);
@@ -137,7 +137,7 @@ public class DataManager : MonoBehaviour
 	}
 
 	public void ActivateProfile(int profile) {
-		((GamePersist)game).ActiveProfile = profile;
+		game.ActiveProfile = profile;
 		if (!Unpersister.Read (player, KeyPlayer)) {
 			Debug.LogError ("critical error with reading persistance data!");
 		}
@@ -154,7 +154,7 @@ public class DataManager : MonoBehaviour
 	public void SaveProgress() {
 		if(state == null) {
 			state = new StatePersist();
-			((StatePersist)state).NumMechanics = numStateMechanicsKeys;
+			state.NumMechanics = numStateMechanicsKeys;
 		}
 		if(!Persister.Write(state, KeyState)) {
 			Debug.LogError ("critical error with saving progress persistance data!");
@@ -165,7 +165,7 @@ public class DataManager : MonoBehaviour
 	
 	public void LoadProgress() {
 		StatePersist temp = new StatePersist();
-		((StatePersist)temp).NumMechanics = numStateMechanicsKeys;
+		temp.NumMechanics = numStateMechanicsKeys;
 		string k = KeyState;
 		if (!Unpersister.Read (temp, k)) {
 			Persister.Write(temp, k);
@@ -173,19 +173,19 @@ public class DataManager : MonoBehaviour
 				Debug.Log("wrote initial "+k+" data to persistence.");
 			}
 			
-			((PlayerPersist)player).GameInProgress = true;
+			player.GameInProgress = true;
 			SavePlayer();
 			
 			if (!Unpersister.Read (temp, k)) {
 				Debug.LogError ("critical error with reading progress persistance data!");
 			} else {
-				((DataManager)this).State = (StatePersist)temp;
+				State = temp;
 			}
 		} else {
 			if(Application.isEditor) {
 				Debug.Log("read "+k+" data from persistence.");
 			}
-			((DataManager)this).State = (StatePersist)temp;
+			State = temp;
 		}
 		isReady = true;
 		// send message as alternative to subscribing to the event
@@ -197,7 +197,7 @@ public class DataManager : MonoBehaviour
 	}
 	
 	public void ResetProgress() {
-		((PlayerPersist)player).Reset(KeyState);
+		player.Reset(KeyState);
 		state = null;
 		SavePlayer();
 	}
@@ -217,7 +217,7 @@ public class DataManager : MonoBehaviour
 		get { 
 			if(state == null) {
 				state = new StatePersist();
-				((StatePersist)state).NumMechanics = numStateMechanicsKeys;
+				state.NumMechanics = numStateMechanicsKeys;
 			}
 			return state; 
 		}
@@ -227,18 +227,18 @@ public class DataManager : MonoBehaviour
 	}
 	
 	public float MusicVolume {
-		get { if(player != null) { return ((PlayerPersist)player).musicVolume; } return 0.3f; }
-		set { if(player != null) { ((PlayerPersist)player).musicVolume = value; } }
+		get { if(player != null) { return player.musicVolume; } return 0.3f; }
+		set { if(player != null) { player.musicVolume = value; } }
 	}
 	
 	public float EffectsVolume {
-		get { if(player != null) { return ((PlayerPersist)player).effectsVolume; } return 1.0f; }
-		set { if(player != null) { ((PlayerPersist)player).effectsVolume = value; } }
+		get { if(player != null) { return player.effectsVolume; } return 1.0f; }
+		set { if(player != null) { player.effectsVolume = value; } }
 	}
 	
 	public bool MusicDisabled {
-		get { if(player != null) { return ((PlayerPersist)player).muteMusic; } return false; }
-		set { if(player != null) { ((PlayerPersist)player).muteMusic = value; } }
+		get { if(player != null) { return player.muteMusic; } return false; }
+		set { if(player != null) { player.muteMusic = value; } }
 	}
 
 	//getters and setters end before this line ======================================

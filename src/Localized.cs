@@ -21,7 +21,7 @@ public class Localized : MonoBehaviour
 	void Awake()
 	{
 		if (this.component == null)
-			this.component = this.guiText as Component;
+			this.component = this.guiText;
 		
 		if (this.component == null)
 			this.component = this.gameObject.GetComponent(typeof(TextMesh)) as TextMesh;
