@@ -24,7 +24,7 @@ public class ButtonDifficulty : MonoBehaviour {
 			
 			switch(direction) {
 			case Direction.Forward:
-				d = (d = (d + 1)) % allDifficulties;
+				d = (d + 1) % allDifficulties;
 				break;
 			case Direction.Backward:
 				--d;

@@ -27,7 +27,7 @@ public class ButtonGraphicsQuality : MonoBehaviour {
 			
 			switch(direction) {
 			case Direction.Forward:
-				q = (q = (q + 1)) % allGraphicSetting;
+				q = (q + 1) % allGraphicSetting;
 				break;
 			case Direction.Backward:
 				--q;
