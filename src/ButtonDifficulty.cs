@@ -9,13 +9,13 @@ public class ButtonDifficulty : MonoBehaviour {
 	
 	public Direction direction;
 	public UILabel difficultyValueLabel;
-	private static int d = -1;
+	private static int difficulty = -1;
 
 	private void OnEnable() {
-		if(d == -1) {
-			d = PlayerPrefs.GetInt("difficulty", 1);
+		if(difficulty == -1) {
+			difficulty = PlayerPrefs.GetInt("difficulty", 1);
 		}
-		difficultyValueLabel.text = ((Player.Difficulty)d).ToString().ToUpper();
+		difficultyValueLabel.text = ((Player.Difficulty)difficulty).ToString().ToUpper();
 	}
 
 	private void OnPress(bool isPressed) {
@@ -24,19 +24,19 @@ public class ButtonDifficulty : MonoBehaviour {
 			
 			switch(direction) {
 			case Direction.Forward:
-				d = (d + 1) % allDifficulties;
+				difficulty = (difficulty + 1) % allDifficulties;
 				break;
 			case Direction.Backward:
-				--d;
-				if(d < 0) {
-					d = allDifficulties - 1;
+				--difficulty;
+				if(difficulty < 0) {
+					difficulty = allDifficulties - 1;
 				}
 				break;
 			}
 			
 			// Save the value to persist beyond game sessions
-			PlayerPrefs.SetInt("difficulty", d);
-			difficultyValueLabel.text = ((Player.Difficulty)d).ToString().ToUpper();
+			PlayerPrefs.SetInt("difficulty", difficulty);
+			difficultyValueLabel.text = ((Player.Difficulty)difficulty).ToString().ToUpper();
 		}
 	}
 }

@@ -11,14 +11,14 @@ public class ButtonGraphicsQuality : MonoBehaviour {
 	public UILabel valueLabel;
 	
 	private QualityManager qm;
-	private static int q = -1;
+	private static int graphicSetting = -1;
 
 	private void Awake() {
 		qm = QualityManager.Instance;
-		if(q == -1) {
-			q = (int)qm.CurrentGraphicSetting;
+		if(graphicSetting == -1) {
+			graphicSetting = (int)qm.CurrentGraphicSetting;
 		}
-		valueLabel.text = ((QualityManager.GraphicSetting)q).ToString().ToUpper();
+		valueLabel.text = ((QualityManager.GraphicSetting)graphicSetting).ToString().ToUpper();
 	}
 	
 	private void OnPress(bool isPressed) {
@@ -27,18 +27,18 @@ public class ButtonGraphicsQuality : MonoBehaviour {
 			
 			switch(direction) {
 			case Direction.Forward:
-				q = (q + 1) % allGraphicSetting;
+				graphicSetting = (graphicSetting + 1) % allGraphicSetting;
 				break;
 			case Direction.Backward:
-				--q;
-				if(q < 0) {
-					q = allGraphicSetting - 1;
+				--graphicSetting;
+				if(graphicSetting < 0) {
+					graphicSetting = allGraphicSetting - 1;
 				}
 				break;
 			}
 			
-			qm.ApplyGraphicSetting((QualityManager.GraphicSetting)q, false);
-			valueLabel.text = ((QualityManager.GraphicSetting)q).ToString().ToUpper();
+			qm.ApplyGraphicSetting((QualityManager.GraphicSetting)graphicSetting, false);
+			valueLabel.text = ((QualityManager.GraphicSetting)graphicSetting).ToString().ToUpper();
 		}
 	}
 }
