@@ -6,27 +6,27 @@ using UnityEngine;
 
 [RequireComponent (typeof(GUITexture))]
 public class JoystickSizer : MonoBehaviour {
-	private float m=1.0f;
+	private float multiplier=1.0f;
 	private float origY;
 	
 	void Awake() {
-		m=1.0f;
+		multiplier=1.0f;
 		Rect r=guiTexture.pixelInset;
 		
-		// Widths below 800 keep m at 1. For example, a width of 1280 gives m of 2, so an inset y
-		// of 10 becomes 20.
+		// Widths below 800 keep the multiplier at 1. For example, a width of 1280 gives a multiplier
+		// of 2, so an inset y of 10 becomes 20.
 		if(Screen.width>=800 && Screen.width<1920) {
-			m=2.0f;
+			multiplier=2.0f;
 		} else if(Screen.width>=1920 && Screen.width<2048) {
-			m=3.0f;
+			multiplier=3.0f;
 		} else if(Screen.width>=2048) {
-			m=4.0f;
+			multiplier=4.0f;
 		}
 		
-		r.x*=m;
-		r.y*=m;
-		r.width*=m;
-		r.height*=m;
+		r.x*=multiplier;
+		r.y*=multiplier;
+		r.width*=multiplier;
+		r.height*=multiplier;
 		origY=r.y;
 		float yFactor=PlayerPrefs.GetFloat("thumbpad-position",0f);
 		// A yFactor of 0 keeps the scaled y, and a yFactor of 1 gives Screen.height minus the
