@@ -76,9 +76,7 @@ public class QualityManager : MonoBehaviour
 	{
 		get
 		{
-			GraphicSetting result = (GraphicSetting)QualitySettings.GetQualityLevel();
-		
-			return result;
+			return (GraphicSetting)QualitySettings.GetQualityLevel();
 		}
 	}
 
@@ -162,9 +160,7 @@ public class QualityManager : MonoBehaviour
 	{
 		get
 		{
-			EffectSetting result = effectSettings.defaultSetting;
-
-			return result;
+			return effectSettings.defaultSetting;
 		}
 	}
 	
