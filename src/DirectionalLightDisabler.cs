@@ -6,7 +6,7 @@ public class DirectionalLightDisabler : MonoBehaviour
 	// Use this for initialization
 	void Awake ()
 	{
-		if (QualitySettings.GetQualityLevel() != 5) 
+		if (QualitySettings.GetQualityLevel() != (int)QualityManager.GraphicSetting.Fantastic) 
 		{
 			this.light.enabled = false;
 		}
