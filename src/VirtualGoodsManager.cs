@@ -276,7 +276,7 @@ public class VirtualGoodsManager : MonoBehaviour {
             XmlNodeList currencyNodes = doc.GetElementsByTagName( "currency" );
             foreach( XmlNode currencyNode in currencyNodes ) {
         		VirtualCurrency vc = null;
-				bool isNewCurrency = false;
+				bool isKnownCurrency = false;
 
         		XmlAttribute attrName = currencyNode.Attributes[ "name" ];
         		if( attrName != null ) {
@@ -285,7 +285,7 @@ public class VirtualGoodsManager : MonoBehaviour {
 					foreach( VirtualCurrency existing in currencies ) {
 						if( existing.name == currencyName ) {
 							vc = existing;
-							isNewCurrency = true;
+							isKnownCurrency = true;
 							break;
 						}
 					}
@@ -320,7 +320,7 @@ public class VirtualGoodsManager : MonoBehaviour {
 					}
 
 					// if we have a new currency, add to the VGF
-					if( isNewCurrency == false ) {
+					if( isKnownCurrency == false ) {
 						currencies.Add( vc );
 					}
 				}
@@ -330,7 +330,7 @@ public class VirtualGoodsManager : MonoBehaviour {
             XmlNodeList currecyProductNodes = doc.GetElementsByTagName( "currencyProduct" );
             foreach( XmlNode currencyNode in currecyProductNodes ) {
 				VirtualCurrencyProduct vcp = null;
-				bool isNewCurrencyProduct = false;
+				bool isKnownCurrencyProduct = false;
 
         		XmlAttribute attrId = currencyNode.Attributes[ "id" ];
         		if( attrId != null ) {
@@ -339,7 +339,7 @@ public class VirtualGoodsManager : MonoBehaviour {
 					foreach( VirtualCurrencyProduct existing in currencyProducts ) {
 						if( existing.productId == productIdentifier ) {
 							vcp = existing;
-							isNewCurrencyProduct = true;
+							isKnownCurrencyProduct = true;
 							break;
 						}
 					}
@@ -367,7 +367,7 @@ public class VirtualGoodsManager : MonoBehaviour {
 					}
 
 					// if we have a new currency, add to the VGF
-					if( isNewCurrencyProduct == false ) {
+					if( isKnownCurrencyProduct == false ) {
                         currencyProducts.Add( vcp );
 					}
 				}
@@ -377,7 +377,7 @@ public class VirtualGoodsManager : MonoBehaviour {
             XmlNodeList nonConsumableProductNodes = doc.GetElementsByTagName( "nonConsumableProduct" );
             foreach( XmlNode nonConsumableNode in nonConsumableProductNodes ) {
 				NonConsumableProduct vcp = null;
-				bool isNewNonConsumableProduct = false;
+				bool isKnownNonConsumableProduct = false;
 
         		XmlAttribute attrId = nonConsumableNode.Attributes[ "id" ];
         		if( attrId != null ) {
@@ -386,7 +386,7 @@ public class VirtualGoodsManager : MonoBehaviour {
 					foreach( NonConsumableProduct existing in nonConsumableProducts ) {
 						if( existing.productId == productIdentifier ) {
 							vcp = existing;
-							isNewNonConsumableProduct = true;
+							isKnownNonConsumableProduct = true;
 							break;
 						}
 					}
@@ -414,7 +414,7 @@ public class VirtualGoodsManager : MonoBehaviour {
 					}
 
 					// if we have a new currency, add to the VGF
-					if( isNewNonConsumableProduct == false ) {
+					if( isKnownNonConsumableProduct == false ) {
                         nonConsumableProducts.Add( vcp );
 					}
 				}
@@ -424,7 +424,7 @@ public class VirtualGoodsManager : MonoBehaviour {
             XmlNodeList consumableProductNodes = doc.GetElementsByTagName( "consumableProduct" );
             foreach( XmlNode consumableNode in consumableProductNodes ) {
 				ConsumableProduct vcp = null;
-				bool isNewConsumableProduct = false;
+				bool isKnownConsumableProduct = false;
 
         		XmlAttribute attrId = consumableNode.Attributes[ "id" ];
         		if( attrId != null ) {
@@ -433,7 +433,7 @@ public class VirtualGoodsManager : MonoBehaviour {
 					foreach( ConsumableProduct existing in consumableProducts ) {
 						if( existing.productId == productIdentifier ) {
 							vcp = existing;
-							isNewConsumableProduct = true;
+							isKnownConsumableProduct = true;
 							break;
 						}
 					}
@@ -465,7 +465,7 @@ public class VirtualGoodsManager : MonoBehaviour {
 					}
 
 					// if we have a new currency, add to the VGF
-					if( isNewConsumableProduct == false ) {
+					if( isKnownConsumableProduct == false ) {
                         consumableProducts.Add( vcp );
 					}
 				}
@@ -475,7 +475,7 @@ public class VirtualGoodsManager : MonoBehaviour {
         	XmlNodeList conversionNodes = doc.GetElementsByTagName( "currencyConversion" );
 			foreach( XmlNode conversionNode in conversionNodes ) {
 				VirtualCurrencyConversion vcc = null;
-				bool isNewConversion = false;
+				bool isKnownConversion = false;
 
         		XmlAttribute attrId = conversionNode.Attributes[ "id" ];
         		if( attrId != null ) {
@@ -485,7 +485,7 @@ public class VirtualGoodsManager : MonoBehaviour {
 					foreach( VirtualCurrencyConversion existing in conversions ) {
 						if( existing.name == name ) {
 							vcc = existing;
-							isNewConversion = true;
+							isKnownConversion = true;
 							break;
 						}
 					}
@@ -535,7 +535,7 @@ public class VirtualGoodsManager : MonoBehaviour {
 					}
 
 					// if we have a new currency, add to the VGF
-					if( isNewConversion == false ) {
+					if( isKnownConversion == false ) {
 						conversions.Add( vcc );
 					}
 				}
