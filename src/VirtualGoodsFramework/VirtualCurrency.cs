@@ -361,7 +361,7 @@ namespace VirtualGoodsFramework
 					if(whenLastAutoAcquired != 0){
 						// File-time ticks are 100 nanoseconds, so dividing by UTCCONV gives
 						// seconds: a difference of 36,000,000,000 ticks is 3600 seconds.
-						autoAcquireTimer = (System.DateTime.Now.ToFileTimeUtc() - whenLastAutoAcquired) / (double)UTCCONV;
+						autoAcquireTimer = (System.DateTime.Now.ToFileTimeUtc() - whenLastAutoAcquired) / UTCCONV;
 					}else{
 						autoAcquireTimer = 0;
 					}

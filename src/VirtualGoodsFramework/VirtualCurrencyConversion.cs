@@ -121,7 +121,7 @@ namespace VirtualGoodsFramework
 					// Example with variableRate 0.01 and amount 1050: to is 10.5, toInt is 10 and
 					// adjustedAmount is 1000, so 1000 is spent, 50 kept and 10 awarded. With
 					// amount 50, toInt is 0, adjustedAmount is 0 and nothing happens.
-					float to = (float)amount * variableRate;
+					float to = amount * variableRate;
 					int toInt = (int)to;
 					int adjustedAmount = (int)(toInt / variableRate);
 					if(UnityEngine.Application.isEditor){
