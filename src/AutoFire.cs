@@ -69,7 +69,7 @@ public abstract class AutoFire : MonoBehaviour
 		if (loopEffects)
 			muzzleFlashFront.SetActive( firing );
 		
-		if (audio && (bool)audio.loop)
+		if (audio && audio.loop)
 			audio.Play();
 	}
 
@@ -109,7 +109,7 @@ public abstract class AutoFire : MonoBehaviour
 			
 			if (!loopEffects && gameObject.activeSelf)
 			{
-				if (audio && !(bool)audio.loop) // OnStopFire won't turn it off when it plays once per fire
+				if (audio && !audio.loop) // OnStopFire won't turn it off when it plays once per fire
 					audio.Play();
 				
 				muzzleFlashFront.SetActive( true );

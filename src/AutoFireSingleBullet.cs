@@ -15,7 +15,7 @@ public class AutoFireSingleBullet : AutoFire
     protected override bool Fire()
     {
         Quaternion newRot = Quaternion.Euler(Random.Range(-coneAngle, coneAngle), Random.Range(-coneAngle, coneAngle), 0f);
-        GameObject cloneBullet = Spawner.Spawn(bulletPrefab, spawnPoint.position, spawnPoint.rotation * newRot) as GameObject;
+        GameObject cloneBullet = Spawner.Spawn(bulletPrefab, spawnPoint.position, spawnPoint.rotation * newRot);
         SimpleBullet simpleBullet = cloneBullet.GetComponent<SimpleBullet>();
         RaycastHit hit = raycast.GetHitInfo();
 		

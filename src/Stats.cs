@@ -105,7 +105,7 @@ public class Stats: MonoBehaviour, IGetSaved
 		if(PhotonNetwork.connected) {
 			connected = true;
 			
-			nameTag = GetComponent<PlayerNameTag>() as PlayerNameTag;
+			nameTag = GetComponent<PlayerNameTag>();
 			
 			health = PlayerSettingsManagerMP.Instance.startingHealth;
 			armor = PlayerSettingsManagerMP.Instance.startingArmor;
