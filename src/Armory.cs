@@ -222,7 +222,7 @@ public class Armory : MonoBehaviour, IGetSaved {
 		while( ammoAmount == 0 && ammoAmount != -1 )
 		{
 			if (selectUp)
-			       index = ( index = index + 1 ) % weapons.Length;
+				index = ( index + 1 ) % weapons.Length;
 			else
 				index = ( index + weapons.Length - 1 ) % weapons.Length;
 			ammoAmount = weapons[index].CurrentAmmoAmount;

@@ -18,8 +18,7 @@ public class AutoFireProjectile : AutoFire
 	void _Fire()
 	{
 		
-		GameObject go = null;
-		go = Spawner.Spawn(bulletPrefab, spawnPoint.position, spawnPoint.rotation);
+		GameObject go = Spawner.Spawn(bulletPrefab, spawnPoint.position, spawnPoint.rotation);
 		if (go != null) {
 			RealBullet bullet_left = go.GetComponent<RealBullet>();
 			bullet_left.weaponType = weaponType;

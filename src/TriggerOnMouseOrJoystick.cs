@@ -37,7 +37,7 @@ public class TriggerOnMouseOrJoystick : MonoBehaviour
     private void OnEnable() 
     {              
         Joystick[] joysticks = Joysticks;
-        if(joysticks != null && this.joysticks.Length > 0)
+        if(joysticks != null && joysticks.Length > 0)
         {
             if (joysticks[0].IsFingerDown())
             {
@@ -50,7 +50,7 @@ public class TriggerOnMouseOrJoystick : MonoBehaviour
     private void Update() 
     {
         Joystick[] joysticks = Joysticks;
-        if(joysticks != null && this.joysticks.Length > 0)
+        if(joysticks != null && joysticks.Length > 0)
         {
             if (!isUp && joysticks[0].IsFingerDown())
             {
