@@ -20,12 +20,12 @@ public class AutoFireProjectile : AutoFire
 		
 		GameObject go = Spawner.Spawn(bulletPrefab, spawnPoint.position, spawnPoint.rotation);
 		if (go != null) {
-			RealBullet bullet_left = go.GetComponent<RealBullet>();
-			bullet_left.weaponType = weaponType;
-			bullet_left.damage = damagePerSecond / frequency;
-			bullet_left.hitSoundVolume = hitSoundVolume;
-			bullet_left.hitForce = forcePerSecond;
-			bullet_left.dist = maxDistance;
+			RealBullet bullet = go.GetComponent<RealBullet>();
+			bullet.weaponType = weaponType;
+			bullet.damage = damagePerSecond / frequency;
+			bullet.hitSoundVolume = hitSoundVolume;
+			bullet.hitForce = forcePerSecond;
+			bullet.dist = maxDistance;
 		}
 	}
 }

@@ -23,20 +23,20 @@ public class AutoFireSingleBullet : AutoFire
         {
 			if (hit.collider.tag == "Enemy" || hit.collider.tag == "Player")
 			{
-				Stats attackingEnemyStats = hit.transform.GetComponent<Stats>();
-				if (attackingEnemyStats && ! attackingEnemyStats.invincible)
+				Stats targetStats = hit.transform.GetComponent<Stats>();
+				if (targetStats && ! targetStats.invincible)
 				{
 					var damage = damagePerSecond / frequency;
                     if ( PhotonNetwork.connected )
                     {
 						if(pv.isMine)
 						{
-							attackingEnemyStats.OnNetworkDamage( damage, spawnPoint.forward, weaponType, playerPhotonViewID, PhotonView.Get(attackingEnemyStats).viewID.ID);
+							targetStats.OnNetworkDamage( damage, spawnPoint.forward, weaponType, playerPhotonViewID, PhotonView.Get(targetStats).viewID.ID);
 						}
                     }
                     else
                     {
-						attackingEnemyStats.OnDamage(damage, spawnPoint.forward, weaponType);
+						targetStats.OnDamage(damage, spawnPoint.forward, weaponType);
                     }
 				}
 				
@@ -56,20 +56,20 @@ public class AutoFireSingleBullet : AutoFire
 				{
 					if (collider.tag == "Enemy" || collider.tag == "Player")
 					{
-						Stats attackingEnemyStats = collider.transform.GetComponent<Stats>();
-						if (attackingEnemyStats && ! attackingEnemyStats.invincible)
+						Stats targetStats = collider.transform.GetComponent<Stats>();
+						if (targetStats && ! targetStats.invincible)
 						{
 							var damage = damagePerSecond / frequency;
                             if (PhotonNetwork.connected)
                             {
 								if(pv.isMine)
 								{
-									attackingEnemyStats.OnNetworkDamage( damage, spawnPoint.forward, weaponType, playerPhotonViewID, PhotonView.Get(attackingEnemyStats).viewID.ID);
+									targetStats.OnNetworkDamage( damage, spawnPoint.forward, weaponType, playerPhotonViewID, PhotonView.Get(targetStats).viewID.ID);
 								}
                             }
                             else
                             {
-								attackingEnemyStats.OnDamage(damage, spawnPoint.forward, weaponType);
+								targetStats.OnDamage(damage, spawnPoint.forward, weaponType);
                             }
                             simpleBullet.dist = 0f;
 							break;

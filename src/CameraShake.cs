@@ -41,13 +41,13 @@ public class CameraShake : MonoBehaviour
 		StartCoroutine(Shake(magnitudeScale));
 	}
 	
-	private IEnumerator Shake(float K)
+	private IEnumerator Shake(float scale)
 	{
 		isShaking = true;
 		float startTime = Time.time;
-		while (Time.time < (startTime + shakeTime * K))
+		while (Time.time < (startTime + shakeTime * scale))
 		{
-			transform.localPosition += Random.insideUnitSphere * (shakeDistance*K);
+			transform.localPosition += Random.insideUnitSphere * (shakeDistance*scale);
 			yield return null;
 		}
 		

@@ -77,8 +77,8 @@ public class Stats: MonoBehaviour, IGetSaved
 			go.transform.localPosition = Vector3.zero;
 			damageEffect = go.particleEmitter;
 			
-			Vector2 verticalVec2 = new Vector2 (collider.bounds.extents.x, collider.bounds.extents.z); // pretty ugly, Vector2 doesnt like to be initialized with Vector3 .. a recurring problem
-			colliderRadiusHeuristic = verticalVec2.magnitude * 0.5f;
+			Vector2 horizontalExtents = new Vector2 (collider.bounds.extents.x, collider.bounds.extents.z); // pretty ugly, Vector2 doesnt like to be initialized with Vector3 .. a recurring problem
+			colliderRadiusHeuristic = horizontalExtents.magnitude * 0.5f;
 			damageEffectCenterYOffset = collider.bounds.extents.y;
 		}
 		

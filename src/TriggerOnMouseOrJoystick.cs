@@ -13,7 +13,7 @@ public class TriggerOnMouseOrJoystick : MonoBehaviour
     /// <summary>
     /// Set once the down signal has been sent, so that signal fires only once per press.
     /// </summary>
-    private bool isUp;    
+    private bool isDown;    
     private Joystick[] joysticks;
 
     private void Start() 
@@ -42,7 +42,7 @@ public class TriggerOnMouseOrJoystick : MonoBehaviour
             if (joysticks[0].IsFingerDown())
             {
                 mouseDownSignals.SendSignals(this);                
-                isUp = true;
+                isDown = true;
             }            
         }
     }
@@ -52,15 +52,15 @@ public class TriggerOnMouseOrJoystick : MonoBehaviour
         Joystick[] joysticks = Joysticks;
         if(joysticks != null && joysticks.Length > 0)
         {
-            if (!isUp && joysticks[0].IsFingerDown())
+            if (!isDown && joysticks[0].IsFingerDown())
             {
                 mouseDownSignals.SendSignals(this);                                                
-                isUp = true;
+                isDown = true;
             }
             else if (!joysticks[0].IsFingerDown()) 
             {
                 mouseUpSignals.SendSignals(this);                                               
-                isUp = false;
+                isDown = false;
             }            
         }
     }
