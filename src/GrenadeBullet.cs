@@ -91,11 +91,11 @@ public class GrenadeBullet : RealBullet
 		detonated = true;
 		
 		// get the number of objects to hurt from the explosion
-		Collider[] hitColliders = Physics.OverlapSphere( transform.position, explosionRadius, (int)damageLayers );
+		Collider[] hitColliders = Physics.OverlapSphere( transform.position, explosionRadius, damageLayers );
 		
 		foreach( Collider hitCollider in hitColliders )
 		{
-			if( mustHit != null && hitCollider == mustHit || Physics.Linecast( this.transform.position, hitCollider.transform.position, ~((int)damageLayers) ) == false )
+			if( mustHit != null && hitCollider == mustHit || Physics.Linecast( this.transform.position, hitCollider.transform.position, ~damageLayers ) == false )
 			{
 				// find first instance of Stats
 				Stats stats = hitCollider.GetComponentInChildren<Stats>();

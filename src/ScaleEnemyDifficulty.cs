@@ -71,12 +71,12 @@ public class ScaleEnemyDifficulty : MonoBehaviour
 		else
 			enemy.level = startLevel;
 
-		stats.maxHealth = stats.maxHealth + healthCurve.Evaluate( (float)enemy.level ) * stats.maxHealth;
+		stats.maxHealth = stats.maxHealth + healthCurve.Evaluate( enemy.level ) * stats.maxHealth;
 		stats.health = stats.maxHealth;
 
-		enemy.MeleeDamage = enemy.MeleeDamage + meleeDamageCurve.Evaluate( (float)enemy.level ) * enemy.MeleeDamage;
+		enemy.MeleeDamage = enemy.MeleeDamage + meleeDamageCurve.Evaluate( enemy.level ) * enemy.MeleeDamage;
 		// Clamped so that accuracy stays between 0 and 1.
-		enemy.MeleeAccuracy = Mathf.Clamp01( enemy.MeleeAccuracy + meleeAccuracyCurve.Evaluate( (float)enemy.level ) * enemy.MeleeAccuracy );
+		enemy.MeleeAccuracy = Mathf.Clamp01( enemy.MeleeAccuracy + meleeAccuracyCurve.Evaluate( enemy.level ) * enemy.MeleeAccuracy );
 
 		if( enemy.attackType == Enemy.AttackType.Mixed ||
 			enemy.attackType == Enemy.AttackType.Ranged )
@@ -84,13 +84,13 @@ public class ScaleEnemyDifficulty : MonoBehaviour
 			AutoFire[] autoFire = enemy.GetComponentsInChildren<AutoFire>();
 			foreach( AutoFire fire in autoFire )
 			{
-				fire.damagePerSecond = fire.damagePerSecond + rangedDamageCurve.Evaluate( (float)enemy.level ) * fire.damagePerSecond;
+				fire.damagePerSecond = fire.damagePerSecond + rangedDamageCurve.Evaluate( enemy.level ) * fire.damagePerSecond;
 			}
 
 			AutoFireMultiMuzzle[] fires = enemy.GetComponentsInChildren<AutoFireMultiMuzzle>();
 			foreach( AutoFireMultiMuzzle fire in fires )
 			{
-				fire.damagePerSecond = fire.damagePerSecond + rangedDamageCurve.Evaluate( (float)enemy.level ) * fire.damagePerSecond;
+				fire.damagePerSecond = fire.damagePerSecond + rangedDamageCurve.Evaluate( enemy.level ) * fire.damagePerSecond;
 			}
 		}
 
