@@ -30,7 +30,7 @@ public class FPSDisplay : MonoBehaviour
 		
 		if(timeLeft <= 0.0f) 
 		{
-			fps = timePassed / (float)frameCount;
+			fps = timePassed / frameCount;
 			timeLeft = updateInterval;
 			timePassed = 0.0f;
 			frameCount = 0;
