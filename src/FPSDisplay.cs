@@ -10,7 +10,7 @@ public class FPSDisplay : MonoBehaviour
 	private int frameCount = 0;
 	private float fps = 0.0f;
 	private float timeLeft;
-	private float timePassed;
+	private float rateSum;
 	float updateInterval = 0.5F;
 	
 	public GameObject fow;
@@ -26,13 +26,13 @@ public class FPSDisplay : MonoBehaviour
 		timeLeft -= Time.deltaTime;
 		// Adds each frame's own rate: frames of 0.02 s at timeScale 1 add 50 each, so the average
 		// is 50.
-		timePassed += (Time.timeScale / Time.deltaTime);
+		rateSum += (Time.timeScale / Time.deltaTime);
 		
 		if(timeLeft <= 0.0f) 
 		{
-			fps = timePassed / frameCount;
+			fps = rateSum / frameCount;
 			timeLeft = updateInterval;
-			timePassed = 0.0f;
+			rateSum = 0.0f;
 			frameCount = 0;
 		}
 	}

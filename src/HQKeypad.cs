@@ -20,20 +20,20 @@ public class HQKeypad : Switch
 	
 	private void Start()
 	{
-		bool expiredSafe;
+		bool alreadyDisarmed;
 		DataManager dM = DataManager.instance;
 
 		if( dM )
 		{
-			expiredSafe = dM.GetInt( KEY, 0 ) > 0;
+			alreadyDisarmed = dM.GetInt( KEY, 0 ) > 0;
 		}
 		else
 		{	
-			expiredSafe = PlayerPrefs.GetInt( KEY, 0 ) > 0;
+			alreadyDisarmed = PlayerPrefs.GetInt( KEY, 0 ) > 0;
 		}
 		
 		// We've already disarmed this lock so no need to ask again.
-		if( expiredSafe )
+		if( alreadyDisarmed )
 		{
 			gameObject.SetActive(false);
 		}

@@ -29,9 +29,9 @@ public class SwitchGroup : CircuitNode
 	{
 		allActive = true;
 		
-		foreach(Switch ap in switches)
+		foreach(Switch groupSwitch in switches)
 		{
-			if(!ap.IsOn) allActive = false;
+			if(!groupSwitch.IsOn) allActive = false;
 		}
 		
 		if(allActive)
