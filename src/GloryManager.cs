@@ -28,7 +28,7 @@ public class GloryManager : MonoBehaviour
 	public DisplayMode displayModeWeb;
 	public DisplayMode displayModeIDevice = DisplayMode.GameCenter;
 	
-	private Dictionary<string, Glory> glamour = new Dictionary<string, Glory>(32);
+	private Dictionary<string, Glory> glories = new Dictionary<string, Glory>(32);
 	private Dictionary<string, List<Glory>> groups = new Dictionary<string, List<Glory>>(4);
 	private List<GameObject> customListeners = new List<GameObject>(4);
 	private bool autoSavingEnabled = false;
@@ -71,8 +71,8 @@ public class GloryManager : MonoBehaviour
 	public bool LoadFromLocal()
 	{	
 		bool status = true;
-		Glory[] items = new Glory[glamour.Values.Count];
-		glamour.Values.CopyTo(items, 0);
+		Glory[] items = new Glory[glories.Values.Count];
+		glories.Values.CopyTo(items, 0);
 
 		foreach (Glory glory in items)
 			status &= glory.LoadFromLocal();
@@ -84,7 +84,7 @@ public class GloryManager : MonoBehaviour
 	{	
 		bool status = true;
 
-		foreach (Glory glory in glamour.Values)
+		foreach (Glory glory in glories.Values)
 			status &= glory.SaveToLocal();
 
 		return status;
@@ -119,7 +119,7 @@ public class GloryManager : MonoBehaviour
 	#region registration
 	public void AddGlory(Glory glory)
 	{		
-		if (glamour.ContainsKey(glory.id))
+		if (glories.ContainsKey(glory.id))
 			Debug.LogError("glory manager already contains glory by this id: " + glory.id);
 		else
 		{
@@ -127,7 +127,7 @@ public class GloryManager : MonoBehaviour
 			if (glory.revertToDefaultAudio && glory.audioClip == null)
 				glory.audioClip = this.defaultAudioClip;
 			
-			glamour.Add(glory.id, glory);
+			glories.Add(glory.id, glory);
 
 			if (Application.isEditor)
 				Debug.Log("glory registered with manager: " + glory.id);
@@ -158,8 +158,8 @@ public class GloryManager : MonoBehaviour
 	
 	public void RemoveGlory(Glory glory)
 	{
-		if (glamour.ContainsKey(glory.id))
-			glamour.Remove(glory.id);
+		if (glories.ContainsKey(glory.id))
+			glories.Remove(glory.id);
 
 		foreach (string grp in glory.groups)
 			if (groups.ContainsKey(grp) && groups[grp].Contains(glory))
@@ -173,8 +173,8 @@ public class GloryManager : MonoBehaviour
 	#region lookup
 	public Glory GetGloryById(string id)
 	{
-		if (glamour.ContainsKey(id))
-			return glamour[id];
+		if (glories.ContainsKey(id))
+			return glories[id];
 		
 		return null;
 	}
@@ -183,9 +183,9 @@ public class GloryManager : MonoBehaviour
 	#region update
 	public void UpdateGlory(string id, object data)
 	{
-		if (glamour.ContainsKey(id))
+		if (glories.ContainsKey(id))
 		{
-			Glory glory = glamour[id];
+			Glory glory = glories[id];
 			if (!glory.IsAwarded)
 			{
 				glory.AcceptData(data);
@@ -199,9 +199,9 @@ public class GloryManager : MonoBehaviour
 	{
 		object result = null;
 		
-		if (glamour.ContainsKey(id))
+		if (glories.ContainsKey(id))
 		{
-			Glory glory = glamour[id];
+			Glory glory = glories[id];
 			result = glory.GetData();
 		}
 		else if (Application.isEditor)
