@@ -357,14 +357,12 @@ public class HUDController : MonoBehaviour {
 			button = stimKitButton;
 		}
 		
-		int q = quantity;
-		
 		if (quantityLabel != null) {
-			quantityLabel.text = InventoryQuantityValue(q);
+			quantityLabel.text = InventoryQuantityValue(quantity);
 		}
 		
 		if (button != null) {
-			button.isEnabled = q > 0;
+			button.isEnabled = quantity > 0;
 		}
 	}
 
