@@ -532,9 +532,9 @@ public class HUDController : MonoBehaviour {
 			Glory glory = gloryManager.GetGloryById(currentMission);
 			
 			if (glory != null) {
-				HighScore value = (HighScore)glory;
+				HighScore missionHighScore = (HighScore)glory;
 				
-				highScore = value.Value;
+				highScore = missionHighScore.Value;
 				
 				if (score > highScore) {
 					gloryManager.UpdateGlory(currentMission, score);
