@@ -357,14 +357,12 @@ public class HUDController : MonoBehaviour {
 			button = stimKitButton;
 		}
 		
-		int q = quantity;
-		
 		if (quantityLabel != null) {
-			quantityLabel.text = InventoryQuantityValue(q);
+			quantityLabel.text = InventoryQuantityValue(quantity);
 		}
 		
 		if (button != null) {
-			button.isEnabled = q > 0;
+			button.isEnabled = quantity > 0;
 		}
 	}
 
@@ -534,9 +532,9 @@ public class HUDController : MonoBehaviour {
 			Glory glory = gloryManager.GetGloryById(currentMission);
 			
 			if (glory != null) {
-				HighScore value = (HighScore)glory;
+				HighScore missionHighScore = (HighScore)glory;
 				
-				highScore = value.Value;
+				highScore = missionHighScore.Value;
 				
 				if (score > highScore) {
 					gloryManager.UpdateGlory(currentMission, score);
