@@ -182,16 +182,16 @@ public class HUDControllerMP : MonoBehaviour {
 			armorValueSlider.sliderValue = playerStats.armor / playerStats.maxArmor;
 			
 			Vector3 scale;
-			int killsGoal = (int)(int) PhotonNetwork.room.customProperties[ "k" ];
+			int killsGoal = (int) PhotonNetwork.room.customProperties[ "k" ];
 			killsLabel.text = string.Format("0/{0}", killsGoal);
 			killsSlider.sliderValue = 0;
 			scale = killsSlider.transform.localScale;
 			scale.x = -Mathf.Abs(scale.x);
 			killsSlider.transform.localScale = scale;
 			
-			int numPlayerMinutes = (int)(int) PhotonNetwork.room.customProperties[ "t" ]; int seconds = numPlayerMinutes * 60;
+			int numPlayerMinutes = (int) PhotonNetwork.room.customProperties[ "t" ]; int seconds = numPlayerMinutes * 60;
 			var minutes = (int)(seconds / 60.0);
-	        var secs = (int) (seconds - (minutes * 60));
+	        var secs = seconds - (minutes * 60);
 			
 			clockLabel.text = string.Format("{0}:{1:00}", minutes, secs);
 			clockSlider.sliderValue = 1;
@@ -243,7 +243,7 @@ public class HUDControllerMP : MonoBehaviour {
 	
 	private void HandleKillCounterOnNumKillsChanged (KillCounterMP playerKillCounter)
 	{
-		int killsGoal = (int)(int) PhotonNetwork.room.customProperties[ "k" ];
+		int killsGoal = (int) PhotonNetwork.room.customProperties[ "k" ];
 		killsLabel.text = string.Format("{0}/{1}", playerKillCounter.Kills, killsGoal);
 		killsSlider.sliderValue = (float) playerKillCounter.Kills / (float) killsGoal;
 		
@@ -263,7 +263,7 @@ public class HUDControllerMP : MonoBehaviour {
 	private void HandleArenaManagerOnClockTick (int secondsToGo)
 	{
 		var minutes = (int)(secondsToGo / 60.0);
-        var seconds = (int) (secondsToGo - (minutes * 60));
+        var seconds = secondsToGo - (minutes * 60);
 		
 		clockLabel.text = string.Format("{0}:{1:00}", minutes, seconds);
 		clockSlider.sliderValue = (float) secondsToGo / (float) ((int)PhotonNetwork.room.customProperties[ "t" ] * 60);

@@ -42,7 +42,7 @@ public class InventoryItemMP : MonoBehaviour {
 		
 		audioSource.Play();
 		
-		pv.RPC("PickupItem", PhotonTargets.All, (float) respawnTime);
+		pv.RPC("PickupItem", PhotonTargets.All, respawnTime);
 	}
 	
 	public void Respawn(float interval) {

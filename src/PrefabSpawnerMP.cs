@@ -51,7 +51,7 @@ public class PrefabSpawnerMP : Photon.MonoBehaviour {
 			}
 		} else if (whenToSpawn != WhenToSpawn.Disabled) {
 			if (go == null) {
-				go = (GameObject)PhotonNetwork.Instantiate(prefabToSpawn.name, transform.position, transform.rotation, 0);
+				go = PhotonNetwork.Instantiate(prefabToSpawn.name, transform.position, transform.rotation, 0);
 				if (removeCloneFromName) {
 					go.name = go.name.Replace("(Clone)", string.Empty);
 				}
