@@ -41,19 +41,15 @@ public class ArmoryItemMP : MonoBehaviour {
 	}
 
 	private void MakeInvisible() {
-		Renderer r = this.gunRenderer;
-		bool flag = false;
-		collider.enabled = flag;
-		light.enabled = flag;
-		r.enabled = flag;
+		collider.enabled = false;
+		light.enabled = false;
+		this.gunRenderer.enabled = false;
 	}
 
 	private void MakeVisible() {
-		Renderer r = this.gunRenderer;
-		bool flag = true;
-		collider.enabled = flag;
-		light.enabled = flag;
-		r.enabled = flag;
+		collider.enabled = true;
+		light.enabled = true;
+		this.gunRenderer.enabled = true;
 	}
 
 	[RPC]

@@ -51,24 +51,16 @@ public class InventoryItemMP : MonoBehaviour {
 	
 	// helper
 	private void MakeInvisible () {
-		Renderer renderer = this.renderer;
-		bool enabled = false;
-		
-		collider.enabled = enabled;
-		enabled = enabled;
-		light.enabled = enabled;
-		renderer.enabled = enabled;
+		collider.enabled = false;
+		light.enabled = false;
+		renderer.enabled = false;
 	}
 	
 	// helper
 	private void MakeVisible () {
-		Renderer renderer = this.renderer;
-		bool enabled = true;
-		
-		collider.enabled = enabled;
-		enabled = enabled;
-		light.enabled = enabled;
-		renderer.enabled = enabled;
+		collider.enabled = true;
+		light.enabled = true;
+		renderer.enabled = true;
 		
 	}
 	
