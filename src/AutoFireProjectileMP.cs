@@ -33,12 +33,12 @@ public class AutoFireProjectileMP : AutoFire
 	
 	void _Fire()
 	{
-		GameObject obj = null;
+		GameObject bullet = null;
 		if(pv.isMine)
-			obj = PhotonNetwork.Instantiate(bulletPrefab.name, spawnPoint.position, spawnPoint.rotation, 0, pvData);
+			bullet = PhotonNetwork.Instantiate(bulletPrefab.name, spawnPoint.position, spawnPoint.rotation, 0, pvData);
 		
-		if(obj != null) {
-			RealBullet bulletScript = obj.GetComponent(typeof(RealBullet)) as RealBullet;
+		if(bullet != null) {
+			RealBullet bulletScript = bullet.GetComponent(typeof(RealBullet)) as RealBullet;
 			bulletScript.weaponType = weaponType;
 			// The per-shot damage spreads damagePerSecond over the shots; 30 per second at a
 			// frequency of 10 gives 3 per bullet.

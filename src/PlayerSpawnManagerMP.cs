@@ -80,17 +80,17 @@ public class PlayerSpawnManagerMP : MonoBehaviour {
 				pairs.Add(new KeyValuePair<int,PrefabSpawnerMP>(random.Next(), psr));
 			}
 
-			IOrderedEnumerable<KeyValuePair<int,PrefabSpawnerMP>> temp = pairs.OrderBy(
+			IOrderedEnumerable<KeyValuePair<int,PrefabSpawnerMP>> sortedPairs = pairs.OrderBy(
 				(KeyValuePair<int,PrefabSpawnerMP> item) => { return item.Key; });
 
 			int idx = 0;
-			PrefabSpawnerMP[] tempReturn = new PrefabSpawnerMP[playerSpawners.Length];
-			foreach (KeyValuePair<int,PrefabSpawnerMP> p in temp) {
-				tempReturn[idx++] = p.Value;
+			PrefabSpawnerMP[] shuffled = new PrefabSpawnerMP[playerSpawners.Length];
+			foreach (KeyValuePair<int,PrefabSpawnerMP> p in sortedPairs) {
+				shuffled[idx++] = p.Value;
 			}
 
 			lastRandomizedTime = Time.time;
-			randomSpawners = tempReturn;
+			randomSpawners = shuffled;
 		}
 
 		return randomSpawners;
