@@ -92,6 +92,9 @@ public class Turret : MonoBehaviour {
   
   private bool CanSee (Transform transformOfInterest) {
     Vector3 targetDirection = transformOfInterest.position - transform.position;
+    if (!freeRotate) {
+      targetDirection.y = 0f;
+    }
     float deltaAngle = Vector3.Dot (transform.forward, targetDirection.normalized);
     float minimumAngle = Mathf.Cos (Mathf.Deg2Rad * halfFOV);
     return deltaAngle >= minimumAngle;

@@ -231,8 +231,8 @@ public class EnemyTests : GameTest
 		Assert.Empty(errors);
 	}
 
-	// J24: a turret turns to the player in its sensor at its rotate speed, fires at him, follows him there when something
-	// else has left its sensor, and stops when its circuit goes off
+	// J24: a turret whose head sits above the player's floor turns to him in its sensor at its rotate speed, fires at
+	// him, follows him there when something else has left its sensor, and stops when its circuit goes off
 	[Fact]
 	public void TurretTurnsFiresAndObeysItsCircuit()
 	{
@@ -243,7 +243,8 @@ public class EnemyTests : GameTest
 		head.transform.parent = mount.transform;
 		head.AddComponent<SphereCollider>().isTrigger = true;
 		head.GetComponent<SphereCollider>().radius = 8f;
-		head.AddComponent<Turret>();
+		head.transform.localPosition = new Vector3(0f, 0.8f, 0f);
+		head.AddComponent<Turret>().halfFOV = 8f;
 		MultiMuzzle(head.transform);
 		var circuit = Make("Circuit", typeof(Circuit)).GetComponent<Circuit>();
 		circuit.startActive = true;
